@@ -3,6 +3,7 @@ using UnityEngine.UI;
 using System;
 
 using AssetList;
+using Image = UnityEngine.UI.Image;
 
 /// <summary>
 /// List row for topics, quizzes, notecards and favorites; one instance is reused for different

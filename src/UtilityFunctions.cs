@@ -135,7 +135,7 @@ public static class UtilityFunctions
         return GetName(GetID(obj));
     }
 
-    public static string GetID(GameObject obj) 
+    public static string GetID(this GameObject obj) 
     {
         if(obj == null)
         {
@@ -178,9 +178,9 @@ public static class UtilityFunctions
 	}
     
 	/**
-	 * Test if obj is an ancestor of potentialAncestor
+	 * Test if potentialAncestor is obj or an ancestor of obj
 	 */
-	public static bool IsAncestor(Transform obj, Transform potentialAncestor)
+	public static bool IsAncestor(this Transform obj, Transform potentialAncestor)
 	{              
         // Walks up parents and stops at fullBody's direct children. Reaching a root without
         // passing fullBody makes obj.parent null on the next call, which then throws.

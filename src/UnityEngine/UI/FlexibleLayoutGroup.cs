@@ -22,7 +22,8 @@ namespace UnityEngine.UI {
             /// The element will be equal to the section of the width it's supposed to take
             /// i.e. if there are 4 elements of widths 1:2:3:4, they will all get layoutWidth / 4 as their width
             /// </summary>
-            ForceExpand = 2
+            ForceExpand = 2,
+            Fixed = None // the name the layout code uses for an axis it leaves alone
         }
 
         /// <summary>
