@@ -12,6 +12,8 @@ public class KeyboardMouseFunctions : MonoBehaviourSingleton<KeyboardMouseFuncti
     public Vector3 currentKey { get; private set; }
     [System.NonSerialized]
     public bool keyFocus;
+    private Vector3 panCameraPosition;
+    private Quaternion panCameraRotation;
 
     public void IsMouseOverObject()
     {
@@ -70,7 +72,11 @@ public class KeyboardMouseFunctions : MonoBehaviourSingleton<KeyboardMouseFuncti
     {
         Camera cam = Main_VB.instance.mainCamera;
         Vector3 pointer = cam.ScreenToWorldPoint(new Vector3(Input.mousePosition.x, Input.mousePosition.y, cam.nearClipPlane));
-        Main_VB.instance.fullBody.transform.position += (pointer - Main_VB.instance.clickVector) * Main_VB.instance.GetDragBodySpeed();
+        // After an instant camera move the anchor is no longer under the pointer, so it is only taken again.
+        if (cam.transform.position == panCameraPosition && cam.transform.rotation == panCameraRotation)
+            Main_VB.instance.fullBody.transform.position += (pointer - Main_VB.instance.clickVector) * Main_VB.instance.GetDragBodySpeed();
         Main_VB.instance.clickVector = pointer;
+        panCameraPosition = cam.transform.position;
+        panCameraRotation = cam.transform.rotation;
     }
 }
