@@ -1,26 +1,125 @@
 // The host's part: plays Unity's player for the scripts. It builds the scene, runs the frame loop and takes typed
-// commands for the user's input, printing what the program logged after each one.
+// commands for the user's input; what the program logs prints as it runs.
 using System;
+using System.Linq;
 using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
 
 public static class Program
 {
+    const string Help = "Commands: press|move|release X Y, click X Y, dblclick X Y, rdrag X1 Y1 X2 Y2, wheel D, touch on|off, "
+        + "ui NAME, key KEY, type NAME TEXT, qv [male] TIMELINE, frames N, size W H, show, state, help, quit";
+
     public static void Main(string[] args)
     {
-        Host.RunFrame();
-        Console.WriteLine("Ready. Commands: frames N, quit");
+        Scene.Build();
+        Host.RunFrames(3);
+        Console.WriteLine(Help);
         string line;
         while (!Application.quitRequested && (line = Console.ReadLine()) != null)
         {
-            string[] words = line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
-            if (words.Length == 0)
-                continue;
-            if (words[0] == "quit")
+            string[] w = line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
+            if (w.Length > 0 && w[0] == "quit")
                 break;
-            if (words[0] == "frames")
-                Host.RunFrames(words.Length > 1 ? int.Parse(words[1]) : 1);
-            else
-                Console.WriteLine("unknown command: " + words[0]);
+            try
+            {
+                if (w.Length > 0 && !Run(w))
+                    Console.WriteLine("unknown command. " + Help);
+            }
+            catch (Exception e) when (e is FormatException || e is IndexOutOfRangeException || e is ArgumentException)
+            {
+                Console.WriteLine("bad arguments. " + Help);
+            }
+        }
+    }
+
+    static bool Run(string[] w)
+    {
+        float F(int i) => float.Parse(w[i], System.Globalization.CultureInfo.InvariantCulture);
+        string rest(int words) => string.Join(" ", w.Skip(words));
+        switch (w[0])
+        {
+            case "press": UserInput.Press(F(1), F(2)); break;
+            case "move": UserInput.Move(F(1), F(2)); break;
+            case "release": UserInput.Release(F(1), F(2)); break;
+            case "click": UserInput.Click(F(1), F(2)); break;
+            case "dblclick": UserInput.DoubleClick(F(1), F(2)); break;
+            case "rdrag": UserInput.RightDrag(F(1), F(2), F(3), F(4)); break;
+            case "wheel": UserInput.Wheel(F(1)); break;
+            case "touch": UserInput.touch = w[1] == "on"; break;
+            case "key": UserInput.Key(Enum.Parse<KeyCode>(w[1], true)); break;
+            case "frames": Host.RunFrames(w.Length > 1 ? int.Parse(w[1]) : 1); break;
+            case "size": Screen.SetSize(int.Parse(w[1]), int.Parse(w[2])); Host.RunFrames(2); break;
+            case "show": Show(); break;
+            case "state": State(); break;
+            case "help": Console.WriteLine(Help); break;
+            case "ui":
+                if (!EventSystem.HostClick(FindActive(rest(1))))
+                    Console.WriteLine("no active object named " + rest(1));
+                Host.RunFrames(40);
+                break;
+            case "type":
+                InputField field = FindActive(w[1])?.GetComponent<InputField>();
+                if (field == null || !field.HostType(rest(2)))
+                    Console.WriteLine("no active input field named " + w[1]);
+                Host.RunFrames(2);
+                break;
+            case "qv":
+                bool male = w.Length > 1 && w[1] == "male";
+                QuickView(male, rest(male ? 2 : 1));
+                break;
+            default: return false;
+        }
+        return true;
+    }
+
+    /// <summary>
+    /// What opening a standard view does for the body (StandardView.Execute, View.LoadQV): the selection strategy,
+    /// the male or female body, then the view's timeline; until the course list opens views.
+    /// </summary>
+    public static void QuickView(bool male, string timeline)
+    {
+        SelectionFunctions.instance.activeSelectionStrategy = new BasicModelSelection();
+        Main_VB.instance.SetCullingMask(male ? "MaleLayer" : "FemaleLayer");
+        TimelineManagerFunctions.instance.StartInitTimeline(timeline);
+        Host.RunFrames(45);
+    }
+
+    static GameObject FindActive(string name)
+    {
+        return Host.Roots().SelectMany(r => r.GetComponentsInChildren<Transform>()).FirstOrDefault(t => t.name == name)?.gameObject;
+    }
+
+    /// <summary>The active UI under GUI: texts, input fields, toggles (on/off) and buttons (greyed when not interactable).</summary>
+    static void Show()
+    {
+        foreach (Transform t in Scene.gui.GetComponentsInChildren<Transform>())
+        {
+            string what = t.GetComponent<UIAnimation>() is UIAnimation a ? "(panel " + a.animatorKey + ")"
+                : t.GetComponent<InputField>() is InputField f ? "[" + f.text + "]"
+                : t.GetComponent<Text>() is Text x && x.GetComponentInParent<InputField>() == null ? "\"" + x.text + "\""
+                : t.GetComponent<ToggleBase>() is ToggleBase g ? (g.isOn ? "(on)" : "(off)") + (g.interactable ? "" : " greyed")
+                : t.GetComponent<Button>() is Button b ? "(button)" + (b.interactable ? "" : " greyed") : null;
+            if (what != null)
+                Console.WriteLine(t.name + " " + what);
+        }
+    }
+
+    /// <summary>The body viewer: selection, camera, body, input and culling, and each structure's layer, renderer and material.</summary>
+    static void State()
+    {
+        SelectionFunctions selection = SelectionFunctions.instance;
+        ObjectInspectionCamera cam = ObjectInspectionCamera.instance;
+        Console.WriteLine("selected: [" + string.Join(", ", selection.selectedObjects.Select(o => o.name)) + "] last: " + (selection.lastSelectedObject ? selection.lastSelectedObject.name : "none"));
+        Console.WriteLine($"camera: x={cam.x:0.##} y={cam.y:0.##} distance={cam.distance:0.##} pivot={cam.pivotPosition} animating={CameraFunctions.instance.animating} body={Main_VB.instance.fullBody.transform.position}");
+        int mask = Main_VB.instance.mainCamera.cullingMask;
+        Console.WriteLine("input: " + (Main_VB.instance.displayButtons && TimelineManagerFunctions.instance.initialized ? "on" : "off") + "  camera draws: "
+            + string.Join(",", Enumerable.Range(0, Scene.layerNames.Length).Where(i => (mask & (1 << i)) != 0).Select(i => Scene.layerNames[i])));
+        foreach (Transform t in Scene.anatomy.GetComponentsInChildren<Transform>(true).Where(t => t.name.Contains("~")))
+        {
+            Renderer r = t.GetComponent<Renderer>();
+            Console.WriteLine("  " + t.name + " " + Scene.layerNames[t.gameObject.layer] + (r == null ? " group" : (r.enabled ? " shown " : " hidden ") + r.sharedMaterial.name + " " + t.tag));
         }
     }
 }
