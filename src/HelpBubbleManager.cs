@@ -69,8 +69,7 @@ public class HelpBubbleManager : MonoBehaviourSingleton<HelpBubbleManager> {
             hbg.Generate(activeHelpBubbles, defaultHelpBubblePrefab, helpRegion);
         }
 
-        // Back then closes the help overlay instead of running the previously registered action.
-        GUIMisc.ClearBackFunction();
+        // Back then closes the help overlay; closing it pops this entry, so the screen's own handler is back on top.
         GUIMisc.RegisterBackFunction(DeleteHelpBubbles);
     }
 

@@ -156,19 +156,21 @@ public class SettingsMenu : MonoBehaviour
 
     public void Close()
     {
-        // The language view registered its own back function on top of Close's, so one extra entry
-        // is cleared here.
+        // An open sub-view registered its own back function on top of Close's: it is closed (which
+        // clears that entry), then Close's own entry is cleared, and no more.
         if(languageRegion.gameObject.activeSelf)
         {
-            GUIMisc.ClearBackFunction();
+            SetLanguageActive(false);
         }
+        else if(!coreRegion.gameObject.activeSelf)
+        {
+            SetControlsActive(false);
+        }
+        GUIMisc.ClearBackFunction();
 
         // Turns the opening toggle off without raising its callback; Open must have run first or
         // this throws.
         activatingToggle.SetNoCallback(false);
-
-        SetLanguageActive(false);
-        SetControlsActive(false);
 
         this.gameObject.SetActive(false);
     }

@@ -325,9 +325,10 @@ namespace UnityEngine
             set { m_Pivot = value; }
         }
 
+        /// <summary>A root canvas's is its size (the screen's over the scale), as Unity drives it.</summary>
         public Vector2 sizeDelta
         {
-            get { return m_SizeDelta; }
+            get { return RootCanvas != null ? ScreenSize : m_SizeDelta; }
             set { m_SizeDelta = value; CheckSizes(this); }
         }
 
