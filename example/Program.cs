@@ -9,10 +9,16 @@ using UnityEngine.UI;
 public static class Program
 {
     const string Help = "Commands: press|move|release X Y, click X Y, dblclick X Y, rdrag X1 Y1 X2 Y2, wheel D, touch on|off, "
-        + "ui NAME, key KEY, type NAME TEXT, qv [male] TIMELINE, frames N, size W H, show, state, help, quit";
+        + "ui NAME, key KEY, type NAME TEXT, qv [male] TIMELINE, frames N, size W H, split on|off, rect NAME, show, state, help, quit. "
+        + "Start with W H DPI to run on another screen (e.g. 1334 750 326 for a phone)";
 
     public static void Main(string[] args)
     {
+        if (args.Length == 3)
+        {
+            Screen.SetSize(int.Parse(args[0]), int.Parse(args[1]));
+            Screen.dpi = float.Parse(args[2], System.Globalization.CultureInfo.InvariantCulture);
+        }
         Scene.Build();
         Host.RunFrames(3);
         Console.WriteLine(Help);
@@ -51,6 +57,11 @@ public static class Program
             case "key": UserInput.Key(Enum.Parse<KeyCode>(w[1], true)); break;
             case "frames": Host.RunFrames(w.Length > 1 ? int.Parse(w[1]) : 1); break;
             case "size": Screen.SetSize(int.Parse(w[1]), int.Parse(w[2])); Host.RunFrames(2); break;
+            case "split": ScreenAspectManager.instance.splitScreenToggled.Invoke(w[1] == "on"); Host.RunFrames(2); break;
+            case "rect":
+                RectTransform r = FindActive(rest(1))?.transform as RectTransform;
+                Console.WriteLine(r == null ? "no active object named " + rest(1) : $"{rest(1)}: position {r.anchoredPosition} size {r.rect.size}; canvas {ScaleFactor.canvasSize} scale {ScaleFactor.scale}");
+                break;
             case "show": Show(); break;
             case "state": State(); break;
             case "help": Console.WriteLine(Help); break;

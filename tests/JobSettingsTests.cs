@@ -262,9 +262,12 @@ public class JobSettingsTests : IDisposable
         Assert.Equal((-300f, true), (Rect("Left Bar").anchoredPosition.x, SlideshowToggleGroupManager.instance.ExpandedView));
         Click("Left Bar Caret");
         Assert.Equal((0f, false), (Rect("Left Bar").anchoredPosition.x, SlideshowToggleGroupManager.instance.ExpandedView));
+        Program.QuickView(false, "{0|0|e|~000100}");
+        UserInput.Click(512, 550);
+        ViewerAnimator va = Scene.gui.GetComponentInChildren<ViewerAnimator>();
         ScreenAspectManager.instance.splitScreenToggled.Invoke(true);
-        Assert.Equal((-400f, false), (Rect("Landmark Box").anchoredPosition.y, Scene.gui.GetComponentInChildren<ViewerAnimator>().landmarkContentBox.active));
+        Assert.Equal((-400f, -400f, false, false), (Rect("Content Box").anchoredPosition.y, Rect("Landmark Box").anchoredPosition.y, va.landmarkContentBox.active, Shown("Visibility Buttons")));
         ScreenAspectManager.instance.splitScreenToggled.Invoke(false);
-        Assert.Equal((0f, true), (Rect("Landmark Box").anchoredPosition.y, Scene.gui.GetComponentInChildren<ViewerAnimator>().landmarkContentBox.active));
+        Assert.Equal((0f, 0f, true, true), (Rect("Content Box").anchoredPosition.y, Rect("Landmark Box").anchoredPosition.y, va.landmarkContentBox.active, Shown("Visibility Buttons")));
     }
 }

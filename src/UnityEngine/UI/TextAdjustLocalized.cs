@@ -25,6 +25,8 @@ namespace UnityEngine.UI
         {
             base.OnEnable();
             Localizer.AddListener(OnLanguageChange);
+            // a text hidden while the language changed catches up when shown again
+            OnLanguageChange();
         }
 
         protected override void OnDisable()
