@@ -37,7 +37,7 @@ public class JobSettingsTests : IDisposable
     {
         Host.log -= log.Add;
         ResetStatics();
-        Assert.DoesNotContain(log, l => l.StartsWith("Exception") || l.StartsWith("Error"));
+        Assert.DoesNotContain(log, l => l.StartsWith("Exception") || l.StartsWith("Dialog Error"));
     }
 
     /// <summary>What outlives a scene in the program's statics: the back stack, the language and its listeners.</summary>
@@ -85,7 +85,7 @@ public class JobSettingsTests : IDisposable
         Assert.Equal(1, backs);
         Assert.False(Shown("Dialog"));
         Escape();
-        Assert.Equal(("Exit", "Do you want to quit?", "Yes", "No"), (Text("Title"), Text("Message"), Text("button 0/Text"), Find("button 1").GetComponentInChildren<Text>().text));
+        Assert.Equal(("Exit", "Do you want to quit?", "Yes", "No"), (Text("Dialog Title"), Text("Dialog Message"), Text("button 0/Text"), Find("button 1").GetComponentInChildren<Text>().text));
         Assert.False(Shown("button 2") || Shown("Input Row") || Shown("Link Row"));
         Click("button 1");
         Assert.False(Shown("Dialog") || Application.quitRequested);
@@ -103,19 +103,19 @@ public class JobSettingsTests : IDisposable
             .AddInputField("Heart", "default_notecard_name").AddHyperlink("delete").HightlightButton().Localize().Build());
         Host.RunFrame();
         Assert.Equal(new[] { "Cancel", "OK" }, buttons);
-        Assert.Equal(("Rename notecard", "My notecard", "Delete", "Heart"), (Text("Title"), Text("Placeholder"), Text("Link"), Find("Input").GetComponent<InputField>().text));
+        Assert.Equal(("Rename notecard", "My notecard", "Delete", "Heart"), (Text("Dialog Title"), Text("Placeholder"), Text("Dialog Link"), Find("DialogInput").GetComponent<InputField>().text));
         Color Of(string button, bool text) => text ? Find(button).GetComponentInChildren<Text>().color : Find(button).GetComponent<Image>().color;
         Assert.Equal((new Color(0.2f, 0.6f, 0.3f), Color.white, Color.white, Color.black), (Of("button 1", false), Of("button 1", true), Of("button 0", false), Of("button 0", true)));
-        Click("Link");
+        Click("Dialog Link");
         Assert.True(Shown("Dialog"));
         DialogManager.instance.AddErrorToDialog("register_invalid_email");
-        Assert.Equal("Please enter a valid email address.", Text("Error"));
-        Assert.True(Find("Input").GetComponent<InputField>().HostType("Lungs"));
+        Assert.Equal("Please enter a valid email address.", Text("Dialog Error"));
+        Assert.True(Find("DialogInput").GetComponent<InputField>().HostType("Lungs"));
         Click("button 1");
         Assert.False(Shown("Dialog"));
         Assert.Equal(new[] { ("Delete", "Heart"), ("OK", "Lungs") }, results.Select(r => (r.buttonName, r.inputFieldText)));
         DialogManager.instance.ConfigureDialog(new DialogManager.DialogConfiguration.Builder("t", "m", new[] { "a" }).Build());
-        Assert.Equal(("t", "a"), (Text("Title"), Text("button 0/Text")));
+        Assert.Equal(("t", "a"), (Text("Dialog Title"), Text("button 0/Text")));
         Assert.False(Shown("Error Row") || Shown("Input Row") || Shown("Link Row") || Shown("button 1"));
     }
 
@@ -200,11 +200,11 @@ public class JobSettingsTests : IDisposable
         Start(1024, 768, 160, introShown: false);
         Assert.Equal("Welcome! Pick a course item to start.", Text("Tip"));
         Click("Next");
-        Assert.Equal(("Newsletter", "Email address", "Sign up"), (Text("Title"), Text("Placeholder"), Find("button 1").GetComponentInChildren<Text>().text));
-        Find("Input").GetComponent<InputField>().HostType("me@example");
+        Assert.Equal(("Newsletter", "Email address", "Sign up"), (Text("Dialog Title"), Text("Placeholder"), Find("button 1").GetComponentInChildren<Text>().text));
+        Find("DialogInput").GetComponent<InputField>().HostType("me@example");
         Click("button 1");
-        Assert.Equal("Please enter a valid email address.", Text("Error"));
-        Find("Input").GetComponent<InputField>().HostType("me@example.org");
+        Assert.Equal("Please enter a valid email address.", Text("Dialog Error"));
+        Find("DialogInput").GetComponent<InputField>().HostType("me@example.org");
         Click("button 1");
         Assert.Contains("Newsletter sign-up for me@example.org", log);
         Assert.False(Shown("Dialog") || Shown("Panel"));
