@@ -264,7 +264,7 @@ public class JobSettingsTests : IDisposable
         Assert.Equal((0f, false), (Rect("Left Bar").anchoredPosition.x, SlideshowToggleGroupManager.instance.ExpandedView));
         Program.QuickView(false, "{0|0|e|~000100}");
         UserInput.Click(512, 550);
-        ViewerAnimator va = Scene.gui.GetComponentInChildren<ViewerAnimator>();
+        ViewerAnimator va = Find("Viewer Animator").GetComponent<ViewerAnimator>();
         ScreenAspectManager.instance.splitScreenToggled.Invoke(true);
         Assert.Equal((-400f, -400f, false, false), (Rect("Content Box").anchoredPosition.y, Rect("Landmark Box").anchoredPosition.y, va.landmarkContentBox.active, Shown("Visibility Buttons")));
         ScreenAspectManager.instance.splitScreenToggled.Invoke(false);
