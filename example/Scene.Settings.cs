@@ -182,8 +182,8 @@ public static partial class Scene
         SceneKit.Set(right, "animLinks", new UIAnimationLinkBase[0]);
 
         UIAnimation[] panels = gui.GetComponentsInChildren<UIAnimation>(true);
-        Transform viewerUI = Panel(panels, "anatomyViewer", "Layout Viewer").transform;
-        Panel(panels, "landmarkViewer", "Layout Landmark Viewer").gameObject.SetActive(false);
+        Transform viewerUI = Panel(panels, "anatomyViewer", "Layout Viewer", true).transform;
+        Panel(panels, "landmarkViewer", "Layout Landmark Viewer", false);
         if (gui.GetComponentInChildren<SlideshowToggleGroupManager>(true) == null)
             SceneKit.UI<SlideshowToggleGroupManager>("Slideshow", gui.transform);
 
@@ -199,15 +199,15 @@ public static partial class Scene
         aspect.splitScreenToggled.AddPersistentListener(va, "OnToggleSplit");
     }
 
-    /// <summary>The panel under key, or a new one named name (shown from the start) when no part has made it.</summary>
-    static UIAnimation Panel(UIAnimation[] panels, string key, string name)
+    /// <summary>The panel under key, or a new one named name (shown from the start or not) when no part has made it.</summary>
+    static UIAnimation Panel(UIAnimation[] panels, string key, string name, bool shown)
     {
         UIAnimation p = panels.FirstOrDefault(a => a.animatorKey == key);
         if (p != null)
             return p;
         BasicUIAnimation b = SceneKit.UI<BasicUIAnimation>(name, gui.transform);
         SceneKit.Set(b, "m_AnimatorKey", key);
-        b.startEnabled = true;
+        b.startEnabled = shown;
         return b;
     }
 
