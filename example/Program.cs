@@ -9,7 +9,7 @@ using UnityEngine.UI;
 public static class Program
 {
     const string Help = "Commands: press|move|release X Y, click X Y, dblclick X Y, rdrag X1 Y1 X2 Y2, wheel D, touch on|off, "
-        + "ui NAME, key KEY, type NAME TEXT, qv [male] TIMELINE, frames N, size W H, show, state, help, quit";
+        + "ui NAME|TEXT, key KEY, type NAME TEXT, qv [male] TIMELINE, frames N, size W H, show, state, help, quit";
 
     public static void Main(string[] args)
     {
@@ -88,7 +88,7 @@ public static class Program
 
     static GameObject FindActive(string name)
     {
-        return Host.Roots().SelectMany(r => r.GetComponentsInChildren<Transform>()).FirstOrDefault(t => t.name == name)?.gameObject;
+        return Host.Roots().SelectMany(r => r.GetComponentsInChildren<Transform>()).FirstOrDefault(t => t.name == name || t.GetComponent<Text>()?.text.Trim(' ', ',') == name)?.gameObject;
     }
 
     /// <summary>The active UI under GUI: texts, input fields, toggles (on/off) and buttons (greyed when not interactable).</summary>

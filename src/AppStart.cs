@@ -10,6 +10,8 @@ public class AppStart : MonoBehaviour
 {
     IEnumerator Start()
     {
+        // Picking on the body (as in a selection quiz) works before any view has set its own way.
+        SelectionFunctions.instance.activeSelectionStrategy = new BasicModelSelection();
         return SystemLoader.instance.LoadAnatomy();
     }
 }

@@ -185,6 +185,18 @@ namespace UnityEngine
             coroutines.RemoveAll(co => co.m_Done);
         }
 
+        /// <summary>As in Unity, a coroutine that waits on one that has just finished goes on in the same frame.</summary>
+        internal static void ResumeWaiters(Coroutine done)
+        {
+            foreach (Coroutine co in coroutines.ToArray())
+            {
+                if (co.IsWaitingOn(done))
+                {
+                    co.Step();
+                }
+            }
+        }
+
         internal static void AddCoroutine(Coroutine co)
         {
             coroutines.Add(co);
@@ -402,6 +414,11 @@ namespace UnityEngine
             m_Owner.m_Coroutines.Remove(this);
         }
 
+        internal bool IsWaitingOn(Coroutine c)
+        {
+            return waitFor == c && !m_Done && !running;
+        }
+
         internal bool Ready(Wait phase)
         {
             if (m_Done || running)
@@ -451,6 +468,7 @@ namespace UnityEngine
                         if (stack.Count == 0)
                         {
                             Stop();
+                            Host.ResumeWaiters(this);
                         }
                         continue;
                     }

@@ -1,0 +1,229 @@
+// The quizzes and the checklist: the multiple-choice and selection quiz screens, the results screen (QuizManager with
+// its two sub-managers), the checklist panel (ChecklistContent), and the scene content the selection quiz loads.
+// BuildQuizHomeStandIn adds the few home-screen parts these jobs start from (list kinds, unit toggles, quiz list), in
+// place of the home screen issue 7 builds; when both are in, the real home list replaces it.
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+
+public static partial class Scene
+{
+    static Transform quizPrefabs;
+
+    static partial void BuildQuizzes()
+    {
+        quizPrefabs = SceneKit.Obj("Quiz Prefabs").transform;
+        quizPrefabs.gameObject.SetActive(false);
+        Transform quizzes = SceneKit.UI<RectTransform>("Quizzes", gui.transform);
+        QuizManager manager = quizzes.gameObject.AddComponent<QuizManager>();
+
+        GameObject mc = QuizPanel("MC Quiz", quizzes, "quizMC");
+        // The selection screen stays active when it slides out: its sub-manager reads its prompt when the quiz unloads.
+        GameObject select = QuizPanel("Selection Quiz", quizzes, "quizNoBG");
+        SceneKit.Set(select.GetComponent<BasicUIAnimation>(), "m_KeepActive", true);
+        GameObject results = QuizPanel("Quiz Results", quizzes, "quizResults");
+
+        MCQuizManager mcManager = new MCQuizManager();
+        ToggleGroupOverride answers = SceneKit.UI<ToggleGroupOverride>("Answers", mc.transform);
+        answers.allowSwitchOff = true;
+        ScrollRect scroll = SceneKit.UI<ScrollRect>("Question Scroll", answers.transform);
+        scroll.content = SceneKit.UI<RectTransform>("Content", scroll.transform);
+        scroll.gameObject.AddComponent<QuizScrollManager>();
+        ToggleBase[] options = new ToggleBase[4];
+        for (int i = 0; i < options.Length; i++)
+        {
+            options[i] = SceneKit.UI<ToggleBase>("Answer " + (i + 1), scroll.content);
+            options[i].targetGraphic = SceneKit.UI<ToggleBoldText>("Text", options[i].transform);
+            options[i].graphic = SceneKit.UI<Image>("Checkmark", options[i].transform);
+            options[i].group = answers;
+        }
+        SceneKit.Set(mcManager, "options", options);
+        SceneKit.Set(mcManager, "baseTextColor", Color.black);
+        mcManager.questionScroll = scroll.gameObject;
+        mcManager.fadeGroup = Clips(SceneKit.UI<CanvasGroup>("Fade", mc.transform).gameObject, "MultipleChoiceQuizScreenAnimation", "MCQuizScreenEnter").GetComponent<CanvasGroup>();
+        SubQuiz(mcManager, mc.transform, manager, SceneKit.Text("Prompt", mc.transform), "SubmitButtonMoveUpMC", "SubmitButtonMoveDownMC");
+        SceneKit.Set(manager, "title", SceneKit.Text("Title", mc.transform));
+        SceneKit.Set(manager, "questionNum", SceneKit.Text("Question Number", mc.transform));
+        SceneKit.Set(manager, "multiChoiceManager", mcManager);
+
+        SelectQuizManager selectManager = new SelectQuizManager();
+        GameObject region = Clips(SceneKit.UI<Image>("Prompt Region", select.transform).gameObject, "PromptRegionReverseAnimation");
+        VisibilityButtons visibility = SceneKit.UI<VisibilityButtons>("Visibility Buttons", select.transform);
+        visibility.gameObject.SetActive(false);
+        SceneKit.Set(selectManager, "showFadeHideButtons", visibility);
+        SceneKit.Set(selectManager, "panelSize", new Vector3(600, 100, 0));
+        SceneKit.Set(selectManager, "animatePromptRegionModifier", 44f);
+        SubQuiz(selectManager, select.transform, manager, SceneKit.UI<TextAdjustLocalizedWithOverrides>("Prompt", region.transform), "SubmitButtonFadeInDissection", "SubmitButtonFadeOutDissection", "SubmitButtonMoveUpDissection");
+        selectManager.promptRegion = region;
+        manager.selectionTitle = SceneKit.Text("Title", select.transform);
+        SceneKit.Set(manager, "selectionQuizManager", selectManager);
+
+        SceneKit.Set(manager, "completedTitle", SceneKit.Text("Title", results.transform));
+        SceneKit.Set(manager, "resultsText", SceneKit.Text("Percent", results.transform));
+        SceneKit.Set(manager, "resultsOutOfText", SceneKit.Text("Out Of", results.transform));
+        SceneKit.Set(manager, "resultsNextQuizBtn", SceneKit.Button("Next Quiz", results.transform, "Next quiz"));
+        SceneKit.Set(manager, "detailsContent", SceneKit.UI<VerticalLayoutGroup>("Details", results.transform).transform);
+        SceneKit.Set(manager, "detailsPrefab", SceneKit.Text("Detail", quizPrefabs).gameObject);
+        SceneKit.Set(manager, "detailsCorrectColor", new Color(0, 0.57f, 0.27f));
+        SceneKit.Set(manager, "detailsIncorrectColor", new Color(0.78f, 0, 0));
+        foreach (GameObject panel in new[] { mc, select, results })
+            SceneKit.Button("Quiz Back", panel.transform, "Back").onClick.AddPersistentListener(manager, "Exit");
+
+        BuildChecklist();
+        BuildQuizHomeStandIn();
+        Host.RegisterScene("limb_quiz", BuildLimbQuizScene);
+    }
+
+    /// <summary>A quiz screen UIAnimator slides in and out by its key; coming home hides it (see BuildQuizHomeStandIn).</summary>
+    static GameObject QuizPanel(string name, Transform parent, string key)
+    {
+        BasicUIAnimation panel = SceneKit.UI<BasicUIAnimation>(name, parent);
+        SceneKit.Set(panel, "m_AnimatorKey", key);
+        UIAnimationLinkBase link = panel.gameObject.AddComponent<UIAnimationLinkBase>();
+        SceneKit.Set(link, "targetComponentName", "RectTransform");
+        SceneKit.Set(link, "attribute", "m_AnchoredPosition.x");
+        SceneKit.Set(link, "inValue", new UIAnimationLink.ValueData());
+        SceneKit.Set(link, "outValue", new UIAnimationLink.ValueData { value = 1200 });
+        SceneKit.Set(panel, "links", new System.Collections.Generic.List<UIAnimationLink> { link });
+        return panel.gameObject;
+    }
+
+    /// <summary>An Animation holding the named (empty) clips the scripts play.</summary>
+    static GameObject Clips(GameObject go, params string[] names)
+    {
+        Animation anim = go.AddComponent<Animation>();
+        foreach (string n in names)
+            anim.AddClip(new AnimationClip(), n);
+        return go;
+    }
+
+    /// <summary>The parts both quiz kinds share: prompt, feedback, submit button, reveal toggle and its message.</summary>
+    static void SubQuiz(SubQuizManager sub, Transform panel, QuizManager manager, Text prompt, params string[] submitClips)
+    {
+        SceneKit.Set(sub, "prompt", prompt);
+        sub.promptRegion = prompt.gameObject;
+        SceneKit.Set(sub, "feedbackText", SceneKit.Text("Feedback", panel));
+        sub.altQuestionNum = SceneKit.Text("Alt Question Number", panel);
+        sub.submitButton = SceneKit.Button("Submit", panel);
+        Clips(sub.submitButton.gameObject, submitClips);
+        SceneKit.Set(sub, "submitButtonText", SceneKit.UI<LocalizedText>("Text", sub.submitButton.transform));
+        ToggleBase reveal = SceneKit.Toggle<ToggleBase>("Show Answer", panel, "Show answer");
+        reveal.onValueChanged.AddPersistentListener(manager, "ShowCorrect");
+        SceneKit.Set(sub, "showAnswerButton", reveal);
+        sub.OnShowAnswerText = SceneKit.Text("Answer Message", panel);
+        sub.fadeGroup = sub.fadeGroup ?? panel.gameObject.AddComponent<CanvasGroup>();
+    }
+
+    /// <summary>The checklist panel: title, total, the scroll of section headers and rows (prefabs), and its manager.</summary>
+    static void BuildChecklist()
+    {
+        ChecklistContent checklist = SceneKit.UI<ChecklistContent>("Checklist Manager", gui.transform);
+        quizChecklistPanel = QuizPanel("Checklist Panel", checklist.transform, "");
+        SceneKit.Set(checklist, "titleText", SceneKit.Text("Checklist Title", quizChecklistPanel.transform));
+        SceneKit.Set(checklist, "completedPercentText", SceneKit.Text("Checklist Total", quizChecklistPanel.transform));
+        ScrollRect scroll = SceneKit.UI<ScrollRect>("Checklist Scroll", quizChecklistPanel.transform);
+        scroll.content = SceneKit.UI<VerticalLayoutGroup>("Rows", scroll.transform).GetComponent<RectTransform>();
+        SceneKit.Set(checklist, "checklistScroll", scroll);
+        SceneKit.Set(checklist, "searchElements", new Selectable[0]);
+        SceneKit.Set(checklist, "m_BoldReplacementColor", "#9D0B3B");
+
+        GameObject header = SceneKit.UI<RectTransform>("Section Header", quizPrefabs).gameObject;
+        SceneKit.Text("Text", header.transform);
+        SceneKit.Set(checklist, "headerPrefab", header);
+        ToggleBase row = SceneKit.Toggle<ToggleBase>("Checklist Row", quizPrefabs);
+        SceneKit.Set(row.gameObject.AddComponent<ChecklistScrollElement>(), "target", SceneKit.Text("Text", row.transform));
+        SceneKit.Set(checklist, "checkPrefab", row.gameObject);
+        Text link = SceneKit.Text("Link", quizPrefabs);
+        link.gameObject.AddComponent<Button>();
+        ChecklistScrollParameters links = new ChecklistScrollParameters();
+        SceneKit.Set(links, "m_LinkPrefab", link.gameObject);
+        SceneKit.Set(checklist, "childParams", links);
+    }
+
+    static GameObject quizChecklistPanel;
+
+    /// <summary>
+    /// Stand-in for the home screen parts of issue 7 that these jobs start from: the list kinds (Units, Quizzes,
+    /// Checklist), the unit toggles, the home animator that swaps the course list and the checklist, and a quiz list of
+    /// home-list rows (AssetsScrollElement, which shows the score and starts the quiz). Coming home hides the quiz screens.
+    /// </summary>
+    static void BuildQuizHomeStandIn()
+    {
+        Transform home = gui.transform.Find("Home");
+        UIAnimationEvent homeEvents = home.gameObject.AddComponent<UIAnimationEvent>();
+        UIAnimationEvent.Entry enter = new UIAnimationEvent.Entry { eventID = UIAnimationEvent.Type.EnterStart };
+        foreach (string panel in new[] { "MC Quiz", "Quiz Results" })
+            enter.callback.AddPersistentListener(gui.transform.Find("Quizzes/" + panel).gameObject, "SetActive", false);
+        homeEvents.delegates = new System.Collections.Generic.List<UIAnimationEvent.Entry> { enter };
+
+        HomeScreenAnimator animator = home.gameObject.AddComponent<HomeScreenAnimator>();
+        GameObject course = QuizPanel("Course List", home, "");
+        course.GetComponent<BasicUIAnimation>().startEnabled = true;
+        quizChecklistPanel.transform.SetParent(home, false);
+        SceneKit.Set(animator, "chapters", course.GetComponent<BasicUIAnimation>());
+        SceneKit.Set(animator, "checklist", quizChecklistPanel.GetComponent<BasicUIAnimation>());
+        SceneKit.Set(animator, "assetList", course.AddComponent<CanvasGroup>());
+        home.gameObject.AddComponent<SectionsPopulator>();
+        SceneKit.Set(home.gameObject.AddComponent<SplitScreenManager>(), "homeScreenBar", course.GetComponent<BasicUIAnimation>());
+
+        ToggleGroupOverride units = SceneKit.UI<ToggleGroupOverride>("Unit Toggles", home);
+        for (int i = 0; i < DataLoader.instance.systemCount; i++)
+            SceneKit.Toggle<ToggleBase>(DataLoader.instance.GetSystemHeader(i).name, units.transform, DataLoader.instance.GetSystemHeader(i).name).group = units;
+        units.transform.GetChild(0).GetComponent<ToggleBase>().isOn = true;
+        SceneKit.Set(gui.transform.Find("Checklist Manager").GetComponent<ChecklistContent>(), "systemsToggleGroup", units);
+
+        ToggleGroupOverride kinds = SceneKit.UI<ToggleGroupOverride>("List Kinds", home);
+        SceneKit.Toggle<ToggleBase>("Units", kinds.transform, "Units").isOn = true;
+        ToggleBase quizzes = SceneKit.Toggle<ToggleBase>("Quizzes", kinds.transform, "Quizzes");
+        ToggleBase checklist = SceneKit.Toggle<ToggleBase>("Checklist", kinds.transform, "Checklist");
+        foreach (Transform t in kinds.transform)
+            t.GetComponent<ToggleBase>().group = kinds;
+        checklist.onValueChanged.AddPersistentListener(animator, "SetCheckState");
+        checklist.onValueChanged.AddPersistentListener(gui.transform.Find("Checklist Manager").GetComponent<ChecklistContent>(), "OnSwitchToChecklist");
+        quizzes.onValueChanged.AddPersistentListener(animator, "SetQuizState");
+
+        new AssetScrollParameters { cornerIcons = new Sprite[4], quizObjTabColor = new Color(0.6f, 0.04f, 0.23f) };
+        Button open = SceneKit.Button("Quiz Row", quizPrefabs);
+        GameObject row = open.gameObject;
+        AssetsScrollElement element = row.AddComponent<AssetsScrollElement>();
+        SceneKit.Set(element, "target", SceneKit.Text("Name", row.transform));
+        SceneKit.Set(element, "thumbnail", SceneKit.UI<Image>("Thumbnail", row.transform));
+        SceneKit.Set(element, "icon", SceneKit.UI<Image>("Icon", row.transform));
+        SceneKit.Set(element, "sideTab", SceneKit.UI<Image>("Side Tab", row.transform));
+        SceneKit.Set(element, "quizCompletionText", SceneKit.Text("Score", row.transform));
+        SceneKit.Set(element, "deleteButton", SceneKit.Button("Delete", row.transform));
+        QuizListStandIn list = SceneKit.UI<QuizListStandIn>("Quiz List", home);
+        list.rowPrefab = element;
+        list.gameObject.SetActive(false);
+        quizzes.onValueChanged.AddPersistentListener(list.gameObject, "SetActive");
+    }
+
+    /// <summary>The selection quiz's scene: a thigh bone and a kneecap in front of the camera, under its root "Limb".</summary>
+    static void BuildLimbQuizScene()
+    {
+        Material bone = Mat("Bone", new Color(0.9f, 0.85f, 0.7f));
+        Transform limb = SceneKit.Obj("Limb").transform;
+        Part("Femur#~femur", limb, new Vector3(-1, 0, 0), new Vector3(0.6f, 2.5f, 0.6f), bone);
+        Part("Patella#~patella", limb, new Vector3(1, 0, 0), new Vector3(0.5f, 0.5f, 0.5f), bone);
+    }
+}
+
+/// <summary>Stand-in for the home list in quiz mode (AssetsScroll, issue 7): one row per quiz, filled each time it shows.</summary>
+public class QuizListStandIn : MonoBehaviour
+{
+    public AssetsScrollElement rowPrefab;
+
+    void OnEnable()
+    {
+        foreach (Transform child in transform)
+            Destroy(child.gameObject);
+        foreach (AssetList.Quiz quiz in DataLoader.instance.GetTopics(DataLoader.Orderings.Quiz).OfType<AssetList.Quiz>())
+        {
+            AssetsScrollElement row = Instantiate(rowPrefab.gameObject).GetComponent<AssetsScrollElement>();
+            row.name = quiz.name;
+            row.transform.SetParent(transform, false);
+            row.ResetForContentType(DataLoader.Orderings.Quiz);
+            row.ResetWithContent(quiz, false, false);
+        }
+    }
+}
