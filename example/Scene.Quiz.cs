@@ -1,7 +1,7 @@
 // The quizzes and the checklist: the multiple-choice and selection quiz screens, the results screen (QuizManager with
 // its two sub-managers), the checklist panel (ChecklistContent), and the scene content the selection quiz loads.
 // BuildQuizHomeStandIn adds the few home-screen parts these jobs start from (list kinds, unit toggles, quiz list), in
-// place of the home screen issue 7 builds; when both are in, the real home list replaces it.
+// place of the home screen issue 7 builds; JoinHome joins these parts to the home screen, whichever builds it.
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
@@ -144,48 +144,35 @@ public static partial class Scene
 
     /// <summary>
     /// Stand-in for the home screen parts of issue 7 that these jobs start from: the list kinds (Units, Quizzes,
-    /// Checklist), the unit toggles, the home animator that swaps the course list and the checklist, and a quiz list of
-    /// home-list rows (AssetsScrollElement, which shows the score and starts the quiz). Coming home hides the quiz screens.
+    /// Checklist), the unit toggles, the course list region, the home animator, and a quiz list of home-list rows
+    /// (AssetsScrollElement: shows the score, starts the quiz). With the real home screen only JoinHome stays.
     /// </summary>
     static void BuildQuizHomeStandIn()
     {
         Transform home = gui.transform.Find("Home");
-        UIAnimationEvent homeEvents = home.gameObject.AddComponent<UIAnimationEvent>();
-        UIAnimationEvent.Entry enter = new UIAnimationEvent.Entry { eventID = UIAnimationEvent.Type.EnterStart };
-        foreach (string panel in new[] { "MC Quiz", "Quiz Results" })
-            enter.callback.AddPersistentListener(gui.transform.Find("Quizzes/" + panel).gameObject, "SetActive", false);
-        homeEvents.delegates = new System.Collections.Generic.List<UIAnimationEvent.Entry> { enter };
-
         HomeScreenAnimator animator = home.gameObject.AddComponent<HomeScreenAnimator>();
-        GameObject course = QuizPanel("Course List", home, "");
-        course.GetComponent<BasicUIAnimation>().startEnabled = true;
-        quizChecklistPanel.transform.SetParent(home, false);
-        SceneKit.Set(animator, "chapters", course.GetComponent<BasicUIAnimation>());
-        SceneKit.Set(animator, "checklist", quizChecklistPanel.GetComponent<BasicUIAnimation>());
-        SceneKit.Set(animator, "assetList", course.AddComponent<CanvasGroup>());
+        BasicUIAnimation course = QuizPanel("Course List", home, "").GetComponent<BasicUIAnimation>();
+        course.startEnabled = true;
+        SceneKit.Set(animator, "chapters", course);
+        SceneKit.Set(animator, "assetList", course.gameObject.AddComponent<CanvasGroup>());
         home.gameObject.AddComponent<SectionsPopulator>();
-        SceneKit.Set(home.gameObject.AddComponent<SplitScreenManager>(), "homeScreenBar", course.GetComponent<BasicUIAnimation>());
+        SceneKit.Set(home.gameObject.AddComponent<SplitScreenManager>(), "homeScreenBar", course);
 
         ToggleGroupOverride units = SceneKit.UI<ToggleGroupOverride>("Unit Toggles", home);
         for (int i = 0; i < DataLoader.instance.systemCount; i++)
             SceneKit.Toggle<ToggleBase>(DataLoader.instance.GetSystemHeader(i).name, units.transform, DataLoader.instance.GetSystemHeader(i).name).group = units;
         units.transform.GetChild(0).GetComponent<ToggleBase>().isOn = true;
-        SceneKit.Set(gui.transform.Find("Checklist Manager").GetComponent<ChecklistContent>(), "systemsToggleGroup", units);
-
         ToggleGroupOverride kinds = SceneKit.UI<ToggleGroupOverride>("List Kinds", home);
         SceneKit.Toggle<ToggleBase>("Units", kinds.transform, "Units").isOn = true;
         ToggleBase quizzes = SceneKit.Toggle<ToggleBase>("Quizzes", kinds.transform, "Quizzes");
         ToggleBase checklist = SceneKit.Toggle<ToggleBase>("Checklist", kinds.transform, "Checklist");
         foreach (Transform t in kinds.transform)
             t.GetComponent<ToggleBase>().group = kinds;
-        checklist.onValueChanged.AddPersistentListener(animator, "SetCheckState");
-        checklist.onValueChanged.AddPersistentListener(gui.transform.Find("Checklist Manager").GetComponent<ChecklistContent>(), "OnSwitchToChecklist");
         quizzes.onValueChanged.AddPersistentListener(animator, "SetQuizState");
 
         new AssetScrollParameters { cornerIcons = new Sprite[4], quizObjTabColor = new Color(0.6f, 0.04f, 0.23f) };
-        Button open = SceneKit.Button("Quiz Row", quizPrefabs);
-        GameObject row = open.gameObject;
-        AssetsScrollElement element = row.AddComponent<AssetsScrollElement>();
+        Button row = SceneKit.Button("Quiz Row", quizPrefabs);
+        AssetsScrollElement element = row.gameObject.AddComponent<AssetsScrollElement>();
         SceneKit.Set(element, "target", SceneKit.Text("Name", row.transform));
         SceneKit.Set(element, "thumbnail", SceneKit.UI<Image>("Thumbnail", row.transform));
         SceneKit.Set(element, "icon", SceneKit.UI<Image>("Icon", row.transform));
@@ -196,6 +183,28 @@ public static partial class Scene
         list.rowPrefab = element;
         list.gameObject.SetActive(false);
         quizzes.onValueChanged.AddPersistentListener(list.gameObject, "SetActive");
+        JoinHome(home, animator, units, checklist);
+    }
+
+    /// <summary>
+    /// Joins the quizzes and the checklist to the home screen: coming home hides the quiz screens, the home animator
+    /// swaps its course list for the checklist panel, the Checklist list kind opens the checklist, and the unit toggles
+    /// are the ones the checklist follows.
+    /// </summary>
+    static void JoinHome(Transform home, HomeScreenAnimator animator, ToggleGroupOverride units, ToggleBase checklistKind)
+    {
+        UIAnimationEvent homeEvents = home.GetComponent<UIAnimationEvent>() ?? home.gameObject.AddComponent<UIAnimationEvent>();
+        UIAnimationEvent.Entry enter = new UIAnimationEvent.Entry { eventID = UIAnimationEvent.Type.EnterStart };
+        foreach (string panel in new[] { "MC Quiz", "Quiz Results" })
+            enter.callback.AddPersistentListener(gui.transform.Find("Quizzes/" + panel).gameObject, "SetActive", false);
+        homeEvents.delegates = new System.Collections.Generic.List<UIAnimationEvent.Entry>(homeEvents.delegates ?? new System.Collections.Generic.List<UIAnimationEvent.Entry>()) { enter };
+
+        ChecklistContent content = gui.transform.Find("Checklist Manager").GetComponent<ChecklistContent>();
+        quizChecklistPanel.transform.SetParent(home, false);
+        SceneKit.Set(animator, "checklist", quizChecklistPanel.GetComponent<BasicUIAnimation>());
+        SceneKit.Set(content, "systemsToggleGroup", units);
+        checklistKind.onValueChanged.AddPersistentListener(animator, "SetCheckState");
+        checklistKind.onValueChanged.AddPersistentListener(content, "OnSwitchToChecklist");
     }
 
     /// <summary>The selection quiz's scene: a thigh bone and a kneecap in front of the camera, under its root "Limb".</summary>

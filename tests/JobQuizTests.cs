@@ -21,6 +21,9 @@ public class JobQuizTests : IDisposable
 
     void Start()
     {
+        // The texts below are the English ones, whatever language an earlier run saved.
+        if (Localizer.currentLanguage != "en")
+            Localizer.SetLanguage("en");
         Host.Reset();
         Application.persistentDataPath = prefs;
         Host.log += log.Add;
