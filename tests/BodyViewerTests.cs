@@ -14,7 +14,7 @@ public class BodyViewerTests : IDisposable
 
     public BodyViewerTests()
     {
-        Host.Reset();
+        AppState.Restart();
         Host.log += log.Add;
         Scene.Build();
         Host.RunFrames(3);

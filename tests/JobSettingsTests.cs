@@ -20,10 +20,9 @@ public class JobSettingsTests : IDisposable
     /// <summary>A fresh start: no saved prefs (but the intro, when given), English, an empty back stack, the screen size.</summary>
     void Start(int w, int h, float dpi, bool introShown)
     {
-        Host.Reset();
+        AppState.Restart();
         Host.log -= log.Add;
         Host.log += log.Add;
-        ResetStatics();
         Application.persistentDataPath = System.IO.Directory.CreateTempSubdirectory("job10").FullName;
         if (introShown)
             PlayerPrefs.SetInt("_onboarding_shown_intro", 1);
@@ -36,19 +35,10 @@ public class JobSettingsTests : IDisposable
     public void Dispose()
     {
         Host.log -= log.Add;
-        ResetStatics();
+        AppState.ClearStatics();
         Assert.DoesNotContain(log, l => l.StartsWith("Exception") || l.StartsWith("Dialog Error"));
     }
 
-    /// <summary>What outlives a scene in the program's statics: the back stack, the language and its listeners.</summary>
-    static void ResetStatics()
-    {
-        typeof(GUIMisc).GetField("overrideBackButtonFunctionality", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-        foreach (string f in new[] { "m_CurrentLanguage", "m_Strings" })
-            typeof(Localizer).GetField(f, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-        foreach (string f in new[] { "listeners", "listenersAfter" })
-            ((System.Collections.IList)typeof(Localizer).GetField(f, BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
-    }
 
     /// <summary>The active object named name, or "parent/name".</summary>
     static GameObject Find(string name)

@@ -50,7 +50,7 @@ public class RulesCollections
     [Fact]
     public void ExceptionGroupsHoldTheSubtreeOrTheNamedObjectsAcrossLayers()
     {
-        Host.Reset();
+        AppState.Restart();
         var root = new GameObject("Heart~1");
         var child = new GameObject("Atrium~2");
         child.transform.SetParent(root.transform);

@@ -13,7 +13,7 @@ public class RulesData
     /// <summary>A fresh engine whose PlayerPrefs live in a folder of this test run, in the given language.</summary>
     static void ResetIn(string language)
     {
-        Host.Reset();
+        AppState.Restart();
         Application.persistentDataPath = Directory.CreateTempSubdirectory("rules-data").FullName;
         Localizer.SetLanguage(language);
     }
@@ -105,7 +105,7 @@ public class RulesData
     [Fact]
     public void HistorySnapshotReplaysThroughTheTimeline()
     {
-        Host.Reset();
+        AppState.Restart();
         Host.RegisterLayer("SelectedLayer", 8);
         Host.RegisterTag("transObject");
         var body = new GameObject("Body");

@@ -55,7 +55,7 @@ public class RulesLayout
     [Fact]
     public void FlexibleLayoutTypesExpandFollowOrLeaveAnAxis()
     {
-        Host.Reset();
+        AppState.Restart();
         RectTransform g = Rect("group", Canvas(), 200, 300);
         RectTransform a = Child(g, -1, 40), b = Child(g, -1, 60);
         var group = g.gameObject.AddComponent<FlexibleVerticalLayoutGroup>();
@@ -77,7 +77,7 @@ public class RulesLayout
     [Fact]
     public void ChecklistSpacingOverridesApplyOnlyInChildOrder()
     {
-        Host.Reset();
+        AppState.Restart();
         RectTransform g = Rect("group", Canvas(), 200, 600);
         RectTransform a = Child(g, -1, 40), b = Child(g, -1, 40), c = Child(g, -1, 40);
         var group = g.gameObject.AddComponent<ChecklistVerticalLayoutGroup>();
@@ -95,7 +95,7 @@ public class RulesLayout
     [Fact]
     public void LargeListKeepsEachValueAtItsRowSlotWhileRecyclingRows()
     {
-        Host.Reset();
+        AppState.Restart();
         RectTransform view = Rect("view", Canvas(), 300, 200);
         view.gameObject.AddComponent<ScrollRect>();
         RectTransform content = Rect("content", view, 300, 1000);
@@ -150,7 +150,7 @@ public class RulesLayout
     [Fact]
     public void CustomOrderingPlacesChildrenByAscendingPriority()
     {
-        Host.Reset();
+        AppState.Restart();
         RectTransform g = Rect("bar", Canvas(), 600, 40);
         RectTransform a = Child(g, 100, 10, 3), b = Child(g, 50, 10, 1), c = Child(g, 70, 10, 2), d = Child(g, 30, 10, 1);
         var group = g.gameObject.AddComponent<HorizontalLayoutGroupCustomOrdering>();
@@ -165,7 +165,7 @@ public class RulesLayout
     [Fact]
     public void WithDisablingTogglesGroupsOnTheFrameAfterACutoffIsCrossed()
     {
-        Host.Reset();
+        AppState.Restart();
         RectTransform g = Rect("bar", Canvas(), 500, 40);
         var a = new GameObject("a");
         var b = new GameObject("b");
@@ -196,7 +196,7 @@ public class RulesLayout
     [Fact]
     public void ConstantAreaFitterKeepsTheBaseAreaScaledAndFloored()
     {
-        Host.Reset();
+        AppState.Restart();
         RectTransform r = Rect("box", Canvas(), 10, 50);
         var fit = r.gameObject.AddComponent<ConstantAreaFitter>();
         fit.baseWidth = 200;
@@ -225,7 +225,7 @@ public class RulesLayout
     [Fact]
     public void FitInParentKeepsTheAspectWithinParentAndMaxSize()
     {
-        Host.Reset();
+        AppState.Restart();
         RectTransform parent = Rect("frame", Canvas(), 1000, 500);
         RectTransform r = Rect("picture", parent, 10, 10);
         var fit = r.gameObject.AddComponent<FitInParentMaxSize>();
@@ -242,7 +242,7 @@ public class RulesLayout
     [Fact]
     public void ToggleGroupKeepsOneOnUnlessSwitchOffIsAllowed()
     {
-        Host.Reset();
+        AppState.Restart();
         var group = new GameObject("group").AddComponent<ToggleGroupOverride>();
         var events = new List<string>();
         ToggleBase Make(string name)

@@ -11,7 +11,7 @@ public class RulesUtility
     [Fact]
     public void XmlReadersVisitStartTagsAndEndTagsButSkipMissingFiles()
     {
-        Host.Reset();
+        AppState.Restart();
         string dir = Directory.CreateTempSubdirectory("rules-xml").FullName;
         File.WriteAllText(Path.Combine(dir, "small.xml"), "<a><b x=\"1\"/><c>t</c></a>");
         Resources.root = dir;
@@ -45,7 +45,7 @@ public class RulesUtility
         Assert.Equal(string.Empty, UtilityFunctions.GetIDWithChecking("Plain"));
         Assert.Equal("@123", UtilityFunctions.GetIDWithChecking("Name@x~123"));
 
-        Host.Reset();
+        AppState.Restart();
         var go = new GameObject("Skull#bone~000007");
         Assert.Equal("000007", go.GetID());
         Object.Destroy(go);
