@@ -9,7 +9,7 @@ using UnityEngine.UI;
 public static class Program
 {
     const string Help = "Commands: press|move|release X Y, click X Y, dblclick X Y, rdrag X1 Y1 X2 Y2, wheel D, touch on|off, "
-        + "ui NAME, key KEY, type NAME TEXT, qv [male] TIMELINE, frames N, size W H, show, state, help, quit";
+        + "ui NAME, key KEY, type NAME TEXT, qv [male] TIMELINE, select ID|off ID|parent, frames N, size W H, show, state, help, quit";
 
     public static void Main(string[] args)
     {
@@ -63,6 +63,16 @@ public static class Program
                 InputField field = FindActive(w[1])?.GetComponent<InputField>();
                 if (field == null || !field.HostType(rest(2)))
                     Console.WriteLine("no active input field named " + w[1]);
+                Host.RunFrames(2);
+                break;
+            case "select":
+                SelectionFunctions s = SelectionFunctions.instance;
+                if (w[1] == "parent")
+                    s.SelectParent(s.lastSelectedObject.transform.parent, true);
+                else if (w[1] == "off")
+                    s.DeselectObjectByID(w[2], true);
+                else
+                    s.SelectObjectByID(w[1], true);
                 Host.RunFrames(2);
                 break;
             case "qv":

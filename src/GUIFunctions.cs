@@ -9,8 +9,8 @@ public static class GUIFunctions
 	/// Snapshot taken by the first HideOthers call, consumed and cleared by the next call; every
 	/// other action clears it so a stale snapshot is never restored.
 	/// </summary>
-	static string undoHideTimeline;
-	static string undoHideTransTimeline;
+	static string undoHideTimeline = string.Empty;
+	static string undoHideTransTimeline = string.Empty;
 	
 	/// <summary>
 	/// True only while a HideOthers snapshot is waiting to be undone; ClearOthersTimelines resets
