@@ -67,7 +67,9 @@ public static class Program
                 break;
             case "select":
                 SelectionFunctions s = SelectionFunctions.instance;
-                if (w[1] == "parent")
+                if (w[1] == "parent" ? !s.lastSelectedObject : !SystemLoader.instance.activeStructures.ContainsKey(w[w.Length - 1]))
+                    Console.WriteLine("nothing selected, or no structure with that ID");
+                else if (w[1] == "parent")
                     s.SelectParent(s.lastSelectedObject.transform.parent, true);
                 else if (w[1] == "off")
                     s.DeselectObjectByID(w[2], true);
