@@ -9,7 +9,7 @@ using UnityEngine.UI;
 public static class Program
 {
     const string Help = "Commands: press|move|release X Y, click X Y, dblclick X Y, rdrag X1 Y1 X2 Y2, wheel D, touch on|off, "
-        + "ui NAME|TEXT, key KEY, type NAME TEXT, qv [male] TIMELINE, frames N, size W H, split on|off, rect NAME, show, state, help, quit. "
+        + "ui NAME|TEXT, key KEY, type NAME TEXT, qv [male] TIMELINE, select ID|off ID|parent, frames N, size W H, split on|off, rect NAME, show, state, help, quit. "
         + "Start with W H DPI to run on another screen (e.g. 1334 750 326 for a phone)";
 
     public static void Main(string[] args)
@@ -74,6 +74,18 @@ public static class Program
                 InputField field = FindActive(w[1])?.GetComponent<InputField>();
                 if (field == null || !field.HostType(rest(2)))
                     Console.WriteLine("no active input field named " + w[1]);
+                Host.RunFrames(2);
+                break;
+            case "select":
+                SelectionFunctions s = SelectionFunctions.instance;
+                if (w[1] == "parent" ? !s.lastSelectedObject : !SystemLoader.instance.activeStructures.ContainsKey(w[w.Length - 1]))
+                    Console.WriteLine("nothing selected, or no structure with that ID");
+                else if (w[1] == "parent")
+                    s.SelectParent(s.lastSelectedObject.transform.parent, true);
+                else if (w[1] == "off")
+                    s.DeselectObjectByID(w[2], true);
+                else
+                    s.SelectObjectByID(w[1], true);
                 Host.RunFrames(2);
                 break;
             case "qv":

@@ -207,11 +207,11 @@ public static partial class Scene
         checklistKind.onValueChanged.AddPersistentListener(content, "OnSwitchToChecklist");
     }
 
-    /// <summary>The selection quiz's scene: a thigh bone and a kneecap in front of the camera, under its root "Limb".</summary>
+    /// <summary>The selection quiz's scene: a thigh bone and a kneecap in front of the camera, under its root "Lower limb".</summary>
     static void BuildLimbQuizScene()
     {
         Material bone = Mat("Bone", new Color(0.9f, 0.85f, 0.7f));
-        Transform limb = SceneKit.Obj("Limb").transform;
+        Transform limb = SceneKit.Obj("Lower limb#~000600").transform;
         Part("Femur#~femur", limb, new Vector3(-1, 0, 0), new Vector3(0.6f, 2.5f, 0.6f), bone);
         Part("Patella#~patella", limb, new Vector3(1, 0, 0), new Vector3(0.5f, 0.5f, 0.5f), bone);
     }

@@ -188,11 +188,13 @@ public static partial class Scene
             SceneKit.UI<SlideshowToggleGroupManager>("Slideshow", gui.transform);
 
         ViewerAnimator va = SceneKit.UI<ViewerAnimator>("Viewer Animator", viewerUI);
-        SceneKit.Set(va, "leftBar", Slide<BasicUIAnimation>("Left Bar", viewerUI, "m_AnchoredPosition.x", 0, -300, out _));
-        SceneKit.Set(va, "contentBox", Slide<ContentBoxAnimation>("Content Box", viewerUI, "m_AnchoredPosition.y", 0, -400, out _));
-        va.landmarkContentBox = Slide<ContentBoxAnimation>("Landmark Box", viewerUI, "m_AnchoredPosition.y", 0, -400, out _);
-        Slide<BasicUIAnimation>("Visibility Buttons", viewerUI, "m_AnchoredPosition.y", 0, -200, out UIAnimationLinkBase buttons);
-        SceneKit.Set(va, "visibilityButtons", buttons);
+        SceneKit.Set(va, "leftBar", Slide<BasicUIAnimation>(null, "Left Bar", viewerUI, "m_AnchoredPosition.x", 0, -300, out _));
+        // The definition box and the visibility toolbar of the viewer's part slide here; made only when it has none.
+        ContentBoxAnimation contentBox = gui.GetComponentsInChildren<ContentBoxAnimation>(true).FirstOrDefault(a => a.animatorKey == "contentBox");
+        SceneKit.Set(va, "contentBox", Slide(contentBox, "Content Box Frame", viewerUI, "m_AnchoredPosition.y", 0, -400, out _));
+        va.landmarkContentBox = Slide<ContentBoxAnimation>(null, "Landmark Box", viewerUI, "m_AnchoredPosition.y", 0, -400, out _);
+        GameObject toolbar = gui.GetComponentInChildren<VisibilityButtons>(true)?.gameObject ?? Slide<BasicUIAnimation>(null, "Visibility Buttons", viewerUI, "m_AnchoredPosition.y", 0, -200, out _).gameObject;
+        SceneKit.Set(va, "visibilityButtons", toolbar.GetComponent<UIAnimationLinkBase>() ?? Link(toolbar, "m_AnchoredPosition.y", 0, -200));
         ToggleBase caret = SceneKit.Toggle<ToggleBase>("Left Bar Caret", viewerUI, "<");
         caret.isOn = true;
         caret.onValueChanged.AddPersistentListener(va, "AnimateLeftBar");
@@ -211,19 +213,27 @@ public static partial class Scene
         return b;
     }
 
-    /// <summary>A panel (kept active, shown from the start) that slides its own rect's attribute from outValue to inValue.</summary>
-    static T Slide<T>(string name, Transform parent, string attribute, float inValue, float outValue, out UIAnimationLinkBase link) where T : BasicUIAnimation
+    /// <summary>A panel (the given one, or a new one named name; kept active, shown from the start) that slides its own
+    /// rect's attribute from outValue to inValue.</summary>
+    static T Slide<T>(T panel, string name, Transform parent, string attribute, float inValue, float outValue, out UIAnimationLinkBase link) where T : BasicUIAnimation
     {
-        T panel = SceneKit.UI<T>(name, parent);
+        panel ??= SceneKit.UI<T>(name, parent);
         panel.startEnabled = true;
         SceneKit.Set(panel, "m_KeepActive", true);
         ((RectTransform)panel.transform).sizeDelta = new Vector2(300, 400);
-        link = panel.gameObject.AddComponent<UIAnimationLinkBase>();
+        link = Link(panel.gameObject, attribute, inValue, outValue);
+        SceneKit.Set(panel, "links", new List<UIAnimationLink> { link });
+        return panel;
+    }
+
+    /// <summary>A link on go that slides its rect's attribute from outValue to inValue.</summary>
+    static UIAnimationLinkBase Link(GameObject go, string attribute, float inValue, float outValue)
+    {
+        UIAnimationLinkBase link = go.AddComponent<UIAnimationLinkBase>();
         SceneKit.Set(link, "targetComponentName", "RectTransform");
         SceneKit.Set(link, "attribute", attribute);
         SceneKit.Set(link, "inValue", new UIAnimationLink.ValueData { value = inValue });
         SceneKit.Set(link, "outValue", new UIAnimationLink.ValueData { value = outValue });
-        SceneKit.Set(panel, "links", new List<UIAnimationLink> { link });
-        return panel;
+        return link;
     }
 }
