@@ -9,7 +9,7 @@ using UnityEngine.UI;
 public static class Program
 {
     const string Help = "Commands: press|move|release X Y, click X Y, dblclick X Y, rdrag X1 Y1 X2 Y2, wheel D, touch on|off, "
-        + "ui NAME, key KEY, type NAME TEXT, qv [male] TIMELINE, frames N, size W H, show, state, help, quit";
+        + "ui NAME, key KEY, type NAME TEXT, open ID, favs, qv [male] TIMELINE, frames N, size W H, show, state, help, quit";
 
     public static void Main(string[] args)
     {
@@ -65,6 +65,16 @@ public static class Program
                     Console.WriteLine("no active input field named " + w[1]);
                 Host.RunFrames(2);
                 break;
+            // Until the home list opens items and lists favourites: a chapter opened in the viewer; the favourites, read from
+            // disk as the home list does when it wakes (AssetsScroll.Awake).
+            case "open":
+                if (FavoritesManager.instance.entries.OfType<AssetList.Notecard>().FirstOrDefault(c => c.fileID == w[1]) is AssetList.Notecard card)
+                    AssetViewerManager.instance.StartCoroutine(card.Execute(() => { UIAnimator.instance.AnimateTransition("home", card.animTarget); GUIMisc.RegisterBackFunction(card.BackButtonFunctionality); }));
+                else
+                    AssetViewerManager.instance.Init(DataLoader.instance.GetAssetByID<AssetList.Chapter>(DataLoader.Orderings.Course, w[1]));
+                Host.RunFrames(40);
+                break;
+            case "favs": FavoritesManager.instance.LoadFromDisk(); FavoritesManager.instance.ConvertAllOldViewsAndNotecards(); Console.WriteLine(string.Join("\n", FavoritesManager.instance.entries.Select(e => e.name + (e is AssetList.Notecard c ? $" [{c.fileID} {c.fileWidth}x{c.fileHeight}]" : "")))); break;
             case "qv":
                 bool male = w.Length > 1 && w[1] == "male";
                 QuickView(male, rest(male ? 2 : 1));

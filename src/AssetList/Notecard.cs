@@ -62,13 +62,13 @@ namespace AssetList
 			this.fileHeight = ((h >= 0) ? h : Screen.height);
 		}
 		
-		public bool unknownAsset { get; protected set; }
+		public bool unknownAsset { get; set; }
 		
-		public string fileID { get; protected set; }
+		public string fileID { get; set; }
 
-		public int fileWidth { get; protected set; }
+		public int fileWidth { get; set; }
 		
-		public int fileHeight { get; protected set; }
+		public int fileHeight { get; set; }
 		
 		public string baseName
 		{

@@ -1,0 +1,106 @@
+// The notecard tools: the viewer's tool buttons (favourite, save as notecard with its name field, text box, draw, done,
+// email, screenshot), the notes layer with its text box template and the drawing layer, the "view saved" banner and
+// the notecard viewer. Viewer fields that opening a chapter (AssetViewerManager.Init) reaches are filled only where
+// the viewers' part has not set them, so this part also runs on its own.
+using System;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+public static partial class Scene
+{
+    static partial void BuildNotecards()
+    {
+        AssetViewerManager avm = viewer.GetComponent<AssetViewerManager>();
+        if (gui.GetComponentInChildren<EventSystem>(true) == null)
+            gui.AddComponent<EventSystem>();
+        BuildViewerMinimum(avm);
+
+        // Tools on the right bar: the save toggle opens the name field and Save button.
+        Transform tools = Fill(avm, "rightBar", () => SceneKit.UI<LayoutElement>("Right Bar", viewer.transform)).transform;
+        SceneKit.Set(tools.GetComponent<LayoutElement>(), "m_MinWidth", 200f);
+        Fill(avm, "favoriteButton", () => SceneKit.Toggle<ToggleBase>("Favorite", tools, "Favorite")).onValueChanged.AddPersistentListener(avm, "ToggleFavorites");
+        ToggleBase save = Fill(avm, "noteFavoriteButton", () => SceneKit.Toggle<ToggleBase>("Save Notecard", tools));
+        GameObject savePanel = SceneKit.UI<RectTransform>("Save Panel", tools).gameObject;
+        savePanel.SetActive(false);
+        save.onValueChanged.AddPersistentListener(savePanel, "SetActive");
+        Fill(avm, "noteFavoriteNameField", () => Field("NoteName", savePanel.transform));
+        SceneKit.Button("Save", savePanel.transform, "Save").onClick.AddPersistentListener(avm, "SaveNotecard");
+        SceneKit.Button("Text Box", tools, "T").onClick.AddPersistentListener(avm, "AddTextbox");
+        Fill(avm, "drawToggle", () => SceneKit.Toggle<ToggleBase>("Draw", tools, "Draw")).onValueChanged.AddPersistentListener(avm, "ToggleDrawMode");
+        Button back = Fill(avm, "toolsMenuBackBtn", () => SceneKit.Button("Tools Back", SceneKit.UI<RectTransform>("Tools Bar", tools).transform));
+        back.onClick.AddPersistentListener(avm, "ToolsBackFunctionality");
+        Fill(avm, "toolsMenuBackBtnText", () => SceneKit.UI<LocalizedText>("Label", back.transform));
+        SceneKit.Button("Email", tools, "Email").onClick.AddPersistentListener(avm, "EmailButton");
+        SceneKit.Button("Screenshot", tools, "Save to Photos").onClick.AddPersistentListener(avm, "SaveButton");
+
+        // Notes layer: text boxes are copies of an inactive template; the drawing layer's blocked zone is the right bar.
+        NotecardManager notes = notecards.GetComponent<NotecardManager>();
+        InputField box = Field("Note", notecards.transform);
+        box.gameObject.SetActive(false);
+        SceneKit.Set(notes, "textboxTemplate", box);
+        TelestraterManager drawing = SceneKit.UI<TelestraterManager>("Drawing", notecards.transform);
+        SceneKit.Set(drawing, "drawer", drawing.gameObject.AddComponent<LineDrawer>());
+        SceneKit.Set(notes, "telestrater", drawing);
+        drawing.AddOffLimitZone("rightBar", new Rect(Screen.width - 200, 0, 200, Screen.height));
+
+        // The banner slides in by its width, holds, and slides back.
+        GameObject banner = SceneKit.UI<RectTransform>("Banner", gui.transform).gameObject;
+        banner.AddComponent<Animation>().clip = new AnimationClip();
+        ((RectTransform)banner.transform).sizeDelta = new Vector2(300, 40);
+        SceneKit.Text("Message", banner.transform);
+        BannerMessageAnimator bannerAnim = banner.AddComponent<BannerMessageAnimator>();
+        SceneKit.Set(bannerAnim, "animationTime", 0.3f);
+        SceneKit.Set(bannerAnim, "waitTime", 1f);
+
+        // The notecard viewer wakes outside its panel (the animator hides panels before they wake).
+        if (gui.GetComponentInChildren<NotecardViewer>(true) == null)
+        {
+            NotecardViewer cardViewer = SceneKit.UI<NotecardViewer>("Notecard Viewer", gui.transform);
+            BasicUIAnimation panel = SceneKit.UI<BasicUIAnimation>("Notecard Panel", cardViewer.transform);
+            SceneKit.Set(panel, "m_AnimatorKey", "notecardViewer");
+            SceneKit.Set(cardViewer, "title", SceneKit.Text("Notecard Title", panel.transform));
+            SceneKit.Set(cardViewer, "picture", SceneKit.UI<Image>("Picture", panel.transform));
+        }
+    }
+
+    /// <summary>What AssetViewerManager.Init reaches when a chapter opens, where the viewers' part has not built it.</summary>
+    static void BuildViewerMinimum(AssetViewerManager avm)
+    {
+        Fill(avm, "title", () => SceneKit.Text("Title", viewer.transform));
+        Fill(avm, "scrollRegion", () => SceneKit.UI<ScrollRect>("Description", SceneKit.UI<RectTransform>("Left Bar", viewer.transform)));
+        Fill(avm, "prevButton", () => SceneKit.Button("Prev", viewer.transform));
+        Fill(avm, "nextButton", () => SceneKit.Button("Next", viewer.transform));
+        GameObject done = Fill(avm, "sectionCompleteRegion", () => SceneKit.UI<RectTransform>("Section Complete", viewer.transform).gameObject);
+        foreach (string name in new[] { "toQuizButton", "toChecklistButton", "toNextChapterButton" })
+            Fill(avm, name, () => SceneKit.Button(name, done.transform));
+        if (gui.GetComponentInChildren<SlideshowToggleGroupManager>(true) == null)
+        {
+            SlideshowToggleGroupManager slides = SceneKit.UI<SlideshowToggleGroupManager>("Slides", viewer.transform);
+            slides.slideshowToggleLayout = SceneKit.UI<ToggleGroupOverride>("Slide Toggles", slides.transform).gameObject;
+            SceneKit.Set(slides, "strip", SceneKit.UI<ScrollRect>("Strip", slides.transform));
+            SceneKit.Set(slides, "viewRects", new RectTransform[0]);
+            SceneKit.Set(slides, "mainRegion", slides.transform);
+            SceneKit.Set(slides, "leftBar", slides.transform);
+        }
+    }
+
+    static InputField Field(string name, Transform parent)
+    {
+        InputField f = SceneKit.UI<InputField>(name, parent);
+        f.textComponent = SceneKit.Text("Text", f.transform);
+        return f;
+    }
+
+    /// <summary>The inspector field's value; when it is unset, make() builds it and the field is set.</summary>
+    static T Fill<T>(object target, string field, Func<T> make) where T : class
+    {
+        FieldInfo f = target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+        if (f.GetValue(target) is UnityEngine.Object o && o != null)
+            return (T)(object)o;
+        T made = make();
+        f.SetValue(target, made);
+        return made;
+    }
+}

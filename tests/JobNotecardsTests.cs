@@ -1,0 +1,157 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using AssetList;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>Notecards, favourites and the viewer tools, in the example's scene, driven by the user's input.</summary>
+public class JobNotecardsTests : IDisposable
+{
+    readonly List<string> log = new List<string>();
+    readonly string data = Path.Combine(Path.GetTempPath(), "notecards-" + Guid.NewGuid().ToString("N"));
+
+    public JobNotecardsTests()
+    {
+        Host.log += log.Add;
+        Start();
+    }
+
+    public void Dispose()
+    {
+        Host.log -= log.Add;
+        Assert.DoesNotContain(log, l => l.StartsWith("Exception") || l.StartsWith("Error"));
+    }
+
+    /// <summary>Starts the example; the favourites load as the home list does when it wakes (AssetsScroll.Awake).</summary>
+    void Start()
+    {
+        Host.Reset();
+        Application.persistentDataPath = data;
+        Scene.Build();
+        Host.RunFrames(3);
+        FavoritesManager.instance.LoadFromDisk();
+        FavoritesManager.instance.ConvertAllOldViewsAndNotecards();
+    }
+
+    static GameObject Find(string name) => Scene.gui.GetComponentsInChildren<Transform>().First(t => t.name == name).gameObject;
+    static void Click(string name) { Assert.True(EventSystem.HostClick(Find(name))); Host.RunFrames(40); }
+    static void Open(string id) { AssetViewerManager.instance.Init(DataLoader.instance.GetAssetByID<Chapter>(DataLoader.Orderings.Course, id)); Host.RunFrames(2); }
+    static NotecardManager Notes => NotecardManager.instance;
+    static List<List<Vector2>> Strokes => Notes.GetComponentInChildren<LineDrawer>().strokes;
+
+    static void Drag(float x1, float x2, float y)
+    {
+        Input.SetMousePosition(new Vector3(x1, y));
+        Input.SetMouseButton(0, true);
+        for (int i = 0; i <= 10; i++)
+        {
+            Input.SetMousePosition(new Vector3(x1 + (x2 - x1) * i / 10, y));
+            Host.RunFrame();
+        }
+        Input.SetMouseButton(0, false);
+        Host.RunFrames(2);
+    }
+
+    [Fact]
+    public void SavedViewIsWrittenSlidesTheBannerAndIsListedAndOpenedAfterARestart()
+    {
+        Open("skull");
+        Click("Save Notecard");
+        Assert.True(Find("NoteName").GetComponent<InputField>().HostType("Front"));
+        EventSystem.HostClick(Find("Save"));
+        Host.RunFrames(6);
+        RectTransform banner = (RectTransform)Find("Banner").transform;
+        Assert.True(banner.anchoredPosition.x < 0);
+        Host.RunFrames(60);
+        Assert.Equal(0, banner.anchoredPosition.x);
+        Assert.Equal("View saved to favourites", Find("Message").GetComponent<Text>().text);
+        Notecard saved = FavoritesManager.instance.entries.OfType<Notecard>().Single();
+        Assert.True(File.Exists(saved.saveLocation) && File.Exists(saved.targetImgPath) && File.Exists(saved.thumbFilePath));
+
+        Start();
+        Notecard card = FavoritesManager.instance.entries.OfType<Notecard>().Single();
+        Assert.Equal((saved.fileID, saved.fileWidth, saved.fileHeight, "1.1 Front"), (card.fileID, card.fileWidth, card.fileHeight, card.name));
+        AssetViewerManager.instance.StartCoroutine(card.Execute(() => UIAnimator.instance.AnimateTransition("home", card.animTarget)));
+        Host.RunFrames(40);
+        Assert.True(Find("Notecard Panel").activeInHierarchy);
+        Assert.Equal("Front", Find("Notecard Title").GetComponent<Text>().text);
+    }
+
+    [Fact]
+    public void FavouritesFollowTheCourseWithNotecardsAfterTheirChapter()
+    {
+        Open("arteries");
+        Click("Favorite");
+        Open("skull");
+        Click("Save Notecard");
+        Click("Save");
+        Click("Favorite");
+        Assert.Equal(new[] { "Skull", "1.1 My notecard", "Major arteries" }, FavoritesManager.instance.entries.Select(e => e.name));
+        Click("Favorite");
+        Assert.False(Find("Favorite").GetComponent<ToggleBase>().isOn);
+        Assert.Equal(new[] { "1.1 My notecard", "Major arteries" }, FavoritesManager.instance.entries.Select(e => e.name));
+        FavoritesManager.instance.entries.OfType<Notecard>().Single().Delete();
+        Assert.Empty(Directory.GetFiles(data + "/ViewsAndNotecards", "*.notecard"));
+    }
+
+    [Fact]
+    public void NotesModeAddsATextBoxThatTakesTyping()
+    {
+        Open("skull");
+        Click("Text Box");
+        InputField box = Notes.GetComponentsInChildren<InputField>().Single();
+        Assert.True(Notes.isActive && Notes.InteractingWithTextbox());
+        Assert.Equal("Done", Find("Tools Back").GetComponentInChildren<Text>().text);
+        Assert.True(box.HostType("Foramen magnum"));
+        Assert.True(Notes.modifiedSinceLastSave && box.textComponent.text == "Foramen magnum");
+    }
+
+    [Fact]
+    public void ADragDrawsALineOutsideTheOffLimitZoneAndCountsAsAChange()
+    {
+        Open("skull");
+        Click("Draw");
+        Drag(Screen.width - 150, Screen.width - 50, 300);
+        Assert.Empty(Strokes);
+        Assert.False(Notes.ShouldPromptSaveOnClose());
+        Drag(100, 400, 300);
+        Assert.Single(Strokes);
+        Assert.True(Strokes[0].Count > 5 && Notes.ShouldPromptSaveOnClose());
+        Assert.NotEmpty(GameObject.Find("VectorCanvas").GetComponentsInChildren<UnityEngine.UI.Image>());
+    }
+
+    [Fact]
+    public void LeavingTheToolsWithChangesAsksToSaveFirst()
+    {
+        Open("skull");
+        Click("Draw");
+        Drag(100, 400, 300);
+        Click("Tools Back");
+        Assert.Equal("Do you want to save your changes before closing?", DialogManager.instance.transform.Find("Message").GetComponent<Text>().text);
+        Click("button 1");
+        Assert.True(Find("Save Notecard").GetComponent<ToggleBase>().isOn && Notes.isActive);
+        Click("Save");
+        Assert.False(Notes.ShouldPromptSaveOnClose());
+        Drag(100, 400, 200);
+        Click("Tools Back");
+        Click("button 0");
+        Assert.False(Notes.isActive || Notes.ShouldPromptSaveOnClose());
+        Assert.Empty(Strokes);
+    }
+
+    [Fact]
+    public void EmailComposesTheMailWithItsLinkAndScreenshotIsSaved()
+    {
+        Click("Email");
+        EmailAndScreenshotFunctions.Mail mail = EmailAndScreenshotFunctions.lastMail;
+        Assert.Equal("Anatomy screenshot", mail.subject);
+        Assert.Equal("Have a look at this view.\n\nMade with the anatomy viewer.", mail.body);
+        Assert.True(File.Exists(mail.attachment));
+        Click("Screenshot");
+        Assert.Equal(2, Directory.GetFiles(data + "/Screenshots", "*.png").Length);
+    }
+}
