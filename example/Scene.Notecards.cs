@@ -17,21 +17,26 @@ public static partial class Scene
             gui.AddComponent<EventSystem>();
         BuildViewerMinimum(avm);
 
-        // Tools on the right bar: the save toggle opens the name field and Save button.
-        Transform tools = Fill(avm, "rightBar", () => SceneKit.UI<LayoutElement>("Right Bar", viewer.transform)).transform;
-        SceneKit.Set(tools.GetComponent<LayoutElement>(), "m_MinWidth", 200f);
-        Fill(avm, "favoriteButton", () => SceneKit.Toggle<ToggleBase>("Favorite", tools, "Favorite")).onValueChanged.AddPersistentListener(avm, "ToggleFavorites");
+        // The right bar: the main buttons (favourite, tools) and the tools set they switch to (text box, draw, done,
+        // email, screenshot); the save toggle opens the name field and Save button.
+        Transform bar = Fill(avm, "rightBar", () => SceneKit.UI<LayoutElement>("Right Bar", viewer.transform)).transform;
+        SceneKit.Set(bar.GetComponent<LayoutElement>(), "m_MinWidth", 200f);
+        Transform main = Panel("Main Buttons", bar, "mainButtons", true), tools = Panel("Tool Buttons", bar, "buttonSet1", false);
+        Fill(avm, "mainButtons", () => new[] { main.gameObject.AddComponent<CanvasGroup>() });
+        Fill(avm, "mainButtonsAnims", () => new UIAnimationLinkReversible[0]);
+        Fill(avm, "favoriteButton", () => SceneKit.Toggle<ToggleBase>("Favorite", main, "Favorite")).onValueChanged.AddPersistentListener(avm, "ToggleFavorites");
+        SceneKit.Button("Tools", main, "Tools").onClick.AddPersistentListener(avm, "TransitionToButtonSet", "buttonSet1");
         ToggleBase save = Fill(avm, "noteFavoriteButton", () => SceneKit.Toggle<ToggleBase>("Save Notecard", tools));
-        GameObject savePanel = SceneKit.UI<RectTransform>("Save Panel", tools).gameObject;
+        GameObject savePanel = SceneKit.UI<RectTransform>("Save Panel", bar).gameObject;
         savePanel.SetActive(false);
         save.onValueChanged.AddPersistentListener(savePanel, "SetActive");
         Fill(avm, "noteFavoriteNameField", () => Field("NoteName", savePanel.transform));
         SceneKit.Button("Save", savePanel.transform, "Save").onClick.AddPersistentListener(avm, "SaveNotecard");
         SceneKit.Button("Text Box", tools, "T").onClick.AddPersistentListener(avm, "AddTextbox");
         Fill(avm, "drawToggle", () => SceneKit.Toggle<ToggleBase>("Draw", tools, "Draw")).onValueChanged.AddPersistentListener(avm, "ToggleDrawMode");
-        Button back = Fill(avm, "toolsMenuBackBtn", () => SceneKit.Button("Tools Back", SceneKit.UI<RectTransform>("Tools Bar", tools).transform));
+        Button back = Fill(avm, "toolsMenuBackBtn", () => SceneKit.Button("Tools Back", tools));
         back.onClick.AddPersistentListener(avm, "ToolsBackFunctionality");
-        Fill(avm, "toolsMenuBackBtnText", () => SceneKit.UI<LocalizedText>("Label", back.transform));
+        Fill(avm, "toolsMenuBackBtnText", () => SceneKit.UI<LocalizedText>("Label", back.transform)).text = "back";
         SceneKit.Button("Email", tools, "Email").onClick.AddPersistentListener(avm, "EmailButton");
         SceneKit.Button("Screenshot", tools, "Save to Photos").onClick.AddPersistentListener(avm, "SaveButton");
 
@@ -79,11 +84,21 @@ public static partial class Scene
         {
             SlideshowToggleGroupManager slides = SceneKit.UI<SlideshowToggleGroupManager>("Slides", viewer.transform);
             slides.slideshowToggleLayout = SceneKit.UI<ToggleGroupOverride>("Slide Toggles", slides.transform).gameObject;
-            SceneKit.Set(slides, "strip", SceneKit.UI<ScrollRect>("Strip", slides.transform));
+            ScrollRect strip = SceneKit.UI<ScrollRect>("Strip", slides.transform);
+            strip.content = (RectTransform)slides.slideshowToggleLayout.transform;
+            SceneKit.Set(slides, "strip", strip);
             SceneKit.Set(slides, "viewRects", new RectTransform[0]);
             SceneKit.Set(slides, "mainRegion", slides.transform);
             SceneKit.Set(slides, "leftBar", slides.transform);
         }
+    }
+
+    static Transform Panel(string name, Transform parent, string key, bool shown)
+    {
+        BasicUIAnimation panel = SceneKit.UI<BasicUIAnimation>(name, parent);
+        SceneKit.Set(panel, "m_AnimatorKey", key);
+        panel.startEnabled = shown;
+        return panel.transform;
     }
 
     static InputField Field(string name, Transform parent)
@@ -97,8 +112,9 @@ public static partial class Scene
     static T Fill<T>(object target, string field, Func<T> make) where T : class
     {
         FieldInfo f = target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-        if (f.GetValue(target) is UnityEngine.Object o && o != null)
-            return (T)(object)o;
+        object value = f.GetValue(target);
+        if (value != null && !(value is UnityEngine.Object o && o == null))
+            return (T)value;
         T made = make();
         f.SetValue(target, made);
         return made;

@@ -31,6 +31,7 @@ public class JobNotecardsTests : IDisposable
     {
         Host.Reset();
         Application.persistentDataPath = data;
+        Localizer.SetLanguage("en");
         Scene.Build();
         Host.RunFrames(3);
         FavoritesManager.instance.LoadFromDisk();
@@ -39,7 +40,13 @@ public class JobNotecardsTests : IDisposable
 
     static GameObject Find(string name) => Scene.gui.GetComponentsInChildren<Transform>().First(t => t.name == name).gameObject;
     static void Click(string name) { Assert.True(EventSystem.HostClick(Find(name))); Host.RunFrames(40); }
-    static void Open(string id) { AssetViewerManager.instance.Init(DataLoader.instance.GetAssetByID<Chapter>(DataLoader.Orderings.Course, id)); Host.RunFrames(2); }
+    /// <summary>A chapter opened in the viewer, and its tools shown unless only the main buttons are wanted.</summary>
+    static void Open(string id, bool tools = true)
+    {
+        AssetViewerManager.instance.Init(DataLoader.instance.GetAssetByID<Chapter>(DataLoader.Orderings.Course, id));
+        if (tools)
+            Click("Tools");
+    }
     static NotecardManager Notes => NotecardManager.instance;
     static List<List<Vector2>> Strokes => Notes.GetComponentInChildren<LineDrawer>().strokes;
 
@@ -84,11 +91,12 @@ public class JobNotecardsTests : IDisposable
     [Fact]
     public void FavouritesFollowTheCourseWithNotecardsAfterTheirChapter()
     {
-        Open("arteries");
+        Open("arteries", false);
         Click("Favorite");
         Open("skull");
         Click("Save Notecard");
         Click("Save");
+        Click("Tools Back");
         Click("Favorite");
         Assert.Equal(new[] { "Skull", "1.1 My notecard", "Major arteries" }, FavoritesManager.instance.entries.Select(e => e.name));
         Click("Favorite");
@@ -146,6 +154,7 @@ public class JobNotecardsTests : IDisposable
     [Fact]
     public void EmailComposesTheMailWithItsLinkAndScreenshotIsSaved()
     {
+        Open("skull");
         Click("Email");
         EmailAndScreenshotFunctions.Mail mail = EmailAndScreenshotFunctions.lastMail;
         Assert.Equal("Anatomy screenshot", mail.subject);
