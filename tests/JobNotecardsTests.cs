@@ -23,6 +23,7 @@ public class JobNotecardsTests : IDisposable
     public void Dispose()
     {
         Host.log -= log.Add;
+        Directory.Delete(data, true);
         Assert.DoesNotContain(log, l => l.StartsWith("Exception") || l.StartsWith("Error"));
     }
 
