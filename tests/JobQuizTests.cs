@@ -24,8 +24,7 @@ public class JobQuizTests : IDisposable
         // The texts below are the English ones, whatever language an earlier run saved.
         if (Localizer.currentLanguage != "en")
             Localizer.SetLanguage("en");
-        AppState.Restart();
-        Application.persistentDataPath = prefs;
+        AppState.Restart(prefs);
         Host.log += log.Add;
         Scene.Build();
         Host.RunFrames(3);

@@ -23,7 +23,6 @@ public class JobSettingsTests : IDisposable
         AppState.Restart();
         Host.log -= log.Add;
         Host.log += log.Add;
-        Application.persistentDataPath = System.IO.Directory.CreateTempSubdirectory("job10").FullName;
         if (introShown)
             PlayerPrefs.SetInt("_onboarding_shown_intro", 1);
         Screen.SetSize(w, h);

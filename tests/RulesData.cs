@@ -14,7 +14,6 @@ public class RulesData
     static void ResetIn(string language)
     {
         AppState.Restart();
-        Application.persistentDataPath = Directory.CreateTempSubdirectory("rules-data").FullName;
         Localizer.SetLanguage(language);
     }
 
