@@ -1,0 +1,238 @@
+// The home screen: the units bar (SystemsPopulator), the sections bar, the search field and the course list
+// (AssetsScroll, a recycled list of rows with headers), under the UIAnimator so its panels animate.
+using System;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.UI;
+
+public static partial class Scene
+{
+    /// <summary>The UIAnimator's object: built inactive, so every panel is its child when it wakes (BuildViewers wakes it).</summary>
+    public static GameObject uiRoot;
+    static GameObject prefabs;
+    /// <summary>Panels that wake with the UIAnimator (their singletons must exist) and then wait hidden.</summary>
+    static readonly System.Collections.Generic.List<GameObject> hidden = new System.Collections.Generic.List<GameObject>();
+
+    /// <summary>A RectTransform object stretched over its parent, with the given components.</summary>
+    static GameObject Ui(string name, Transform parent, params Type[] comps)
+    {
+        var go = new GameObject(name, typeof(RectTransform));
+        if (parent == null)
+        {
+            // a prefab: kept under an inactive root, as a prefab asset is outside the scene
+            prefabs = prefabs != null ? prefabs : new GameObject("Prefabs", typeof(RectTransform));
+            prefabs.SetActive(false);
+            parent = prefabs.transform;
+        }
+        go.transform.SetParent(parent, false);
+        var rt = (RectTransform)go.transform;
+        rt.anchorMin = Vector2.zero;
+        rt.anchorMax = Vector2.one;
+        rt.sizeDelta = Vector2.zero;
+        foreach (Type t in comps)
+            go.AddComponent(t);
+        return go;
+    }
+
+    static GameObject Ui(string name, Transform parent, float x, float y, float w, float h, params Type[] comps)
+    {
+        GameObject go = Ui(name, parent, comps);
+        var rt = (RectTransform)go.transform;
+        rt.anchorMin = rt.anchorMax = new Vector2(0, 1);
+        rt.pivot = new Vector2(0, 1);
+        rt.anchoredPosition = new Vector2(x, -y);
+        rt.sizeDelta = new Vector2(w, h);
+        return go;
+    }
+
+    /// <summary>Sets an inspector field (private ones too) as the scene file would.</summary>
+    static void Field(object target, string name, object value)
+    {
+        for (Type t = target.GetType(); t != null; t = t.BaseType)
+        {
+            FieldInfo f = t.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+            if (f != null)
+            {
+                f.SetValue(target, value);
+                return;
+            }
+        }
+        throw new MissingFieldException(target.GetType().Name, name);
+    }
+
+    static Text Label(string name, Transform parent, string text = "")
+    {
+        Text t = Ui(name, parent, typeof(Text)).GetComponent<Text>();
+        t.text = text;
+        return t;
+    }
+
+    /// <summary>A toggle of the given type with an Image and a Text child.</summary>
+    static ColorAndSpriteToggle Toggle(string name, Transform parent, ToggleGroupOverride group = null)
+    {
+        GameObject go = Ui(name, parent, typeof(UnityEngine.UI.Image));
+        Ui("Icon", go.transform, typeof(UnityEngine.UI.Image));
+        Ui("Text", go.transform, typeof(TextAdjustLocalized)).GetComponent<Text>().text = name;
+        var tog = go.AddComponent<ColorAndSpriteToggle>();
+        tog.targetGraphic = go.GetComponent<UnityEngine.UI.Image>();
+        if (group != null)
+            tog.group = group;
+        return tog;
+    }
+
+    static GameObject Panel(string name, Transform parent, string key, bool startEnabled, float outX = 0, float outY = 0)
+    {
+        GameObject go = Ui(name, parent, typeof(CanvasGroup));
+        AnimatedBy(go.AddComponent<BasicUIAnimation>(), go, key, startEnabled, outX, outY);
+        return go;
+    }
+
+    /// <summary>A panel moves between anchored 0 (in) and outX/outY (out): one link on its own object.</summary>
+    static void AnimatedBy(BasicUIAnimation anim, GameObject go, string key, bool startEnabled, float outX, float outY)
+    {
+        Field(anim, "m_AnimatorKey", key);
+        anim.startEnabled = startEnabled;
+        var link = go.AddComponent<UIAnimationLinkBase>();
+        Field(link, "targetComponentName", "RectTransform");
+        Field(link, "attribute", outY != 0 ? "m_AnchoredPosition.y" : "m_AnchoredPosition.x");
+        Field(link, "inValue", new UIAnimationLink.ValueData());
+        Field(link, "outValue", new UIAnimationLink.ValueData { value = outY != 0 ? outY : outX });
+        Field(anim, "links", new System.Collections.Generic.List<UIAnimationLink> { link });
+    }
+
+    public static void BuildHome(Transform canvas)
+    {
+        hidden.Clear();
+        uiRoot = Ui("UIAnimator", canvas);
+        uiRoot.SetActive(false);
+        uiRoot.AddComponent<Animation>().clip = new AnimationClip { name = "ui", legacy = true };
+        uiRoot.AddComponent<UIAnimator>();
+        Transform home = Panel("Home", uiRoot.transform, "home", true, -1200).transform;
+
+        // Units bar: one toggle per unit from DataLoader, with its sprite by unit id.
+        ScrollRect units = Ui("UnitsBar", home, 0, 60, 300, 540, typeof(ScrollRect)).GetComponent<ScrollRect>();
+        GameObject unitsContent = Ui("UnitsContent", units.transform, 0, 0, 300, 540, typeof(ToggleGroupOverride));
+        units.content = (RectTransform)unitsContent.transform;
+        GameObject unitPrefab = Toggle("UnitToggle", null).gameObject;
+        var pop = unitsContent.AddComponent<SystemsPopulator>();
+        pop.toggleSprites = Array.ConvertAll(new[] { "skeletal", "cardiovascular" }, id => new SystemsPopulator.SpriteSet { id = id, sprite = Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero) });
+        Field(pop, "togglePrefab", unitPrefab);
+        Field(pop, "toggleHeight", 80f);
+
+        // Sections bar, animated in when a unit is picked.
+        // It stays active (keepActive), parked out of view, so it can be filled before it slides in.
+        GameObject sections = Panel("SectionsBar", uiRoot.transform, "sectionsBar", true, -300);
+        Field(sections.GetComponent<BasicUIAnimation>(), "m_KeepActive", true);
+        ((RectTransform)sections.transform).anchoredPosition = new Vector2(-300, 0);
+        GameObject header = Ui("SectionsHeader", sections.transform, 0, 0, 300, 60, typeof(UnityEngine.UI.Image), typeof(Button));
+        Ui("Icon", header.transform, typeof(UnityEngine.UI.Image));
+        Label("Text", header.transform);
+        GameObject secContent = Ui("SectionsContent", sections.transform, 0, 60, 300, 480);
+        sections.AddComponent<ToggleGroupOverride>();
+        var secs = sections.AddComponent<SectionsPopulator>();
+        Field(secs, "headerBtn", header.GetComponent<Button>());
+        Field(secs, "togglePrefab", Toggle("SectionToggle", null).gameObject);
+        Field(secs, "toggleHeight", 60f);
+        Field(secs, "content", (RectTransform)secContent.transform);
+
+        // Top bar: list kinds, search.
+        var listKinds = Ui("ListKinds", home, 300, 0, 600, 60, typeof(ToggleGroupOverride)).GetComponent<ToggleGroupOverride>();
+        ToggleBase unitsTog = Toggle("Units", listKinds.transform, listKinds);
+        ToggleBase quizTog = Toggle("Quizzes", listKinds.transform, listKinds);
+        ToggleBase checkTog = Toggle("Checklist", listKinds.transform, listKinds);
+        ToggleBase favTog = Toggle("Favorites", listKinds.transform, listKinds);
+        unitsTog.isOn = true;
+        ToggleBase searchTog = Toggle("SearchButton", home);
+        InputField search = Ui("SearchField", home, 900, 0, 300, 60, typeof(UnityEngine.UI.Image), typeof(InputField)).GetComponent<InputField>();
+        search.textComponent = Label("Text", search.transform);
+        search.placeholder = Label("Placeholder", search.transform, "Search");
+        Button clear = Ui("SearchClear", home, 1200, 0, 60, 60, typeof(UnityEngine.UI.Image), typeof(Button)).GetComponent<Button>();
+        clear.gameObject.SetActive(false);
+        GameObject noResults = Label("NoResults", home, "No results").gameObject;
+        noResults.SetActive(false);
+        ToggleBase favEdit = Toggle("FavoritesEdit", home);
+        favEdit.gameObject.SetActive(false);
+
+        // The course list: a scroll whose content is the recycled list; headers and spare rows wait beside it.
+        GameObject listArea = Ui("AssetListArea", home, 300, 60, 900, 540, typeof(CanvasGroup));
+        ScrollRect scroll = Ui("AssetList", listArea.transform, typeof(ScrollRect)).GetComponent<ScrollRect>();
+        scroll.horizontal = false;
+        GameObject viewport = Ui("Viewport", scroll.transform);
+        scroll.viewport = (RectTransform)viewport.transform;
+        GameObject content = Ui("AssetsContent", viewport.transform);
+        content.AddComponent<ListHeightFitter>();
+        var crt = (RectTransform)content.transform;
+        crt.anchorMin = new Vector2(0, 1);
+        crt.pivot = new Vector2(0.5f, 1);
+        scroll.content = crt;
+        GameObject headers = Ui("Headers", listArea.transform);
+        GameObject spares = Ui("SpareRows", listArea.transform);
+        headers.SetActive(false);
+        spares.SetActive(false);
+        GameObject headerPrefab = Ui("HeaderRow", null, typeof(HeaderScrollRectElement));
+        Field(headerPrefab.GetComponent<HeaderScrollRectElement>(), "target", Label("Text", headerPrefab.transform));
+        for (int i = 0; i < 7; i++)
+            Row("Row" + i, content.transform);
+
+        var list = content.AddComponent<AssetsScroll>();
+        Field(list, "headerContainer", headers.transform);
+        Field(list, "extraChildContainer", spares.transform);
+        Field(list, "favoriteEditButton", favEdit);
+        Field(list, "headerPrefab", headerPrefab);
+        Field(list, "systemsToggleScroll", units);
+        Field(list, "systemsToggleGroup", unitsContent.GetComponent<ToggleGroupOverride>());
+        Field(list, "searchToggle", searchTog);
+        Field(list, "searchField", search);
+        Field(list, "searchClearBtn", clear);
+        var rowParams = new AssetScrollParameters { cornerIcons = new Sprite[6] };
+        Field(list, "childParams", rowParams);
+        Field(list, "unitsToggle", unitsTog);
+        Field(list, "quizToggle", quizTog);
+        Field(list, "noSearchResultsObject", noResults);
+        var target = content.AddComponent<SetAssetScrollTarget>();
+        Field(target, "m_UnitsToggle", unitsTog);
+        Field(target, "m_ChecklistToggle", checkTog);
+        Field(target, "m_QuizToggle", quizTog);
+        Field(target, "m_FavoriteToggle", favTog);
+
+        search.onEndEdit.AddPersistentListener(list, "SeachOnEndEdit");
+        searchTog.onValueChanged.AddPersistentListener(list, "ToggleSearch");
+        clear.onClick.AddPersistentListener(list, "ClearSearchAndExit");
+        unitsTog.onValueChanged.AddPersistentListener(list, "ResetElementsWithCourse");
+
+        var hsa = home.gameObject.AddComponent<HomeScreenAnimator>();
+        Field(hsa, "chapters", home.GetComponent<BasicUIAnimation>());
+        Field(hsa, "assetList", listArea.GetComponent<CanvasGroup>());
+    }
+
+    /// <summary>
+    /// A course row: click area, thumbnail, corner icon, side tab, name, quiz score, delete button. Made awake (in the
+    /// active canvas) before it joins the list, as the list fills its rows in its own Awake.
+    /// </summary>
+    static void Row(string name, Transform parent)
+    {
+        GameObject row = Ui(name, uiRoot.transform.parent, typeof(UnityEngine.UI.Image), typeof(Button));
+        var e = row.AddComponent<AssetsScrollElement>();
+        Field(e, "thumbnail", Ui("Thumb", row.transform, typeof(UnityEngine.UI.Image)).GetComponent<UnityEngine.UI.Image>());
+        Field(e, "icon", Ui("Icon", row.transform, typeof(UnityEngine.UI.Image)).GetComponent<UnityEngine.UI.Image>());
+        Field(e, "sideTab", Ui("Tab", row.transform, typeof(UnityEngine.UI.Image)).GetComponent<UnityEngine.UI.Image>());
+        Field(e, "target", Label("Name", row.transform));
+        Field(e, "quizCompletionText", Label("Score", row.transform));
+        GameObject del = Ui("Delete", row.transform, typeof(UnityEngine.UI.Image), typeof(Button));
+        del.SetActive(false);
+        Field(e, "deleteButton", del.GetComponent<Button>());
+        row.transform.SetParent(parent, false);
+    }
+}
+
+/// <summary>The content size fitter of the list (vertical, preferred size), which the engine stand-in lacks.</summary>
+public class ListHeightFitter : UnityEngine.EventSystems.UIBehaviour, ILayoutSelfController
+{
+    public void SetLayoutHorizontal() { }
+
+    public void SetLayoutVertical()
+    {
+        var rt = (RectTransform)transform;
+        rt.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, LayoutUtility.GetPreferredSize(rt, 1));
+    }
+}
