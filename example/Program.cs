@@ -9,7 +9,7 @@ using UnityEngine.UI;
 public static class Program
 {
     const string Help = "Commands: press|move|release X Y, click X Y, dblclick X Y, rdrag X1 Y1 X2 Y2, wheel D, touch on|off, "
-        + "ui NAME, key KEY, type NAME TEXT, qv [male] TIMELINE, frames N, size W H, show, state, help, quit";
+        + "ui NAME|TEXT, drag DX DY NAME, key KEY, type NAME TEXT, qv [male] TIMELINE, frames N, size W H, show, state, help, quit";
 
     public static void Main(string[] args)
     {
@@ -59,6 +59,11 @@ public static class Program
                     Console.WriteLine("no active object named " + rest(1));
                 Host.RunFrames(40);
                 break;
+            case "drag":
+                if (!EventSystem.HostDrag(FindActive(rest(3)), new Vector2(F(1), F(2))))
+                    Console.WriteLine("no active object named " + rest(3));
+                Host.RunFrames(10);
+                break;
             case "type":
                 InputField field = FindActive(w[1])?.GetComponent<InputField>();
                 if (field == null || !field.HostType(rest(2)))
@@ -88,7 +93,7 @@ public static class Program
 
     static GameObject FindActive(string name)
     {
-        return Host.Roots().SelectMany(r => r.GetComponentsInChildren<Transform>()).FirstOrDefault(t => t.name == name)?.gameObject;
+        return Host.Roots().SelectMany(r => r.GetComponentsInChildren<Transform>()).FirstOrDefault(t => t.name == name || t.GetComponent<Text>()?.text == name)?.gameObject;
     }
 
     /// <summary>The active UI under GUI: texts, input fields, toggles (on/off) and buttons (greyed when not interactable).</summary>

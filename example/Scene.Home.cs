@@ -7,11 +7,7 @@ using UnityEngine.UI;
 
 public static partial class Scene
 {
-    /// <summary>The UIAnimator's object: built inactive, so every panel is its child when it wakes (BuildViewers wakes it).</summary>
-    public static GameObject uiRoot;
     static GameObject prefabs;
-    /// <summary>Panels that wake with the UIAnimator (their singletons must exist) and then wait hidden.</summary>
-    static readonly System.Collections.Generic.List<GameObject> hidden = new System.Collections.Generic.List<GameObject>();
 
     /// <summary>A RectTransform object stretched over its parent, with the given components.</summary>
     static GameObject Ui(string name, Transform parent, params Type[] comps)
@@ -45,21 +41,6 @@ public static partial class Scene
         return go;
     }
 
-    /// <summary>Sets an inspector field (private ones too) as the scene file would.</summary>
-    static void Field(object target, string name, object value)
-    {
-        for (Type t = target.GetType(); t != null; t = t.BaseType)
-        {
-            FieldInfo f = t.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-            if (f != null)
-            {
-                f.SetValue(target, value);
-                return;
-            }
-        }
-        throw new MissingFieldException(target.GetType().Name, name);
-    }
-
     static Text Label(string name, Transform parent, string text = "")
     {
         Text t = Ui(name, parent, typeof(Text)).GetComponent<Text>();
@@ -90,24 +71,21 @@ public static partial class Scene
     /// <summary>A panel moves between anchored 0 (in) and outX/outY (out): one link on its own object.</summary>
     static void AnimatedBy(BasicUIAnimation anim, GameObject go, string key, bool startEnabled, float outX, float outY)
     {
-        Field(anim, "m_AnimatorKey", key);
+        SceneKit.Set(anim, "m_AnimatorKey", key);
         anim.startEnabled = startEnabled;
         var link = go.AddComponent<UIAnimationLinkBase>();
-        Field(link, "targetComponentName", "RectTransform");
-        Field(link, "attribute", outY != 0 ? "m_AnchoredPosition.y" : "m_AnchoredPosition.x");
-        Field(link, "inValue", new UIAnimationLink.ValueData());
-        Field(link, "outValue", new UIAnimationLink.ValueData { value = outY != 0 ? outY : outX });
-        Field(anim, "links", new System.Collections.Generic.List<UIAnimationLink> { link });
+        SceneKit.Set(link, "targetComponentName", "RectTransform");
+        SceneKit.Set(link, "attribute", outY != 0 ? "m_AnchoredPosition.y" : "m_AnchoredPosition.x");
+        SceneKit.Set(link, "inValue", new UIAnimationLink.ValueData());
+        SceneKit.Set(link, "outValue", new UIAnimationLink.ValueData { value = outY != 0 ? outY : outX });
+        SceneKit.Set(anim, "links", new System.Collections.Generic.List<UIAnimationLink> { link });
     }
 
-    public static void BuildHome(Transform canvas)
+    static partial void BuildHome()
     {
-        hidden.Clear();
-        uiRoot = Ui("UIAnimator", canvas);
-        uiRoot.SetActive(false);
-        uiRoot.AddComponent<Animation>().clip = new AnimationClip { name = "ui", legacy = true };
-        uiRoot.AddComponent<UIAnimator>();
-        Transform home = Panel("Home", uiRoot.transform, "home", true, -1200).transform;
+        Transform home = gui.transform.Find("Home");
+        AnimatedBy(home.GetComponent<BasicUIAnimation>(), home.gameObject, "home", true, -1200, 0);
+        home.gameObject.AddComponent<CanvasGroup>();
 
         // Units bar: one toggle per unit from DataLoader, with its sprite by unit id.
         ScrollRect units = Ui("UnitsBar", home, 0, 60, 300, 540, typeof(ScrollRect)).GetComponent<ScrollRect>();
@@ -116,13 +94,13 @@ public static partial class Scene
         GameObject unitPrefab = Toggle("UnitToggle", null).gameObject;
         var pop = unitsContent.AddComponent<SystemsPopulator>();
         pop.toggleSprites = Array.ConvertAll(new[] { "skeletal", "cardiovascular" }, id => new SystemsPopulator.SpriteSet { id = id, sprite = Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero) });
-        Field(pop, "togglePrefab", unitPrefab);
-        Field(pop, "toggleHeight", 80f);
+        SceneKit.Set(pop, "togglePrefab", unitPrefab);
+        SceneKit.Set(pop, "toggleHeight", 80f);
 
         // Sections bar, animated in when a unit is picked.
         // It stays active (keepActive), parked out of view, so it can be filled before it slides in.
-        GameObject sections = Panel("SectionsBar", uiRoot.transform, "sectionsBar", true, -300);
-        Field(sections.GetComponent<BasicUIAnimation>(), "m_KeepActive", true);
+        GameObject sections = Panel("SectionsBar", gui.transform, "sectionsBar", true, -300);
+        SceneKit.Set(sections.GetComponent<BasicUIAnimation>(), "m_KeepActive", true);
         ((RectTransform)sections.transform).anchoredPosition = new Vector2(-300, 0);
         GameObject header = Ui("SectionsHeader", sections.transform, 0, 0, 300, 60, typeof(UnityEngine.UI.Image), typeof(Button));
         Ui("Icon", header.transform, typeof(UnityEngine.UI.Image));
@@ -130,10 +108,10 @@ public static partial class Scene
         GameObject secContent = Ui("SectionsContent", sections.transform, 0, 60, 300, 480);
         sections.AddComponent<ToggleGroupOverride>();
         var secs = sections.AddComponent<SectionsPopulator>();
-        Field(secs, "headerBtn", header.GetComponent<Button>());
-        Field(secs, "togglePrefab", Toggle("SectionToggle", null).gameObject);
-        Field(secs, "toggleHeight", 60f);
-        Field(secs, "content", (RectTransform)secContent.transform);
+        SceneKit.Set(secs, "headerBtn", header.GetComponent<Button>());
+        SceneKit.Set(secs, "togglePrefab", Toggle("SectionToggle", null).gameObject);
+        SceneKit.Set(secs, "toggleHeight", 60f);
+        SceneKit.Set(secs, "content", (RectTransform)secContent.transform);
 
         // Top bar: list kinds, search.
         var listKinds = Ui("ListKinds", home, 300, 0, 600, 60, typeof(ToggleGroupOverride)).GetComponent<ToggleGroupOverride>();
@@ -170,30 +148,30 @@ public static partial class Scene
         headers.SetActive(false);
         spares.SetActive(false);
         GameObject headerPrefab = Ui("HeaderRow", null, typeof(HeaderScrollRectElement));
-        Field(headerPrefab.GetComponent<HeaderScrollRectElement>(), "target", Label("Text", headerPrefab.transform));
+        SceneKit.Set(headerPrefab.GetComponent<HeaderScrollRectElement>(), "target", Label("Text", headerPrefab.transform));
         for (int i = 0; i < 7; i++)
             Row("Row" + i, content.transform);
 
         var list = content.AddComponent<AssetsScroll>();
-        Field(list, "headerContainer", headers.transform);
-        Field(list, "extraChildContainer", spares.transform);
-        Field(list, "favoriteEditButton", favEdit);
-        Field(list, "headerPrefab", headerPrefab);
-        Field(list, "systemsToggleScroll", units);
-        Field(list, "systemsToggleGroup", unitsContent.GetComponent<ToggleGroupOverride>());
-        Field(list, "searchToggle", searchTog);
-        Field(list, "searchField", search);
-        Field(list, "searchClearBtn", clear);
+        SceneKit.Set(list, "headerContainer", headers.transform);
+        SceneKit.Set(list, "extraChildContainer", spares.transform);
+        SceneKit.Set(list, "favoriteEditButton", favEdit);
+        SceneKit.Set(list, "headerPrefab", headerPrefab);
+        SceneKit.Set(list, "systemsToggleScroll", units);
+        SceneKit.Set(list, "systemsToggleGroup", unitsContent.GetComponent<ToggleGroupOverride>());
+        SceneKit.Set(list, "searchToggle", searchTog);
+        SceneKit.Set(list, "searchField", search);
+        SceneKit.Set(list, "searchClearBtn", clear);
         var rowParams = new AssetScrollParameters { cornerIcons = new Sprite[6] };
-        Field(list, "childParams", rowParams);
-        Field(list, "unitsToggle", unitsTog);
-        Field(list, "quizToggle", quizTog);
-        Field(list, "noSearchResultsObject", noResults);
+        SceneKit.Set(list, "childParams", rowParams);
+        SceneKit.Set(list, "unitsToggle", unitsTog);
+        SceneKit.Set(list, "quizToggle", quizTog);
+        SceneKit.Set(list, "noSearchResultsObject", noResults);
         var target = content.AddComponent<SetAssetScrollTarget>();
-        Field(target, "m_UnitsToggle", unitsTog);
-        Field(target, "m_ChecklistToggle", checkTog);
-        Field(target, "m_QuizToggle", quizTog);
-        Field(target, "m_FavoriteToggle", favTog);
+        SceneKit.Set(target, "m_UnitsToggle", unitsTog);
+        SceneKit.Set(target, "m_ChecklistToggle", checkTog);
+        SceneKit.Set(target, "m_QuizToggle", quizTog);
+        SceneKit.Set(target, "m_FavoriteToggle", favTog);
 
         search.onEndEdit.AddPersistentListener(list, "SeachOnEndEdit");
         searchTog.onValueChanged.AddPersistentListener(list, "ToggleSearch");
@@ -201,27 +179,29 @@ public static partial class Scene
         unitsTog.onValueChanged.AddPersistentListener(list, "ResetElementsWithCourse");
 
         var hsa = home.gameObject.AddComponent<HomeScreenAnimator>();
-        Field(hsa, "chapters", home.GetComponent<BasicUIAnimation>());
-        Field(hsa, "assetList", listArea.GetComponent<CanvasGroup>());
+        SceneKit.Set(hsa, "chapters", home.GetComponent<BasicUIAnimation>());
+        SceneKit.Set(hsa, "assetList", listArea.GetComponent<CanvasGroup>());
     }
 
     /// <summary>
-    /// A course row: click area, thumbnail, corner icon, side tab, name, quiz score, delete button. Made awake (in the
-    /// active canvas) before it joins the list, as the list fills its rows in its own Awake.
+    /// A course row: click area, thumbnail, corner icon, side tab, name, quiz score, delete button. Made awake (in an
+    /// active root) before it joins the list, as the list fills its rows in its own Awake.
     /// </summary>
     static void Row(string name, Transform parent)
     {
-        GameObject row = Ui(name, uiRoot.transform.parent, typeof(UnityEngine.UI.Image), typeof(Button));
+        GameObject awake = new GameObject("Awake", typeof(RectTransform));
+        GameObject row = Ui(name, awake.transform, typeof(UnityEngine.UI.Image), typeof(Button));
         var e = row.AddComponent<AssetsScrollElement>();
-        Field(e, "thumbnail", Ui("Thumb", row.transform, typeof(UnityEngine.UI.Image)).GetComponent<UnityEngine.UI.Image>());
-        Field(e, "icon", Ui("Icon", row.transform, typeof(UnityEngine.UI.Image)).GetComponent<UnityEngine.UI.Image>());
-        Field(e, "sideTab", Ui("Tab", row.transform, typeof(UnityEngine.UI.Image)).GetComponent<UnityEngine.UI.Image>());
-        Field(e, "target", Label("Name", row.transform));
-        Field(e, "quizCompletionText", Label("Score", row.transform));
+        SceneKit.Set(e, "thumbnail", Ui("Thumb", row.transform, typeof(UnityEngine.UI.Image)).GetComponent<UnityEngine.UI.Image>());
+        SceneKit.Set(e, "icon", Ui("Icon", row.transform, typeof(UnityEngine.UI.Image)).GetComponent<UnityEngine.UI.Image>());
+        SceneKit.Set(e, "sideTab", Ui("Tab", row.transform, typeof(UnityEngine.UI.Image)).GetComponent<UnityEngine.UI.Image>());
+        SceneKit.Set(e, "target", Label("Name", row.transform));
+        SceneKit.Set(e, "quizCompletionText", Label("Score", row.transform));
         GameObject del = Ui("Delete", row.transform, typeof(UnityEngine.UI.Image), typeof(Button));
         del.SetActive(false);
-        Field(e, "deleteButton", del.GetComponent<Button>());
+        SceneKit.Set(e, "deleteButton", del.GetComponent<Button>());
         row.transform.SetParent(parent, false);
+        UnityEngine.Object.Destroy(awake);
     }
 }
 
