@@ -101,6 +101,7 @@ public static partial class Scene
         // It stays active (keepActive), parked out of view, so it can be filled before it slides in.
         GameObject sections = Panel("SectionsBar", gui.transform, "sectionsBar", true, -300);
         SceneKit.Set(sections.GetComponent<BasicUIAnimation>(), "m_KeepActive", true);
+        sections.transform.SetSiblingIndex(home.GetSiblingIndex());
         ((RectTransform)sections.transform).anchoredPosition = new Vector2(-300, 0);
         GameObject header = Ui("SectionsHeader", sections.transform, 0, 0, 300, 60, typeof(UnityEngine.UI.Image), typeof(Button));
         Ui("Icon", header.transform, typeof(UnityEngine.UI.Image));

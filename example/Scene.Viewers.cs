@@ -31,14 +31,25 @@ public static partial class Scene
         }
 
         Transform left = source.leftBarFader.transform;
+        var leftSlide = left.gameObject.AddComponent<UIAnimationLinkBase>();
+        SceneKit.Set(leftSlide, "targetComponentName", "RectTransform");
+        SceneKit.Set(leftSlide, "attribute", "m_AnchoredPosition.x");
+        SceneKit.Set(leftSlide, "inValue", new UIAnimationLink.ValueData());
+        SceneKit.Set(leftSlide, "outValue", new UIAnimationLink.ValueData { value = -300 });
+        var resizer = left.gameObject.AddComponent<LeftBarResizer>();
+        SceneKit.Set(resizer, "leftBarToggle", Toggle("LeftBarCaret", viewer.transform));
+        SceneKit.Set(resizer, "leftBarLink", leftSlide);
         var avm = viewer.GetComponent<AssetViewerManager>();
         avm.multiSelectButton = multi;
         SceneKit.Set(avm, "title", Label("Title", left));
         ScrollRect desc = Ui("Description", left, typeof(ScrollRect)).GetComponent<ScrollRect>();
+        desc.viewport = (RectTransform)desc.transform;
         desc.content = (RectTransform)Ui("Content", desc.transform).transform;
         SceneKit.Set(avm, "scrollRegion", desc);
         SceneKit.Set(avm, "content", Label("Text", desc.content));
-        SceneKit.Set(avm, "linkBox", Ui("Links", left, typeof(ToggleGroupOverride)).GetComponent<ToggleGroupOverride>());
+        var links = Ui("Links", left, typeof(ToggleGroupOverride)).GetComponent<ToggleGroupOverride>();
+        links.allowSwitchOff = true;
+        SceneKit.Set(avm, "linkBox", links);
         GameObject link = Ui("Link", null, typeof(Text));
         link.AddComponent<ColorAndSpriteToggle>();
         SceneKit.Set(avm, "linkPrefab", link);
@@ -65,12 +76,15 @@ public static partial class Scene
         // Slide strip: toggles per slide, made from the prefab.
         GameObject slides = Ui("SlideshowViewerUI", main.transform);
         avm.SlideshowViewerUI = slides;
-        GameObject strip = Ui("SlideToggles", slides.transform, typeof(ToggleGroupOverride));
+        ScrollRect stripScroll = Ui("Strip", slides.transform, typeof(ScrollRect)).GetComponent<ScrollRect>();
+        stripScroll.viewport = (RectTransform)stripScroll.transform;
+        GameObject strip = Ui("SlideToggles", stripScroll.transform, typeof(ToggleGroupOverride));
+        stripScroll.content = (RectTransform)strip.transform;
         avm.slideshowToggle = Toggle("SlideToggle", null);
         avm.slideshowToggleList = new System.Collections.Generic.List<ColorAndSpriteToggle>();
         var stgm = slides.AddComponent<SlideshowToggleGroupManager>();
         stgm.slideshowToggleLayout = strip;
-        SceneKit.Set(stgm, "strip", Ui("Strip", slides.transform, typeof(ScrollRect)).GetComponent<ScrollRect>());
+        SceneKit.Set(stgm, "strip", stripScroll);
         SceneKit.Set(stgm, "viewRects", new[] { (RectTransform)image.transform });
         SceneKit.Set(stgm, "mainRegion", (RectTransform)main.transform);
         SceneKit.Set(stgm, "leftBar", (RectTransform)left);
@@ -78,6 +92,24 @@ public static partial class Scene
         Button movie = Ui("MovieScreen", main.transform, typeof(UnityEngine.UI.Image), typeof(Button)).GetComponent<Button>();
         movie.targetGraphic = movie.GetComponent<UnityEngine.UI.Image>();
         SceneKit.Set(avm, "movieScreen", movie);
+
+        // A standard view sets the content box's breadcrumb: a plain one when no other part built the box.
+        if (gui.GetComponentInChildren<ContentBoxManager>(true) == null)
+        {
+            var box = Ui("ContentBox", viewer.transform, typeof(ContentBoxManager)).GetComponent<ContentBoxManager>();
+            SceneKit.Set(box, "m_AnimatorKey", "contentBoxContent");
+            box.startEnabled = true;
+            var crumbs = Ui("BreadcrumbButton", box.transform, typeof(UIAnimationRotationLink)).AddComponent<ColorAndSpriteToggle>();
+            SceneKit.Set(box, "breadcrumbAnimation", crumbs.GetComponent<UIAnimationRotationLink>());
+            SceneKit.Set(box, "breadcrumbToggle", crumbs);
+            ScrollRect trail = Ui("Breadcrumb", box.transform, typeof(ScrollRect)).GetComponent<ScrollRect>();
+            trail.viewport = (RectTransform)trail.transform;
+            trail.content = (RectTransform)Ui("Content", trail.transform).transform;
+            SceneKit.Set(box, "breadcrumb", trail);
+            SceneKit.Set(box, "breadcrumbPrefab", Ui("Crumb", null, typeof(Text), typeof(Button)));
+            SceneKit.Set(box, "title", Label("Title", box.transform));
+            SceneKit.Set(box, "definition", Ui("Definition", box.transform, typeof(ScrollRect)).GetComponent<ScrollRect>());
+        }
 
         // Section complete: to the quiz, to the checklist, to the next chapter.
         GameObject done = Ui("SectionComplete", viewer.transform);
