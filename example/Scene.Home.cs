@@ -110,7 +110,10 @@ public static partial class Scene
         sections.AddComponent<ToggleGroupOverride>();
         var secs = sections.AddComponent<SectionsPopulator>();
         SceneKit.Set(secs, "headerBtn", header.GetComponent<Button>());
-        SceneKit.Set(secs, "togglePrefab", Toggle("SectionToggle", null).gameObject);
+        GameObject secToggle = Ui("SectionToggle", null, typeof(UnityEngine.UI.Image));
+        ToggleBoldText bold = Ui("Text", secToggle.transform, typeof(ToggleBoldText)).GetComponent<ToggleBoldText>();
+        secToggle.AddComponent<ColorAndSpriteToggle>().onValueChanged.AddPersistentListener(bold, "ToggleBold");
+        SceneKit.Set(secs, "togglePrefab", secToggle);
         SceneKit.Set(secs, "toggleHeight", 60f);
         SceneKit.Set(secs, "content", (RectTransform)secContent.transform);
 
@@ -121,7 +124,7 @@ public static partial class Scene
         ToggleBase checkTog = Toggle("Checklist", listKinds.transform, listKinds);
         ToggleBase favTog = Toggle("Favorites", listKinds.transform, listKinds);
         unitsTog.isOn = true;
-        ToggleBase searchTog = Toggle("SearchButton", home);
+        ToggleBase searchTog = Toggle("SearchButton", listKinds.transform, listKinds);
         InputField search = Ui("SearchField", home, 900, 0, 300, 60, typeof(UnityEngine.UI.Image), typeof(InputField)).GetComponent<InputField>();
         search.textComponent = Label("Text", search.transform);
         search.placeholder = Label("Placeholder", search.transform, "Search");
@@ -159,7 +162,7 @@ public static partial class Scene
         SceneKit.Set(list, "favoriteEditButton", favEdit);
         SceneKit.Set(list, "headerPrefab", headerPrefab);
         SceneKit.Set(list, "systemsToggleScroll", units);
-        SceneKit.Set(list, "systemsToggleGroup", unitsContent.GetComponent<ToggleGroupOverride>());
+        SceneKit.Set(list, "systemsToggleGroup", listKinds);
         SceneKit.Set(list, "searchToggle", searchTog);
         SceneKit.Set(list, "searchField", search);
         SceneKit.Set(list, "searchClearBtn", clear);
@@ -175,10 +178,21 @@ public static partial class Scene
         SceneKit.Set(target, "m_FavoriteToggle", favTog);
 
         search.onEndEdit.AddPersistentListener(list, "SeachOnEndEdit");
+        search.onValueChanged.AddPersistentListener(list, "Search");
         searchTog.onValueChanged.AddPersistentListener(list, "ToggleSearch");
         clear.onClick.AddPersistentListener(list, "ClearSearchAndExit");
         unitsTog.onValueChanged.AddPersistentListener(list, "ResetElementsWithCourse");
+        quizTog.onValueChanged.AddPersistentListener(list, "ResetElementsWithQuiz");
+        favTog.onValueChanged.AddPersistentListener(list, "ResetElementsWithFavorite");
+        foreach (ToggleBase kind in new[] { unitsTog, quizTog, checkTog, favTog })
+            kind.onValueChanged.AddPersistentListener(list, "TrackLastToggle");
 
+        if (gui.GetComponentInChildren<SplitScreenManager>(true) == null)
+        {
+            var split = gui.AddComponent<SplitScreenManager>();
+            SceneKit.Set(split, "homeScreenBar", home.GetComponent<BasicUIAnimation>());
+            SceneKit.Set(split, "sectionBar", sections.GetComponent<BasicUIAnimation>());
+        }
         var hsa = home.gameObject.AddComponent<HomeScreenAnimator>();
         SceneKit.Set(hsa, "chapters", home.GetComponent<BasicUIAnimation>());
         SceneKit.Set(hsa, "assetList", listArea.GetComponent<CanvasGroup>());

@@ -92,13 +92,16 @@ public static partial class Scene
         Button movie = Ui("MovieScreen", main.transform, typeof(UnityEngine.UI.Image), typeof(Button)).GetComponent<Button>();
         movie.targetGraphic = movie.GetComponent<UnityEngine.UI.Image>();
         SceneKit.Set(avm, "movieScreen", movie);
+        SceneKit.UI<MoviePlayer>("MoviePlayer", viewer.transform);
 
-        // A standard view sets the content box's breadcrumb: a plain one when no other part built the box.
+        // A standard view sets the content box's breadcrumb: when no other part built the box, a plain one with only
+        // the breadcrumb, switched off so it does not follow selections.
         if (gui.GetComponentInChildren<ContentBoxManager>(true) == null)
         {
             var box = Ui("ContentBox", viewer.transform, typeof(ContentBoxManager)).GetComponent<ContentBoxManager>();
             SceneKit.Set(box, "m_AnimatorKey", "contentBoxContent");
             box.startEnabled = true;
+            box.enabled = false;
             var crumbs = Ui("BreadcrumbButton", box.transform, typeof(UIAnimationRotationLink)).AddComponent<ColorAndSpriteToggle>();
             SceneKit.Set(box, "breadcrumbAnimation", crumbs.GetComponent<UIAnimationRotationLink>());
             SceneKit.Set(box, "breadcrumbToggle", crumbs);

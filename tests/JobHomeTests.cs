@@ -1,0 +1,107 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>The home course list and opening each kind of item, in the example's scene, by the user's clicks.</summary>
+public class JobHomeTests : IDisposable
+{
+    readonly List<string> log = new List<string>();
+
+    public JobHomeTests()
+    {
+        Host.Reset();
+        Application.persistentDataPath = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "job-home-tests");
+        Host.log += log.Add;
+        Scene.Build();
+        Host.RunFrames(3);
+    }
+
+    public void Dispose()
+    {
+        Host.log -= log.Add;
+        Assert.DoesNotContain(log, l => l.StartsWith("Exception") || l.StartsWith("Error"));
+    }
+
+    static IEnumerable<Transform> Active => Scene.gui.GetComponentsInChildren<Transform>();
+    static GameObject Find(string nameOrText) => Active.First(t => t.name == nameOrText || t.GetComponent<Text>()?.text == nameOrText).gameObject;
+    static T Find<T>(string name) where T : Component => Find(name).GetComponent<T>();
+    static void Click(string nameOrText, int frames = 40)
+    {
+        Assert.True(EventSystem.HostClick(Find(nameOrText)));
+        Host.RunFrames(frames);
+    }
+    /// <summary>The course row showing the item's name.</summary>
+    static void Open(string item) => Click(Active.First(t => t.GetComponent<AssetsScrollElement>() && t.Find("Name").GetComponent<Text>().text == item).name);
+    static string[] Rows => Find("AssetsContent").GetComponentsInChildren<Text>().Where(t => t.name != "Score").Select(t => t.text).ToArray();
+    static string Title => Find<Text>("Title").text;
+    static bool Shown(string id) => ((GameObject)SystemLoader.instance.activeStructures[id]).GetComponent<Renderer>().enabled;
+
+    [Fact]
+    public void TheCourseListShowsHeadersAndRowsJumpsToUnitsAndSectionsAndRecyclesRows()
+    {
+        Assert.Equal(new[] { "Skeletal System", "Skull", "Skull", "Bones of the skull", "Lower limb", "Femur", "Knee joint" }, Rows);
+        Assert.Equal(7, Find("AssetsContent").transform.childCount);
+        Click("2. Cardiovascular System");
+        Assert.Contains("Cardiovascular System", Rows);
+        Assert.Equal(new[] { "Heart", "Vessels" }, Find("SectionsContent").GetComponentsInChildren<Text>().Select(t => t.text));
+        Click("Vessels");
+        Assert.Contains("Major arteries", Rows);
+        Assert.Equal(7, Find("AssetsContent").transform.childCount);
+    }
+
+    [Fact]
+    public void SearchShowsMatchesOrNoResultsAndClearingReturnsToTheList()
+    {
+        Find<InputField>("SearchField").HostType("femur");
+        Host.RunFrames(40);
+        Assert.Equal("Femur", Rows.First());
+        Find<InputField>("SearchField").HostType("zzz");
+        Host.RunFrames(40);
+        Assert.True(Find("NoResults").activeInHierarchy);
+        Click("SearchClear");
+        Assert.False(Find("NoResults").activeInHierarchy);
+        Assert.Equal(new[] { "Skull", "Skull", "Bones of the skull", "Lower limb", "Femur", "Knee joint" }, Rows.Take(6));
+    }
+
+    [Fact]
+    public void AStandardViewLoadsItsQuickViewPlaysLinksAndBackUnloads()
+    {
+        Open("Skull");
+        Assert.Equal("Skull", Title);
+        Assert.True(Shown("000100") && !Shown("@000500"));
+        Assert.Equal(1 << LayerMask.NameToLayer("MaleLayer"), Main_VB.instance.mainCamera.cullingMask & (1 << LayerMask.NameToLayer("MaleLayer")));
+        Click("Mandible");
+        Assert.True(Shown("@000500"));
+        Click("Mandible");
+        Assert.False(Shown("@000500"));
+        Input.SetKey(KeyCode.Escape, true);
+        Host.RunFrame();
+        Input.SetKey(KeyCode.Escape, false);
+        Host.RunFrames(40);
+        Assert.True(Find("Home").activeInHierarchy);
+        Assert.Empty(Find("Links").transform.Cast<Transform>());
+    }
+
+    [Fact]
+    public void AnExternalModelViewLoadsTheModelScaledFromModelData()
+    {
+        Click("2. Cardiovascular System");
+        Open("Heart");
+        Transform model = GameObject.Find("component").transform.Cast<Transform>().First(t => t.name.Contains("heart"));
+        Assert.Equal(new Vector3(0.5f, 0.5f, 0.5f), model.localScale);
+    }
+
+    [Fact]
+    public void AMovieShowsItsPosterAndATapLoadsItWithItsTitle()
+    {
+        Click("2. Cardiovascular System");
+        Open("The heartbeat");
+        Assert.NotNull(Find<UnityEngine.UI.Image>("MovieScreen").sprite);
+        Click("MovieScreen");
+        Assert.Equal(("heartbeat", "The heartbeat"), (MoviePlayer.Instance.movie, MoviePlayer.Instance.title));
+    }
+}
