@@ -63,7 +63,7 @@ public class JobHomeTests : IDisposable
         Host.RunFrames(40);
         Assert.True(Find("NoResults").activeInHierarchy);
         Click("SearchClear");
-        Assert.False(Find("NoResults").activeInHierarchy);
+        Assert.DoesNotContain(Active, t => t.name == "NoResults");
         Assert.Equal(new[] { "Skull", "Skull", "Bones of the skull", "Lower limb", "Femur", "Knee joint" }, Rows.Take(6));
     }
 
