@@ -14,7 +14,10 @@ public class JobHomeTests : IDisposable
     public JobHomeTests()
     {
         Host.Reset();
+        // A fresh data folder: no saved cards, and the rate counter (a dialog every tenth opening) starts at 0.
         Application.persistentDataPath = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "job-home-tests");
+        if (System.IO.Directory.Exists(Application.persistentDataPath))
+            System.IO.Directory.Delete(Application.persistentDataPath, true);
         Host.log += log.Add;
         Scene.Build();
         Host.RunFrames(3);
