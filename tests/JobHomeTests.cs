@@ -40,6 +40,17 @@ public class JobHomeTests : IDisposable
     /// <summary>The course row showing the item's name.</summary>
     static void Open(string item) => Click(Active.First(t => t.GetComponent<AssetsScrollElement>() && t.Find("Name").GetComponent<Text>().text == item).name);
     static string[] Rows => Find("AssetsContent").GetComponentsInChildren<Text>().Where(t => t.name != "Score").Select(t => t.text).ToArray();
+    /// <summary>The back key; the first one closes the first-time tip when it shows.</summary>
+    static void Back()
+    {
+        for (int i = Scene.onboarding.transform.Find("Panel").gameObject.activeSelf ? 2 : 1; i > 0; i--)
+        {
+            Input.SetKey(KeyCode.Escape, true);
+            Host.RunFrame();
+            Input.SetKey(KeyCode.Escape, false);
+            Host.RunFrames(40);
+        }
+    }
     static string Title => Find<Text>("Title").text;
     static bool Shown(string id) => ((GameObject)SystemLoader.instance.activeStructures[id]).GetComponent<Renderer>().enabled;
 
@@ -81,10 +92,7 @@ public class JobHomeTests : IDisposable
         Assert.True(Shown("@000500"));
         Click("Mandible");
         Assert.False(Shown("@000500"));
-        Input.SetKey(KeyCode.Escape, true);
-        Host.RunFrame();
-        Input.SetKey(KeyCode.Escape, false);
-        Host.RunFrames(40);
+        Back();
         Assert.True(Find("Home").activeInHierarchy);
         Assert.Empty(Find("Links").transform.Cast<Transform>());
     }
