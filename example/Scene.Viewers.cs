@@ -65,6 +65,11 @@ public static partial class Scene
         GameObject image = viewer.transform.Find("Image").gameObject;
         image.transform.SetParent(main.transform, false);
         image.GetComponent<ToggleBase>().onValueChanged.AddPersistentListener(avm, "ToggleImageFullscreen");
+        // "image": fullscreen (in) slides the picture over the left bar.
+        var full = image.AddComponent<BasicUIAnimation>();
+        AnimatedBy(full, image, "image", true, 0, 0);
+        SceneKit.Set(full, "m_KeepActive", true);
+        SceneKit.Set(image.GetComponent<UIAnimationLinkBase>(), "inValue", new UIAnimationLink.ValueData { value = -300 });
         SceneKit.Set(avm, "m_SlideshowImage", Ui("SlideImage", main.transform, 900, 0, 900, 600, typeof(UnityEngine.UI.Image)).GetComponent<UnityEngine.UI.Image>());
         ToggleBase labels = Toggle("LabelsToggle", viewer.transform);
         labels.onValueChanged.AddPersistentListener(avm, "ImageLabelsToggle");

@@ -115,4 +115,29 @@ public class JobHomeTests : IDisposable
         Click("MovieScreen");
         Assert.Equal(("heartbeat", "The heartbeat"), (MoviePlayer.Instance.movie, MoviePlayer.Instance.title));
     }
+
+    [Fact]
+    public void AnIllustrationPlacesItsLabelsAndZoomsFullscreen()
+    {
+        Open("Bones of the skull");
+        RectTransform mandible = Find<RectTransform>("Mandible");
+        Assert.Equal((new Vector2(0.7f, 0.2f), new Vector2(1, 0.5f)), (mandible.anchorMin, mandible.pivot));
+        AssetViewerManager viewer = AssetViewerManager.instance;
+        Transform picture = viewer.imageView.transform;
+        Click("Image");
+        Assert.True(viewer.imageIsFullscreen);
+        UserInput.Wheel(1);
+        Assert.True(picture.localScale.x > 1);
+        for (int i = 0; i < 2; i++)
+        {
+            UserInput.Press(600, 300, 1);
+            UserInput.Release(600, 300, 1);
+        }
+        Host.RunFrames(40);
+        Assert.Equal(1f, picture.localScale.x, 2);
+        Host.RunFrames(20);
+        UserInput.Click(600, 300);
+        Host.RunFrames(40);
+        Assert.False(viewer.imageIsFullscreen);
+    }
 }
