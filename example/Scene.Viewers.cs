@@ -10,6 +10,9 @@ public static partial class Scene
     {
         // The viewer stays awake (keepActive) and waits off screen; each kind of item shows its own copy panel.
         viewer.AddComponent<CanvasGroup>();
+        // the canvas scale, which slide moves and the image zoom read
+        if (gui.GetComponent<ScaleFactor>() == null)
+            gui.AddComponent<ScaleFactor>();
         var source = viewer.AddComponent<UIAnimationCopySource>();
         AnimatedBy(source, viewer, "", true, 1200, 0);
         SceneKit.Set(source, "m_KeepActive", true);
@@ -53,8 +56,17 @@ public static partial class Scene
         GameObject link = Ui("Link", null, typeof(Text));
         link.AddComponent<ColorAndSpriteToggle>();
         SceneKit.Set(avm, "linkPrefab", link);
-        SceneKit.Set(avm, "prevButton", Ui("PrevButton", viewer.transform, typeof(Button)).GetComponent<Button>());
-        SceneKit.Set(avm, "nextButton", Ui("NextButton", viewer.transform, typeof(Button)).GetComponent<Button>());
+        foreach ((string name, string field, string method) in new[] { ("PrevButton", "prevButton", "GoToPreviousAsset"), ("NextButton", "nextButton", "GoToNextAsset"),
+            ("PrevSlide", null, "TransitionToPreviousSlide"), ("NextSlide", null, "TransitionToNextSlide") })
+        {
+            Button b = Ui(name, viewer.transform, typeof(Button)).GetComponent<Button>();
+            b.onClick.AddPersistentListener(avm, method);
+            if (field != null)
+                SceneKit.Set(avm, field, b);
+        }
+        // swipes worked out from Input: FingerGestures (next and previous item) and the slides' own
+        viewer.AddComponent<PointerGestures>();
+        viewer.AddComponent<QuabeVo.EventSystem.Controls.Controls>();
         SceneKit.Set(avm, "leftBar", left.GetComponent<LayoutElement>());
         SceneKit.Set(avm, "rightBar", Ui("RightBar", viewer.transform, typeof(LayoutElement)).GetComponent<LayoutElement>());
         GameObject main = Ui("MainRegion", viewer.transform, 300, 0, 900, 600, typeof(LayoutElement));
@@ -64,6 +76,7 @@ public static partial class Scene
         // Illustration and slide images, labels toggle, fullscreen exit.
         GameObject image = viewer.transform.Find("Image").gameObject;
         image.transform.SetParent(main.transform, false);
+        ((RectTransform)image.transform).sizeDelta = new Vector2(900, 600);
         image.GetComponent<ToggleBase>().onValueChanged.AddPersistentListener(avm, "ToggleImageFullscreen");
         // "image": fullscreen (in) slides the picture over the left bar.
         var full = image.AddComponent<BasicUIAnimation>();

@@ -52,6 +52,7 @@ public class JobHomeTests : IDisposable
         }
     }
     static string Title => Find<Text>("Title").text;
+    static string Description => Find("Description").GetComponentInChildren<Text>().text;
     static bool Shown(string id) => ((GameObject)SystemLoader.instance.activeStructures[id]).GetComponent<Renderer>().enabled;
 
     [Fact]
@@ -139,5 +140,27 @@ public class JobHomeTests : IDisposable
         UserInput.Click(600, 300);
         Host.RunFrames(40);
         Assert.False(viewer.imageIsFullscreen);
+    }
+
+    [Fact]
+    public void ASlideshowMovesBetweenSlidesByToggleButtonAndSwipeAndTogglesItsLabels()
+    {
+        Open("Knee joint");
+        Transform toggles = Find("SlideToggles").transform;
+        Assert.Equal(2, toggles.childCount);
+        Assert.EndsWith("The right knee from the front.", Description);
+        Click("LabelsToggle");
+        Assert.DoesNotContain(Active, t => t.GetComponent<Text>()?.text == "Patella");
+        Assert.True(EventSystem.HostClick(toggles.GetChild(1).gameObject));
+        Host.RunFrames(40);
+        Assert.EndsWith("The ligaments that hold the knee together.", Description);
+        Click("PrevSlide");
+        Assert.True(toggles.GetChild(0).GetComponent<ToggleBase>().isOn);
+        if (Scene.onboarding.transform.Find("Panel").gameObject.activeSelf)
+            Click("Next");
+        UserInput.Press(500, 300, 1);
+        UserInput.Move(700, 300, 3);
+        UserInput.Release(700, 300, 40);
+        Assert.True(toggles.GetChild(1).GetComponent<ToggleBase>().isOn);
     }
 }
