@@ -30,6 +30,7 @@ public static partial class Scene
             var copy = ui.AddComponent<UIAnimationCopy>();
             SceneKit.Set(copy, "m_AnimatorKey", key);
             SceneKit.Set(copy, "animToCopy", source);
+            copy.startEnabled = true; // awake from the start, so each has its UIAnimationEvent when first shown
             SceneKit.Set(copy, "m_RefreshButtonStateWhenIn", key == "anatomyViewer");
         }
 
