@@ -9,7 +9,7 @@ using UnityEngine.UI;
 public static class Program
 {
     const string Help = "Commands: press|move|release X Y, click X Y, dblclick X Y, rdrag X1 Y1 X2 Y2, wheel D, touch on|off, "
-        + "ui NAME|TEXT, drag DX DY NAME, key KEY, type NAME TEXT, qv [male] TIMELINE, frames N, size W H, show, state, help, quit";
+        + "ui NAME|TEXT, drag DX DY NAME, lang CODE, key KEY, type NAME TEXT, qv [male] TIMELINE, frames N, size W H, show, state, help, quit";
 
     public static void Main(string[] args)
     {
@@ -59,6 +59,7 @@ public static class Program
                     Console.WriteLine("no active object named " + rest(1));
                 Host.RunFrames(40);
                 break;
+            case "lang": Localizer.SetLanguage(w[1]); Host.RunFrames(5); break;
             case "drag":
                 if (!EventSystem.HostDrag(FindActive(rest(3)), new Vector2(F(1), F(2))))
                     Console.WriteLine("no active object named " + rest(3));

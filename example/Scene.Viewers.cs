@@ -8,14 +8,14 @@ public static partial class Scene
 {
     static partial void BuildViewers()
     {
-        // The viewer stays awake (keepActive) and waits off screen; each kind of item shows its own copy panel.
+        // The viewer wakes with the scene, then hides until an item opens; each kind of item shows its own copy panel.
         viewer.AddComponent<CanvasGroup>();
         // the canvas scale, which slide moves and the image zoom read
         if (gui.GetComponent<ScaleFactor>() == null)
             gui.AddComponent<ScaleFactor>();
         var source = viewer.AddComponent<UIAnimationCopySource>();
         AnimatedBy(source, viewer, "", true, 1200, 0);
-        SceneKit.Set(source, "m_KeepActive", true);
+        viewer.AddComponent<HiddenAfterWake>();
         ((RectTransform)viewer.transform).anchoredPosition = new Vector2(1200, 0);
         source.leftBarFader = Ui("LeftBar", viewer.transform, 0, 0, 300, 600, typeof(CanvasGroup), typeof(LayoutElement)).GetComponent<CanvasGroup>();
         source.backgroundFader = Ui("Background", viewer.transform, typeof(CanvasGroup)).GetComponent<CanvasGroup>();
@@ -151,5 +151,14 @@ public static partial class Scene
         SceneKit.Set(avm, "drawToggle", Toggle("DrawToggle", buttons.transform));
         SceneKit.Set(avm, "favoriteButton", Toggle("FavoriteButton", buttons.transform));
         SceneKit.Set(avm, "noteFavoriteNameField", Ui("NoteName", buttons.transform, typeof(InputField)).GetComponent<InputField>());
+    }
+}
+
+/// <summary>Hides its object after the first frame's Start calls: a panel saved hidden whose scripts woke with the scene.</summary>
+public class HiddenAfterWake : MonoBehaviour
+{
+    void Start()
+    {
+        gameObject.SetActive(false);
     }
 }

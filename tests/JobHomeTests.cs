@@ -25,6 +25,8 @@ public class JobHomeTests : IDisposable
 
     public void Dispose()
     {
+        // the sections bar's language listener is static and outlives the scene
+        SectionsPopulator.instance.Clear();
         Host.log -= log.Add;
         Assert.DoesNotContain(log, l => l.StartsWith("Exception") || l.StartsWith("Error"));
     }
@@ -162,5 +164,20 @@ public class JobHomeTests : IDisposable
         UserInput.Move(700, 300, 3);
         UserInput.Release(700, 300, 40);
         Assert.True(toggles.GetChild(1).GetComponent<ToggleBase>().isOn);
+    }
+
+    [Fact]
+    public void ChangingTheLanguageReloadsTheListTheSectionsBarAndTheOpenItem()
+    {
+        Click("2. Cardiovascular System");
+        Localizer.SetLanguage("de");
+        Host.RunFrames(5);
+        Assert.Contains("Herz-Kreislauf-System", Rows);
+        Assert.Equal(new[] { "Herz", "Gefäße" }, Find("SectionsContent").GetComponentsInChildren<Text>().Select(t => t.text));
+        Open("Herz");
+        Assert.Equal("Linke Herzkammer", Find<Text>("Link(Clone)").text);
+        Localizer.SetLanguage("en");
+        Host.RunFrames(5);
+        Assert.Equal(("Heart", "Left ventricle"), (Title, Find<Text>("Link(Clone)").text));
     }
 }
