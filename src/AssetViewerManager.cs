@@ -528,9 +528,8 @@ public class AssetViewerManager : MonoBehaviourSingleton<AssetViewerManager>
 			favoriteButton.SetNoCallback(false);
 		}
 
-		// Prev is disabled for indices 0 and 1, so a previous chapter is only offered from index 2
-		// onwards.
-		if(asset.index <= 1) {
+		// Prev is disabled when no chapter comes before this one (the list opens with header rows).
+		if(!Singleton<DataLoader>.instance.GetTopics(DataLoader.Orderings.Course).Take(asset.index).Any(t => t is AssetList.Chapter)) {
 			prevButton.interactable = false;
 		} else {
 			prevButton.interactable = true;

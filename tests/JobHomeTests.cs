@@ -180,4 +180,24 @@ public class JobHomeTests : IDisposable
         Host.RunFrames(5);
         Assert.Equal(("Heart", "Left ventricle"), (Title, Find<Text>("Link(Clone)").text));
     }
+
+    [Fact]
+    public void TheViewerGoesToPreviousAndNextItemsAndShowsTheSectionCompletePanel()
+    {
+        Open("Skull");
+        Assert.False(Find<Button>("PrevButton").interactable);
+        Click("NextButton");
+        Assert.Equal("Bones of the skull", Title);
+        Assert.True(Find("ImageViewerUI").activeSelf);
+        Assert.DoesNotContain(Active, t => t.name == "AnatomyViewerUI");
+        Click("PrevButton");
+        Assert.Equal("Skull", Title);
+        Click("NextButton");
+        Click("NextButton");
+        Assert.True(Find("SectionComplete").activeSelf && Find("ToQuiz").activeSelf && Find("ToChecklist").activeSelf);
+        Click("ToNextChapter");
+        Assert.Equal("Femur", Title);
+        Assert.False(UIAnimator.instance.isAnimating);
+        Assert.True(GUIMisc.interactable);
+    }
 }
