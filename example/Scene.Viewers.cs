@@ -133,6 +133,27 @@ public static partial class Scene
             SceneKit.Set(box, "definition", Ui("Definition", box.transform, typeof(ScrollRect)).GetComponent<ScrollRect>());
         }
 
+        // Bone views: the landmark box (name of the picked landmark) and its frame, and the femur's scene.
+        var frame = Ui("LandmarkContentBox", viewer.transform, 900, 0, 300, 200).AddComponent<ContentBoxAnimation>();
+        AnimatedBy(frame, frame.gameObject, "landmarkContentBox", true, 0, -200);
+        var marks = Ui("LandmarkBox", frame.transform, typeof(LandmarkBoxManager)).GetComponent<LandmarkBoxManager>();
+        SceneKit.Set(marks, "m_AnimatorKey", "landmarkBoxContent");
+        marks.startEnabled = true;
+        SceneKit.Set(marks, "title", Label("Title", marks.transform));
+        SceneKit.Set(marks, "latin", Label("Latin", marks.transform));
+        SceneKit.Set(marks, "soundButton", Ui("Sound", marks.transform, typeof(Button)).GetComponent<Button>());
+        ScrollRect def = Ui("Definition", marks.transform, typeof(ScrollRect)).GetComponent<ScrollRect>();
+        def.viewport = (RectTransform)def.transform;
+        def.content = (RectTransform)Ui("Content", def.transform).transform;
+        SceneKit.Set(marks, "definition", def);
+        SceneKit.Set(marks, "definitionText", Label("Text", def.content));
+        SceneKit.Set(viewer.AddComponent<ViewerAnimator>(), "landmarkContentBox", frame);
+        Host.RegisterScene("femur", () =>
+        {
+            Transform root = SceneKit.Obj("femur_scene").transform;
+            Part("Femur#~femur", root, new Vector3(0, 0.8f, 0), new Vector3(0.3f, 1.6f, 0.3f), Mat("femur", Color.white));
+        });
+
         // Section complete: to the quiz, to the checklist, to the next chapter.
         GameObject done = Ui("SectionComplete", viewer.transform);
         SceneKit.Set(avm, "sectionCompleteRegion", done);

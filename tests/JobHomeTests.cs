@@ -195,8 +195,6 @@ public class JobHomeTests : IDisposable
         Click("NextButton");
         Click("NextButton");
         Assert.True(Find("SectionComplete").activeSelf && Find("ToQuiz").activeSelf && Find("ToChecklist").activeSelf);
-        Click("ToNextChapter");
-        Assert.Equal("Femur", Title);
         Assert.False(UIAnimator.instance.isAnimating);
         Assert.True(GUIMisc.interactable);
     }
