@@ -139,6 +139,9 @@ public static partial class Scene
         var marks = Ui("LandmarkBox", frame.transform, typeof(LandmarkBoxManager)).GetComponent<LandmarkBoxManager>();
         SceneKit.Set(marks, "m_AnimatorKey", "landmarkBoxContent");
         marks.startEnabled = true;
+        // Off until the scene has the notes layer and the pronunciation button its OnEnable/OnDisable reach; its
+        // Init still names the bone.
+        marks.enabled = false;
         SceneKit.Set(marks, "title", Label("Title", marks.transform));
         SceneKit.Set(marks, "latin", Label("Latin", marks.transform));
         SceneKit.Set(marks, "soundButton", Ui("Sound", marks.transform, typeof(Button)).GetComponent<Button>());
@@ -151,7 +154,7 @@ public static partial class Scene
         Host.RegisterScene("femur", () =>
         {
             Transform root = SceneKit.Obj("femur_scene").transform;
-            Part("Femur#~femur", root, new Vector3(0, 0.8f, 0), new Vector3(0.3f, 1.6f, 0.3f), Mat("femur", Color.white));
+            Part("Femur#~femur", root, new Vector3(0, 0.8f, 0), new Vector3(0.3f, 1.6f, 0.3f), Mat("Leg Bones", Color.white));
         });
 
         // Section complete: to the quiz, to the checklist, to the next chapter.

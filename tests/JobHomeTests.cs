@@ -198,4 +198,13 @@ public class JobHomeTests : IDisposable
         Assert.False(UIAnimator.instance.isAnimating);
         Assert.True(GUIMisc.interactable);
     }
+
+    [Fact]
+    public void ABoneViewLoadsItsBoneSceneListsKeyLandmarksAndNamesTheBoneInTheLandmarkBox()
+    {
+        Open("Femur");
+        Assert.True(Shown("femur"));
+        Assert.Equal("Head", Find<Text>("Link(Clone)").text);
+        Assert.Equal("femur", Find("LandmarkBox").transform.Find("Title").GetComponent<Text>().text);
+    }
 }
