@@ -608,12 +608,12 @@ public class AssetsScroll : LargeListScrollRect
 		}
 		else if (index < currIndex)
 		{
-			while (currSystem != 0 && index <= Singleton<DataLoader>.instance.GetSystem(currOrdering, currSystem - 1))
+			while (currSystem != 0 && index < Singleton<DataLoader>.instance.GetSystem(currOrdering, currSystem))
 			{
 				SetSystem(currSystem = currSystem - 1);
 			}
 
-			while (currSection != 0 && index <= Singleton<DataLoader>.instance.GetSection(currOrdering, currSection - 1))
+			while (currSection != 0 && index < Singleton<DataLoader>.instance.GetSection(currOrdering, currSection))
 			{
 				SetSection(currSection = currSection - 1);
 			}

@@ -55,11 +55,11 @@ public partial class LandmarkSelection : ISelectionStrategy
     }
 
     /// <summary>
-    /// Dictionary.Add throws if the same id is added twice before Unload.
+    /// Reopening a bone view from home (no Unload in between) replaces its entries.
     /// </summary>
     public void AddToColorMap(string id, AssetList.BoneView.ILandmarkData data)
     {
-        colorMaps.Add(id, data);
+        colorMaps[id] = data;
     }
 
     public AssetList.BoneView.ILandmarkData GetDataByID(string id)

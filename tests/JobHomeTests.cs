@@ -200,11 +200,41 @@ public class JobHomeTests : IDisposable
     }
 
     [Fact]
-    public void ABoneViewLoadsItsBoneSceneListsKeyLandmarksAndNamesTheBoneInTheLandmarkBox()
+    public void ABoneViewLoadsItsBoneListsKeyLandmarksNamesTheBoneAndOpensAgainFromHome()
     {
         Open("Femur");
         Assert.True(Shown("femur"));
         Assert.Equal("Head", Find<Text>("Link(Clone)").text);
         Assert.Equal("femur", Find("LandmarkBox").transform.Find("Title").GetComponent<Text>().text);
+        Back();
+        Open("Femur");
+        Assert.Equal("Head", Find<Text>("Link(Clone)").text);
+    }
+
+    [Fact]
+    public void BackHomeAfterSteppingIntoAnEarlierUnitTheListHighlightsThatUnit()
+    {
+        Click("2. Cardiovascular System");
+        Open("Heart");
+        Click("PrevButton");
+        Click("PrevButton");
+        Assert.Equal("Femur", Title);
+        Back();
+        Assert.True(Find("1. Skeletal System").GetComponentInParent<ToggleBase>().isOn);
+        Assert.Contains("Femur", Rows);
+    }
+
+    [Fact]
+    public void DataLoaderIndexesUnitsSectionsAndQuizzesByRow()
+    {
+        DataLoader data = DataLoader.instance;
+        List<AssetList.AssetListObject> course = data.GetTopics(DataLoader.Orderings.Course);
+        Assert.Equal((0, 7), (data.GetSystem(DataLoader.Orderings.Course, 0), data.GetSystem(DataLoader.Orderings.Course, 1)));
+        Assert.Equal(new[] { 1, 4, 8, 11 }, Enumerable.Range(0, data.sectionCount).Select(i => data.GetSection(DataLoader.Orderings.Course, i)));
+        Assert.Equal(2, data.GetSectionMap(1));
+        var skull = (AssetList.Chapter)course[3];
+        Assert.Equal((3, 2), (skull.index, skull.lastInSection));
+        Assert.Equal("Skull quiz", data.GetTopics(DataLoader.Orderings.Quiz)[skull.lastInSection].name);
+        Assert.Equal(-1, ((AssetList.Chapter)course[12]).lastInSection);
     }
 }
