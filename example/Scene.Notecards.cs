@@ -1,7 +1,6 @@
 // The notecard tools: the viewer's tool buttons (favourite, save as notecard with its name field, text box, draw, done,
 // email, screenshot), the notes layer with its text box template and the drawing layer, the "view saved" banner and
-// the notecard viewer. Viewer fields that opening a chapter (AssetViewerManager.Init) reaches are filled only where
-// the viewers' part has not set them, so this part also runs on its own.
+// the notecard viewer. Its tool buttons go into the right bar the viewers' part builds.
 using System;
 using System.Reflection;
 using UnityEngine;
@@ -15,15 +14,14 @@ public static partial class Scene
         AssetViewerManager avm = viewer.GetComponent<AssetViewerManager>();
         if (gui.GetComponentInChildren<EventSystem>(true) == null)
             gui.AddComponent<EventSystem>();
-        BuildViewerMinimum(avm);
 
         // The right bar: the main buttons (favourite, tools) and the tools set they switch to (text box, draw, done,
         // email, screenshot); the save toggle opens the name field and Save button.
         Transform bar = Fill(avm, "rightBar", () => SceneKit.UI<LayoutElement>("Right Bar", viewer.transform)).transform;
         SceneKit.Set(bar.GetComponent<LayoutElement>(), "m_MinWidth", 200f);
         Transform main = Panel("Main Buttons", bar, "mainButtons", true), tools = Panel("Tool Buttons", bar, "buttonSet1", false);
-        Fill(avm, "mainButtons", () => new[] { main.gameObject.AddComponent<CanvasGroup>() });
-        Fill(avm, "mainButtonsAnims", () => new UIAnimationLinkReversible[0]);
+        SceneKit.Set(avm, "mainButtons", new[] { main.gameObject.AddComponent<CanvasGroup>() });
+        SceneKit.Set(avm, "mainButtonsAnims", new UIAnimationLinkReversible[0]);
         Fill(avm, "favoriteButton", () => SceneKit.Toggle<ToggleBase>("Favorite", main, "Favorite")).onValueChanged.AddPersistentListener(avm, "ToggleFavorites");
         SceneKit.Button("Tools", main, "Tools").onClick.AddPersistentListener(avm, "TransitionToButtonSet", "buttonSet1");
         ToggleBase save = Fill(avm, "noteFavoriteButton", () => SceneKit.Toggle<ToggleBase>("Save Notecard", tools));
@@ -67,42 +65,14 @@ public static partial class Scene
             if (edit.GetComponentInChildren<LocalizedText>(true) == null)
                 SceneKit.UI<LocalizedText>("Edit Label", edit.transform).text = "edit";
             Fill<ToggleBase>(list.GetComponent<SetAssetScrollTarget>(), "m_FavoriteToggle", null).onValueChanged.AddPersistentListener(list, "ResetElementsWithFavorite");
-            if (gui.GetComponentInChildren<SplitScreenManager>(true) == null)
-                gui.AddComponent<SplitScreenManager>();
         }
 
         // The notecard viewer wakes outside its panel (the animator hides panels before they wake).
-        if (gui.GetComponentInChildren<NotecardViewer>(true) == null)
-        {
-            NotecardViewer cardViewer = SceneKit.UI<NotecardViewer>("Notecard Viewer", gui.transform);
-            BasicUIAnimation panel = SceneKit.UI<BasicUIAnimation>("Notecard Panel", cardViewer.transform);
-            SceneKit.Set(panel, "m_AnimatorKey", "notecardViewer");
-            SceneKit.Set(cardViewer, "title", SceneKit.Text("Notecard Title", panel.transform));
-            SceneKit.Set(cardViewer, "picture", SceneKit.UI<Image>("Picture", panel.transform));
-        }
-    }
-
-    /// <summary>What AssetViewerManager.Init reaches when a chapter opens, where the viewers' part has not built it.</summary>
-    static void BuildViewerMinimum(AssetViewerManager avm)
-    {
-        Fill(avm, "title", () => SceneKit.Text("Title", viewer.transform));
-        Fill(avm, "scrollRegion", () => SceneKit.UI<ScrollRect>("Description", SceneKit.UI<RectTransform>("Left Bar", viewer.transform)));
-        Fill(avm, "prevButton", () => SceneKit.Button("Prev", viewer.transform));
-        Fill(avm, "nextButton", () => SceneKit.Button("Next", viewer.transform));
-        GameObject done = Fill(avm, "sectionCompleteRegion", () => SceneKit.UI<RectTransform>("Section Complete", viewer.transform).gameObject);
-        foreach (string name in new[] { "toQuizButton", "toChecklistButton", "toNextChapterButton" })
-            Fill(avm, name, () => SceneKit.Button(name, done.transform));
-        if (gui.GetComponentInChildren<SlideshowToggleGroupManager>(true) == null)
-        {
-            SlideshowToggleGroupManager slides = SceneKit.UI<SlideshowToggleGroupManager>("Slides", viewer.transform);
-            slides.slideshowToggleLayout = SceneKit.UI<ToggleGroupOverride>("Slide Toggles", slides.transform).gameObject;
-            ScrollRect strip = SceneKit.UI<ScrollRect>("Strip", slides.transform);
-            strip.content = (RectTransform)slides.slideshowToggleLayout.transform;
-            SceneKit.Set(slides, "strip", strip);
-            SceneKit.Set(slides, "viewRects", new RectTransform[0]);
-            SceneKit.Set(slides, "mainRegion", slides.transform);
-            SceneKit.Set(slides, "leftBar", slides.transform);
-        }
+        NotecardViewer cardViewer = SceneKit.UI<NotecardViewer>("Notecard Viewer", gui.transform);
+        BasicUIAnimation cardPanel = SceneKit.UI<BasicUIAnimation>("Notecard Panel", cardViewer.transform);
+        SceneKit.Set(cardPanel, "m_AnimatorKey", "notecardViewer");
+        SceneKit.Set(cardViewer, "title", SceneKit.Text("Notecard Title", cardPanel.transform));
+        SceneKit.Set(cardViewer, "picture", SceneKit.UI<Image>("Picture", cardPanel.transform));
     }
 
     static Transform Panel(string name, Transform parent, string key, bool shown)

@@ -1,8 +1,6 @@
 // The quizzes and the checklist: the multiple-choice and selection quiz screens, the results screen (QuizManager with
 // its two sub-managers), the checklist panel (ChecklistContent), and the scene content the selection quiz loads.
-// BuildQuizHomeStandIn adds the few home-screen parts these jobs start from (list kinds, unit toggles, quiz list), in
-// place of the home screen issue 7 builds; JoinHome joins these parts to the home screen, whichever builds it.
-using System.Linq;
+// JoinHome joins these parts to the home screen (built before them, in Scene.Home.cs).
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -70,11 +68,11 @@ public static partial class Scene
             SceneKit.Button("Quiz Back", panel.transform, "Back").onClick.AddPersistentListener(manager, "Exit");
 
         BuildChecklist();
-        BuildQuizHomeStandIn();
+        JoinHome();
         Host.RegisterScene("limb_quiz", BuildLimbQuizScene);
     }
 
-    /// <summary>A quiz screen UIAnimator slides in and out by its key; coming home hides it (see BuildQuizHomeStandIn).</summary>
+    /// <summary>A quiz screen UIAnimator slides in and out by its key; coming home hides it (see JoinHome).</summary>
     static GameObject QuizPanel(string name, Transform parent, string key)
     {
         BasicUIAnimation panel = SceneKit.UI<BasicUIAnimation>(name, parent);
@@ -143,56 +141,16 @@ public static partial class Scene
     static GameObject quizChecklistPanel;
 
     /// <summary>
-    /// Stand-in for the home screen parts of issue 7 that these jobs start from: the list kinds (Units, Quizzes,
-    /// Checklist), the unit toggles, the course list region, the home animator, and a quiz list of home-list rows
-    /// (AssetsScrollElement: shows the score, starts the quiz). With the real home screen only JoinHome stays.
-    /// </summary>
-    static void BuildQuizHomeStandIn()
-    {
-        Transform home = gui.transform.Find("Home");
-        HomeScreenAnimator animator = home.gameObject.AddComponent<HomeScreenAnimator>();
-        BasicUIAnimation course = QuizPanel("Course List", home, "").GetComponent<BasicUIAnimation>();
-        course.startEnabled = true;
-        SceneKit.Set(animator, "chapters", course);
-        SceneKit.Set(animator, "assetList", course.gameObject.AddComponent<CanvasGroup>());
-        home.gameObject.AddComponent<SectionsPopulator>();
-        SceneKit.Set(home.gameObject.AddComponent<SplitScreenManager>(), "homeScreenBar", course);
-
-        ToggleGroupOverride units = SceneKit.UI<ToggleGroupOverride>("Unit Toggles", home);
-        for (int i = 0; i < DataLoader.instance.systemCount; i++)
-            SceneKit.Toggle<ToggleBase>(DataLoader.instance.GetSystemHeader(i).name, units.transform, DataLoader.instance.GetSystemHeader(i).name).group = units;
-        units.transform.GetChild(0).GetComponent<ToggleBase>().isOn = true;
-        ToggleGroupOverride kinds = SceneKit.UI<ToggleGroupOverride>("List Kinds", home);
-        SceneKit.Toggle<ToggleBase>("Units", kinds.transform, "Units").isOn = true;
-        ToggleBase quizzes = SceneKit.Toggle<ToggleBase>("Quizzes", kinds.transform, "Quizzes");
-        ToggleBase checklist = SceneKit.Toggle<ToggleBase>("Checklist", kinds.transform, "Checklist");
-        foreach (Transform t in kinds.transform)
-            t.GetComponent<ToggleBase>().group = kinds;
-        quizzes.onValueChanged.AddPersistentListener(animator, "SetQuizState");
-
-        new AssetScrollParameters { cornerIcons = new Sprite[4], quizObjTabColor = new Color(0.6f, 0.04f, 0.23f) };
-        Button row = SceneKit.Button("Quiz Row", quizPrefabs);
-        AssetsScrollElement element = row.gameObject.AddComponent<AssetsScrollElement>();
-        SceneKit.Set(element, "target", SceneKit.Text("Name", row.transform));
-        SceneKit.Set(element, "thumbnail", SceneKit.UI<Image>("Thumbnail", row.transform));
-        SceneKit.Set(element, "icon", SceneKit.UI<Image>("Icon", row.transform));
-        SceneKit.Set(element, "sideTab", SceneKit.UI<Image>("Side Tab", row.transform));
-        SceneKit.Set(element, "quizCompletionText", SceneKit.Text("Score", row.transform));
-        SceneKit.Set(element, "deleteButton", SceneKit.Button("Delete", row.transform));
-        QuizListStandIn list = SceneKit.UI<QuizListStandIn>("Quiz List", home);
-        list.rowPrefab = element;
-        list.gameObject.SetActive(false);
-        quizzes.onValueChanged.AddPersistentListener(list.gameObject, "SetActive");
-        JoinHome(home, animator, units, checklist);
-    }
-
-    /// <summary>
     /// Joins the quizzes and the checklist to the home screen: coming home hides the quiz screens, the home animator
     /// swaps its course list for the checklist panel, the Checklist list kind opens the checklist, and the unit toggles
     /// are the ones the checklist follows.
     /// </summary>
-    static void JoinHome(Transform home, HomeScreenAnimator animator, ToggleGroupOverride units, ToggleBase checklistKind)
+    static void JoinHome()
     {
+        Transform home = gui.transform.Find("Home");
+        HomeScreenAnimator animator = home.GetComponent<HomeScreenAnimator>();
+        ToggleBase checklistKind = home.Find("ListKinds/Checklist").GetComponent<ToggleBase>();
+        home.Find("ListKinds/Quizzes").GetComponent<ToggleBase>().onValueChanged.AddPersistentListener(animator, "SetQuizState");
         UIAnimationEvent homeEvents = home.GetComponent<UIAnimationEvent>() ?? home.gameObject.AddComponent<UIAnimationEvent>();
         UIAnimationEvent.Entry enter = new UIAnimationEvent.Entry { eventID = UIAnimationEvent.Type.EnterStart };
         foreach (string panel in new[] { "MC Quiz", "Quiz Results" })
@@ -202,7 +160,7 @@ public static partial class Scene
         ChecklistContent content = gui.transform.Find("Checklist Manager").GetComponent<ChecklistContent>();
         quizChecklistPanel.transform.SetParent(home, false);
         SceneKit.Set(animator, "checklist", quizChecklistPanel.GetComponent<BasicUIAnimation>());
-        SceneKit.Set(content, "systemsToggleGroup", units);
+        SceneKit.Set(content, "systemsToggleGroup", home.Find("UnitsBar/UnitsContent").GetComponent<ToggleGroupOverride>());
         checklistKind.onValueChanged.AddPersistentListener(animator, "SetCheckState");
         checklistKind.onValueChanged.AddPersistentListener(content, "OnSwitchToChecklist");
     }
@@ -214,25 +172,5 @@ public static partial class Scene
         Transform limb = SceneKit.Obj("Lower limb#~000600").transform;
         Part("Femur#~femur", limb, new Vector3(-1, 0, 0), new Vector3(0.6f, 2.5f, 0.6f), bone);
         Part("Patella#~patella", limb, new Vector3(1, 0, 0), new Vector3(0.5f, 0.5f, 0.5f), bone);
-    }
-}
-
-/// <summary>Stand-in for the home list in quiz mode (AssetsScroll, issue 7): one row per quiz, filled each time it shows.</summary>
-public class QuizListStandIn : MonoBehaviour
-{
-    public AssetsScrollElement rowPrefab;
-
-    void OnEnable()
-    {
-        foreach (Transform child in transform)
-            Destroy(child.gameObject);
-        foreach (AssetList.Quiz quiz in DataLoader.instance.GetTopics(DataLoader.Orderings.Quiz).OfType<AssetList.Quiz>())
-        {
-            AssetsScrollElement row = Instantiate(rowPrefab.gameObject).GetComponent<AssetsScrollElement>();
-            row.name = quiz.name;
-            row.transform.SetParent(transform, false);
-            row.ResetForContentType(DataLoader.Orderings.Quiz);
-            row.ResetWithContent(quiz, false, false);
-        }
     }
 }

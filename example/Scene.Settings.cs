@@ -162,74 +162,57 @@ public static partial class Scene
     }
 
     /// <summary>
-    /// The screen layout: the aspect manager (its size event resizes the side panel to the canvas height), a right bar
-    /// stretched on phones, and the smallest viewer part the layout jobs need: the left bar with its caret, the
-    /// definition and landmark boxes and the visibility buttons, run by ViewerAnimator. The viewer panels and the
-    /// slideshow manager are made here only when the viewers' part has not made them.
+    /// The screen layout: the aspect manager (its size event resizes the side panel to the canvas height), the viewer's
+    /// right bar stretched on phones, and the viewer's ViewerAnimator joined to its left bar and caret, the definition
+    /// box, the landmark box and the visibility toolbar.
     /// </summary>
     static void BuildLayout()
     {
-        ScreenAspectManager aspect = gui.GetComponentInChildren<ScreenAspectManager>(true) ?? SceneKit.UI<ScreenAspectManager>("Screen Aspect", gui.transform);
-        aspect.screenSizeChanged ??= new ScreenAspectManager.ScreenSizeDidChangeEvent();
-        aspect.splitScreenToggled ??= new ScreenAspectManager.SplitScreenToggledEvent();
+        ScreenAspectManager aspect = SceneKit.UI<ScreenAspectManager>("Screen Aspect", gui.transform);
+        aspect.screenSizeChanged = new ScreenAspectManager.ScreenSizeDidChangeEvent();
+        aspect.splitScreenToggled = new ScreenAspectManager.SplitScreenToggledEvent();
         RectTransform side = Stretch(SceneKit.UI<ScreenHeightResizer>("Side Panel", gui.transform).transform, 1, 1, 0, 300);
         side.sizeDelta = new Vector2(250, 300);
         aspect.screenSizeChanged.AddPersistentListener(side.GetComponent<ScreenHeightResizer>(), "OnResize");
 
-        RightBarResizer right = SceneKit.UI<RightBarResizer>("Right Bar", gui.transform);
-        ((RectTransform)right.transform).sizeDelta = new Vector2(200, 400);
-        SceneKit.Set(right, "rects", new[] { (RectTransform)right.transform });
+        RectTransform rightBar = (RectTransform)viewer.transform.Find("Right Bar");
+        rightBar.sizeDelta = new Vector2(200, 400);
+        RightBarResizer right = rightBar.gameObject.AddComponent<RightBarResizer>();
+        SceneKit.Set(right, "rects", new[] { rightBar });
         SceneKit.Set(right, "animLinks", new UIAnimationLinkBase[0]);
 
-        UIAnimation[] panels = gui.GetComponentsInChildren<UIAnimation>(true);
-        Transform viewerUI = Panel(panels, "anatomyViewer", "Layout Viewer", true).transform;
-        Panel(panels, "landmarkViewer", "Layout Landmark Viewer", false);
-        if (gui.GetComponentInChildren<SlideshowToggleGroupManager>(true) == null)
-            SceneKit.UI<SlideshowToggleGroupManager>("Slideshow", gui.transform);
-
-        ViewerAnimator va = SceneKit.UI<ViewerAnimator>("Viewer Animator", viewerUI);
-        SceneKit.Set(va, "leftBar", Slide<BasicUIAnimation>(null, "Left Bar", viewerUI, "m_AnchoredPosition.x", 0, -300, out _));
-        // The definition box and the visibility toolbar of the viewer's part slide here; made only when it has none.
-        ContentBoxAnimation contentBox = gui.GetComponentsInChildren<ContentBoxAnimation>(true).FirstOrDefault(a => a.animatorKey == "contentBox");
-        SceneKit.Set(va, "contentBox", Slide(contentBox, "Content Box Frame", viewerUI, "m_AnchoredPosition.y", 0, -400, out _));
-        va.landmarkContentBox = Slide<ContentBoxAnimation>(null, "Landmark Box", viewerUI, "m_AnchoredPosition.y", 0, -400, out _);
-        GameObject toolbar = gui.GetComponentInChildren<VisibilityButtons>(true)?.gameObject ?? Slide<BasicUIAnimation>(null, "Visibility Buttons", viewerUI, "m_AnchoredPosition.y", 0, -200, out _).gameObject;
-        SceneKit.Set(va, "visibilityButtons", toolbar.GetComponent<UIAnimationLinkBase>() ?? Link(toolbar, "m_AnchoredPosition.y", 0, -200));
-        ToggleBase caret = SceneKit.Toggle<ToggleBase>("Left Bar Caret", viewerUI, "<");
+        ViewerAnimator va = viewer.GetComponent<ViewerAnimator>();
+        Transform left = viewer.transform.Find("Left Bar");
+        BasicUIAnimation leftBar = left.gameObject.AddComponent<BasicUIAnimation>();
+        leftBar.startEnabled = true;
+        SceneKit.Set(leftBar, "m_KeepActive", true);
+        SceneKit.Set(leftBar, "links", new List<UIAnimationLink> { left.GetComponent<UIAnimationLinkBase>() });
+        SceneKit.Set(va, "leftBar", leftBar);
+        ContentBoxAnimation contentBox = gui.GetComponentsInChildren<ContentBoxAnimation>(true).First(a => a.animatorKey == "contentBox");
+        SceneKit.Set(va, "contentBox", Slide(contentBox, "m_AnchoredPosition.y", 0, -400));
+        Slide(va.landmarkContentBox, "m_AnchoredPosition.y", 0, -400);
+        GameObject toolbar = viewer.GetComponentInChildren<VisibilityButtons>(true).gameObject;
+        SceneKit.Set(va, "visibilityButtons", Link(toolbar, "m_AnchoredPosition.y", 0, -200));
+        ToggleBase caret = viewer.transform.Find("Left Bar Caret").GetComponent<ToggleBase>();
         caret.isOn = true;
         caret.onValueChanged.AddPersistentListener(va, "AnimateLeftBar");
         aspect.splitScreenToggled.AddPersistentListener(va, "OnToggleSplit");
     }
 
-    /// <summary>The panel under key, or a new one named name (shown from the start or not) when no part has made it.</summary>
-    static UIAnimation Panel(UIAnimation[] panels, string key, string name, bool shown)
+    /// <summary>A panel (kept active, shown from the start) that slides its own rect's attribute from outValue to inValue.</summary>
+    static T Slide<T>(T panel, string attribute, float inValue, float outValue) where T : BasicUIAnimation
     {
-        UIAnimation p = panels.FirstOrDefault(a => a.animatorKey == key);
-        if (p != null)
-            return p;
-        BasicUIAnimation b = SceneKit.UI<BasicUIAnimation>(name, gui.transform);
-        SceneKit.Set(b, "m_AnimatorKey", key);
-        b.startEnabled = shown;
-        return b;
-    }
-
-    /// <summary>A panel (the given one, or a new one named name; kept active, shown from the start) that slides its own
-    /// rect's attribute from outValue to inValue.</summary>
-    static T Slide<T>(T panel, string name, Transform parent, string attribute, float inValue, float outValue, out UIAnimationLinkBase link) where T : BasicUIAnimation
-    {
-        panel ??= SceneKit.UI<T>(name, parent);
         panel.startEnabled = true;
         SceneKit.Set(panel, "m_KeepActive", true);
         ((RectTransform)panel.transform).sizeDelta = new Vector2(300, 400);
-        link = Link(panel.gameObject, attribute, inValue, outValue);
-        SceneKit.Set(panel, "links", new List<UIAnimationLink> { link });
+        SceneKit.Set(panel, "links", new List<UIAnimationLink> { Link(panel.gameObject, attribute, inValue, outValue) });
         return panel;
     }
 
-    /// <summary>A link on go that slides its rect's attribute from outValue to inValue.</summary>
+    /// <summary>go's link (its own, or a new one) slides its rect's attribute from outValue to inValue.</summary>
     static UIAnimationLinkBase Link(GameObject go, string attribute, float inValue, float outValue)
     {
-        UIAnimationLinkBase link = go.AddComponent<UIAnimationLinkBase>();
+        UIAnimationLinkBase link = go.GetComponent<UIAnimationLinkBase>() ?? go.AddComponent<UIAnimationLinkBase>();
         SceneKit.Set(link, "targetComponentName", "RectTransform");
         SceneKit.Set(link, "attribute", attribute);
         SceneKit.Set(link, "inValue", new UIAnimationLink.ValueData { value = inValue });

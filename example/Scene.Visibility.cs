@@ -22,7 +22,7 @@ public static partial class Scene
             if (name == "Fade" || name == "Hide")
                 SceneKit.Set(bar, name.ToLower(), tool);
         }
-        ToggleBase multi = SceneKit.Toggle<ToggleBase>("Multi Select", bar.transform, "Multi Select");
+        ToggleBase multi = SceneKit.Toggle<ColorAndSpriteToggle>("Multi Select", bar.transform, "Multi Select");
         multi.onValueChanged.AddPersistentListener(mainCamera.GetComponent<SelectionFunctions>(), "set_multiSelectOn");
         SceneKit.Set(bar, "multiSelect", multi);
         SceneKit.Button("Refresh", viewer.transform, "Refresh").onClick.AddPersistentListener(mainCamera.GetComponent<TimelineManagerFunctions>(), "ButtonRefresh");
@@ -33,6 +33,7 @@ public static partial class Scene
         frame.startEnabled = true;
         ContentBoxManager box = SceneKit.UI<ContentBoxManager>("Content Box", frame.transform);
         box.startEnabled = true;
+        SceneKit.Set(box, "m_AnimatorKey", "contentBoxContent");
         SceneKit.Set(box, "title", SceneKit.Text("Title", box.transform));
         SceneKit.Set(box, "latin", SceneKit.Text("Latin", box.transform));
         Button sound = SceneKit.Button("Sound", box.transform);

@@ -2,7 +2,7 @@ using System.Reflection;
 using UnityEngine;
 
 /// <summary>A restart of the program: the engine is reset, and the program's statics that outlive a scene (the back
-/// stack, the language and its listeners) are cleared as a new process would have them. The program's data folder is
+/// stack, the language and its listeners, the course's names and search index) are cleared as a new process would have them. The program's data folder is
 /// the given one (kept over a restart) or a new empty one.</summary>
 static class AppState
 {
@@ -11,6 +11,10 @@ static class AppState
         Host.Reset();
         ClearStatics();
         Application.persistentDataPath = dataFolder ?? System.IO.Directory.CreateTempSubdirectory("anatomy").FullName;
+        // the course's names, made once per process, in the language of this start; the search index made anew
+        typeof(DataLoader).GetMethod("OnLanguageChange", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(DataLoader.instance, null);
+        typeof(IndexAndSearchFunctions).GetField("index", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(IndexAndSearchFunctions.instance, null);
+        IndexAndSearchFunctions.instance.currentSearchQuery = string.Empty;
     }
 
     public static void ClearStatics()
@@ -18,7 +22,12 @@ static class AppState
         typeof(GUIMisc).GetField("overrideBackButtonFunctionality", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         foreach (string f in new[] { "m_CurrentLanguage", "m_Strings" })
             typeof(Localizer).GetField(f, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-        foreach (string f in new[] { "listeners", "listenersAfter" })
-            ((System.Collections.IList)typeof(Localizer).GetField(f, BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
+        var listeners = (System.Collections.Generic.List<UnityEngine.Events.UnityAction>)typeof(Localizer).GetField("listeners", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+        listeners.Clear();
+        ((System.Collections.IList)typeof(Localizer).GetField("listenersAfter", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
+        // The course (a plain singleton made once per process) keeps the listener it added when it was made.
+        var course = (UnityEngine.Events.UnityAction)System.Delegate.CreateDelegate(typeof(UnityEngine.Events.UnityAction), DataLoader.instance, "OnLanguageChange");
+        if (!listeners.Contains(course))
+            listeners.Insert(0, course);
     }
 }

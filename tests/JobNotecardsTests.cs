@@ -40,10 +40,21 @@ public class JobNotecardsTests : IDisposable
 
     static GameObject Find(string name) => Scene.gui.GetComponentsInChildren<Transform>().First(t => t.name == name).gameObject;
     static void Click(string name) { Assert.True(EventSystem.HostClick(Find(name))); Host.RunFrames(40); }
-    /// <summary>A chapter opened in the viewer, and its tools shown unless only the main buttons are wanted.</summary>
+    /// <summary>A chapter found by search and opened from the home list, and its tools shown unless only the main buttons are wanted.</summary>
     static void Open(string id, bool tools = true)
     {
-        AssetViewerManager.instance.Init(DataLoader.instance.GetAssetByID<Chapter>(DataLoader.Orderings.Course, id));
+        string name = DataLoader.instance.GetAssetByID<Chapter>(DataLoader.Orderings.Course, id).name;
+        // home first: the back key (the first one closes the first-time tip when it shows)
+        while (Scene.viewer.activeSelf)
+        {
+            Input.SetKey(KeyCode.Escape, true);
+            Host.RunFrame();
+            Input.SetKey(KeyCode.Escape, false);
+            Host.RunFrames(40);
+        }
+        Find("SearchField").GetComponent<InputField>().HostType(name);
+        Host.RunFrames(40);
+        Click(Scene.gui.GetComponentsInChildren<AssetsScrollElement>().First(e => e.transform.Find("Name").GetComponent<Text>().text == name).name);
         if (tools)
             Click("Tools");
     }
@@ -82,8 +93,8 @@ public class JobNotecardsTests : IDisposable
         Start();
         Notecard card = FavoritesManager.instance.entries.OfType<Notecard>().Single();
         Assert.Equal((saved.fileID, saved.fileWidth, saved.fileHeight, "1.1 Front"), (card.fileID, card.fileWidth, card.fileHeight, card.name));
-        AssetViewerManager.instance.StartCoroutine(card.Execute(() => UIAnimator.instance.AnimateTransition("home", card.animTarget)));
-        Host.RunFrames(40);
+        Click("Favorites");
+        Click(Scene.gui.GetComponentsInChildren<AssetsScrollElement>().First(e => e.transform.Find("Name").GetComponent<Text>().text == "1.1 Front").name);
         Assert.True(Find("Notecard Panel").activeInHierarchy);
         Assert.Equal("Front", Find("Notecard Title").GetComponent<Text>().text);
     }
@@ -139,7 +150,7 @@ public class JobNotecardsTests : IDisposable
         Click("Draw");
         Drag(100, 400, 300);
         Click("Tools Back");
-        Assert.Equal("Do you want to save your changes before closing?", DialogManager.instance.transform.Find("Message").GetComponent<Text>().text);
+        Assert.Equal("Do you want to save your changes before closing?", DialogManager.instance.transform.Find("Dialog Message").GetComponent<Text>().text);
         Click("button 1");
         Assert.True(Find("Save Notecard").GetComponent<ToggleBase>().isOn && Notes.isActive);
         Click("Save");
@@ -162,5 +173,22 @@ public class JobNotecardsTests : IDisposable
         Assert.True(File.Exists(mail.attachment));
         Click("Screenshot");
         Assert.Equal(2, Directory.GetFiles(data + "/Screenshots", "*.png").Length);
+    }
+
+    [Fact]
+    public void InEditModeANotecardIsRenamedAnEmptyNameTakesTheDefaultAndItIsDeleted()
+    {
+        UIAnimator.instance.StartCoroutine(FavoritesManager.instance.MakeNewNotecard("Front", DataLoader.instance.GetAssetByID<Chapter>(DataLoader.Orderings.Course, "skull"), 0, 0, 8, 8));
+        Host.RunFrames(2);
+        Click("Favorites"); Click("FavoritesEdit"); Click("Row0");
+        InputField name = DialogManager.instance.GetComponentInChildren<InputField>();
+        Assert.Equal("Front", name.text);
+        name.HostType("");
+        Click("button 1");
+        Assert.Equal("1.1 My notecard", Find("Row0").GetComponentInChildren<Text>().text);
+        Notecard card = FavoritesManager.instance.entries.OfType<Notecard>().Single();
+        Assert.Contains("<baseName>My notecard</baseName>", File.ReadAllText(card.saveLocation));
+        Click("Delete"); Click("button 0");
+        Assert.False(File.Exists(card.saveLocation) || FavoritesManager.instance.entries.Contains(card));
     }
 }

@@ -77,7 +77,7 @@ public class JobQuizTests : IDisposable
         Assert.Equal("Find the bones", Text("Quizzes/Selection Quiz/Title"));
         Click("Quiz Back");
         Assert.True(Active("Home") && !Active("Quizzes/Quiz Results"));
-        Assert.Equal("1/2\n(50%)", Find("Skull quiz").transform.Find("Score").GetComponent<Text>().text);
+        Assert.Equal("1/2\n(50%)", Find("Skull quiz").transform.parent.Find("Score").GetComponent<Text>().text);
     }
 
     [Fact]
@@ -100,7 +100,7 @@ public class JobQuizTests : IDisposable
         Assert.Equal("50%", Text("Quizzes/Quiz Results/Percent"));
         Click("Quiz Back");
         Assert.Null(Find("Femur#~femur"));
-        Assert.Equal("1/2\n(50%)", Find("Find the bones").transform.Find("Score").GetComponent<Text>().text);
+        Assert.Equal("1/2\n(50%)", Find("Find the bones").transform.parent.Find("Score").GetComponent<Text>().text);
     }
 
     [Fact]
@@ -120,7 +120,7 @@ public class JobQuizTests : IDisposable
         Click("Checklist");
         Assert.Equal("1 of 3 checked (33%)", Text("Home/Checklist Panel/Checklist Total"));
         Assert.True(Find("Describe the parts of the knee joint.").GetComponentInParent<ToggleBase>().isOn);
-        Click("Cardiovascular System");
+        Click("2. Cardiovascular System");
         Assert.Equal(("Cardiovascular System checklist", "0 of 2 checked (0%)"), (Text("Home/Checklist Panel/Checklist Title"), Text("Home/Checklist Panel/Checklist Total")));
         Assert.NotNull(Find("2.3"));
     }

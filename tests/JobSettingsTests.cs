@@ -49,6 +49,9 @@ public class JobSettingsTests : IDisposable
     static string Text(string name) => Find(name).GetComponent<Text>().text;
     static RectTransform Rect(string name) => (RectTransform)Find(name).transform;
 
+    /// <summary>The home list's row showing the item.</summary>
+    static void Open(string item) => Click(Scene.gui.GetComponentsInChildren<AssetsScrollElement>().First(e => e.transform.Find("Name").GetComponent<Text>().text == item).name);
+
     static void Click(string name)
     {
         Assert.True(EventSystem.HostClick(Find(name)));
@@ -92,7 +95,7 @@ public class JobSettingsTests : IDisposable
             .AddInputField("Heart", "default_notecard_name").AddHyperlink("delete").HightlightButton().Localize().Build());
         Host.RunFrame();
         Assert.Equal(new[] { "Cancel", "OK" }, buttons);
-        Assert.Equal(("Rename notecard", "My notecard", "Delete", "Heart"), (Text("Dialog Title"), Text("Placeholder"), Text("Dialog Link"), Find("DialogInput").GetComponent<InputField>().text));
+        Assert.Equal(("Rename notecard", "My notecard", "Delete", "Heart"), (Text("Dialog Title"), Text("DialogInput/Placeholder"), Text("Dialog Link"), Find("DialogInput").GetComponent<InputField>().text));
         Color Of(string button, bool text) => text ? Find(button).GetComponentInChildren<Text>().color : Find(button).GetComponent<Image>().color;
         Assert.Equal((new Color(0.2f, 0.6f, 0.3f), Color.white, Color.white, Color.black), (Of("button 1", false), Of("button 1", true), Of("button 0", false), Of("button 0", true)));
         Click("Dialog Link");
@@ -178,18 +181,20 @@ public class JobSettingsTests : IDisposable
     [Fact]
     public void EachScreensTipShowsOnceAndTheIntroEndsInTheNewsletterDialog()
     {
-        OnboardingManager.instance.doReactiveOnboarding("ob_3dmodels");
+        Open("Skull");
         Assert.Equal("Tap a structure to select it. Drag to rotate, pinch to zoom.", Text("Tip"));
         Escape();
         Assert.False(Shown("Panel"));
-        OnboardingManager.instance.doReactiveOnboarding("ob_3dmodels");
+        Escape();
+        Open("Skull");
+        Assert.False(Shown("Panel"));
         OnboardingManager.instance.doReactiveOnboarding("ob_favorites");
         Assert.Equal("Saved views and notecards are kept in Favourites.", Text("Tip"));
 
         Start(1024, 768, 160, introShown: false);
         Assert.Equal("Welcome! Pick a course item to start.", Text("Tip"));
         Click("Next");
-        Assert.Equal(("Newsletter", "Email address", "Sign up"), (Text("Dialog Title"), Text("Placeholder"), Find("button 1").GetComponentInChildren<Text>().text));
+        Assert.Equal(("Newsletter", "Email address", "Sign up"), (Text("Dialog Title"), Text("DialogInput/Placeholder"), Find("button 1").GetComponentInChildren<Text>().text));
         Find("DialogInput").GetComponent<InputField>().HostType("me@example");
         Click("button 1");
         Assert.Equal("Please enter a valid email address.", Text("Dialog Error"));
@@ -204,7 +209,10 @@ public class JobSettingsTests : IDisposable
     {
         for (int i = 1; i <= 20; i++)
         {
-            RateRegisterDialogBox.IncrementRateCounter();
+            if (i == 10)
+                Open("Skull");
+            else
+                RateRegisterDialogBox.IncrementRateCounter();
             Host.RunFrame();
             Assert.Equal(i % 10 == 0, Shown("Dialog"));
             if (i % 10 == 0)
@@ -240,20 +248,21 @@ public class JobSettingsTests : IDisposable
         Start(w, h, dpi, introShown: true);
         Assert.Equal((scale, scale), (ScaleFactor.scale, Scene.gui.GetComponent<CanvasScaler>().scaleFactor));
         Assert.Equal(new Vector2(w, h) / scale, ScaleFactor.canvasSize);
-        // On phones the right bar takes the canvas height at Start, before the canvas scaler applies the new scale.
-        Assert.Equal(dpi > 200 ? h : 400, Rect("Right Bar").sizeDelta.y);
+        // On phones the viewer's right bar takes the canvas height at its Start, when the viewer first opens.
+        Open("Skull");
+        Assert.Equal(dpi > 200 ? ScaleFactor.canvasSize.y : 400, Rect("Right Bar").sizeDelta.y);
     }
 
     [Fact]
     public void TheCaretCollapsesAndExpandsTheLeftBarAndSplitScreenMovesTheBoxes()
     {
+        Program.QuickView(false, "{0|0|e|~000100}");
         Click("Left Bar Caret");
         Assert.Equal((-300f, true), (Rect("Left Bar").anchoredPosition.x, SlideshowToggleGroupManager.instance.ExpandedView));
         Click("Left Bar Caret");
         Assert.Equal((0f, false), (Rect("Left Bar").anchoredPosition.x, SlideshowToggleGroupManager.instance.ExpandedView));
-        Program.QuickView(false, "{0|0|e|~000100}");
         UserInput.Click(512, 550);
-        ViewerAnimator va = Find("Viewer Animator").GetComponent<ViewerAnimator>();
+        ViewerAnimator va = Scene.viewer.GetComponent<ViewerAnimator>();
         ScreenAspectManager.instance.splitScreenToggled.Invoke(true);
         Assert.Equal((-400f, -400f, false, false), (Rect("Content Box Frame").anchoredPosition.y, Rect("Landmark Box").anchoredPosition.y, va.landmarkContentBox.active, Shown("Visibility Buttons")));
         ScreenAspectManager.instance.splitScreenToggled.Invoke(false);
