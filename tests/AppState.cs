@@ -2,8 +2,8 @@ using System.Reflection;
 using UnityEngine;
 
 /// <summary>A restart of the program: the engine is reset, and the program's statics that outlive a scene (the back
-/// stack, the language and its listeners, the course's names and search index) are cleared as a new process would have them. The program's data folder is
-/// the given one (kept over a restart) or a new empty one.</summary>
+/// stack, the favourites edit mode, the checklist totals, the language and its listeners, the course's names and
+/// search index) are as a new process would have them. The data folder is the given one or a new empty one.</summary>
 static class AppState
 {
     public static void Restart(string dataFolder = null)
@@ -20,6 +20,9 @@ static class AppState
     public static void ClearStatics()
     {
         typeof(GUIMisc).GetField("overrideBackButtonFunctionality", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+        AssetsScrollElement.editModeEnabled = false;
+        foreach (string f in new[] { "m_totalChecklistItems", "m_totalCheckedItems" })
+            typeof(ChecklistContent).GetField(f, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, -1);
         foreach (string f in new[] { "m_CurrentLanguage", "m_Strings" })
             typeof(Localizer).GetField(f, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         var listeners = (System.Collections.Generic.List<UnityEngine.Events.UnityAction>)typeof(Localizer).GetField("listeners", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
