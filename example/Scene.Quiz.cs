@@ -16,6 +16,11 @@ public static partial class Scene
         QuizManager manager = quizzes.gameObject.AddComponent<QuizManager>();
 
         GameObject mc = QuizPanel("MC Quiz", quizzes, "quizMC");
+        // The section's quiz opened from the viewer's section-complete panel (its ToQuiz button) comes in on the quiz
+        // screen by its own key, with the same slide.
+        BasicUIAnimation fromViewer = mc.AddComponent<BasicUIAnimation>();
+        SceneKit.Set(fromViewer, "m_AnimatorKey", "quizFromViewer");
+        SceneKit.Set(fromViewer, "links", new System.Collections.Generic.List<UIAnimationLink> { mc.GetComponent<UIAnimationLinkBase>() });
         // The selection screen stays active when it slides out: its sub-manager reads its prompt when the quiz unloads.
         GameObject select = QuizPanel("Selection Quiz", quizzes, "quizNoBG");
         SceneKit.Set(select.GetComponent<BasicUIAnimation>(), "m_KeepActive", true);

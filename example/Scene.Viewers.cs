@@ -12,7 +12,6 @@ public static partial class Scene
         viewer.AddComponent<CanvasGroup>();
         var source = viewer.AddComponent<UIAnimationCopySource>();
         AnimatedBy(source, viewer, "", true, 1200, 0);
-        viewer.AddComponent<HiddenAfterWake>();
         ((RectTransform)viewer.transform).anchoredPosition = new Vector2(1200, 0);
         source.leftBarFader = Ui("Left Bar", viewer.transform, 0, 0, 300, 600, typeof(CanvasGroup), typeof(LayoutElement)).GetComponent<CanvasGroup>();
         source.backgroundFader = Ui("Background", viewer.transform, typeof(CanvasGroup)).GetComponent<CanvasGroup>();
@@ -28,7 +27,8 @@ public static partial class Scene
             var copy = ui.AddComponent<UIAnimationCopy>();
             SceneKit.Set(copy, "m_AnimatorKey", key);
             SceneKit.Set(copy, "animToCopy", source);
-            copy.startEnabled = true; // awake from the start, so each has its UIAnimationEvent when first shown
+            copy.startEnabled = true; // awake from the start, so each has its UIAnimationEvent when first shown, then hidden
+            ui.AddComponent<HiddenAfterWake>();
             SceneKit.Set(copy, "m_RefreshButtonStateWhenIn", key == "anatomyViewer");
             SceneKit.Set(copy, "m_MultiSelectButtonStateWhenIn", key == "anatomyViewer");
         }
@@ -111,18 +111,14 @@ public static partial class Scene
         SceneKit.Set(avm, "movieScreen", movie);
         SceneKit.UI<MoviePlayer>("MoviePlayer", viewer.transform);
 
-        // Bone views: the landmark box (name of the picked landmark) and its frame, and the femur's scene. The box
-        // follows selections while the landmark viewer shows.
-        var frame = Ui("Landmark Box", viewer.transform, 900, 0, 300, 200).AddComponent<ContentBoxAnimation>();
+        // The definition box follows selections in the 3D viewer; the landmark box (name of the picked landmark) in
+        // the bone views' landmark viewer. The femur's scene.
+        viewer.transform.Find("Content Box Frame").SetParent(viewer.transform.Find("AnatomyViewerUI"), false);
+        var frame = Ui("Landmark Box", viewer.transform.Find("LandmarkViewerUI"), 900, 0, 300, 200).AddComponent<ContentBoxAnimation>();
         AnimatedBy(frame, frame.gameObject, "landmarkContentBox", true, 0, -200);
         var marks = Ui("Landmark Box Content", frame.transform, typeof(LandmarkBoxManager)).GetComponent<LandmarkBoxManager>();
         SceneKit.Set(marks, "m_AnimatorKey", "landmarkBoxContent");
         marks.startEnabled = true;
-        marks.enabled = false;
-        var landmarkEvents = viewer.transform.Find("LandmarkViewerUI").GetComponent<UIAnimationEvent>();
-        landmarkEvents.delegates = new System.Collections.Generic.List<UIAnimationEvent.Entry> { new UIAnimationEvent.Entry { eventID = UIAnimationEvent.Type.EnterStart }, new UIAnimationEvent.Entry { eventID = UIAnimationEvent.Type.ExitEnd } };
-        landmarkEvents.delegates[0].callback.AddPersistentListener(marks, "set_enabled", true);
-        landmarkEvents.delegates[1].callback.AddPersistentListener(marks, "set_enabled", false);
         SceneKit.Set(marks, "title", Label("Title", marks.transform));
         SceneKit.Set(marks, "latin", Label("Latin", marks.transform));
         SceneKit.Set(marks, "soundButton", Ui("Sound", marks.transform, typeof(Button)).GetComponent<Button>());
@@ -147,6 +143,8 @@ public static partial class Scene
 
         // Right bar: the notecard tools fill it (Scene.Notecards.cs).
         SceneKit.Set(avm, "rightBar", Ui("Right Bar", viewer.transform, typeof(LayoutElement)).GetComponent<LayoutElement>());
+        // hidden after its copies, which hide themselves first
+        viewer.AddComponent<HiddenAfterWake>();
     }
 }
 

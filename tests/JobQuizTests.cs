@@ -51,6 +51,18 @@ public class JobQuizTests : IDisposable
     static Color Colour(string answer) => Find(answer).GetComponent<ToggleBase>().targetGraphic.color;
 
     [Fact]
+    public void TheSectionCompletePanelOpensTheSectionsQuizFromTheViewer()
+    {
+        Click("Bones of the skull");
+        Click("NextButton");
+        Click("ToQuiz");
+        Assert.True(Active("Quizzes/MC Quiz") && !Scene.viewer.activeSelf);
+        Assert.Equal(("Skull quiz", "Which bone forms the lower jaw?"), (Text("Quizzes/MC Quiz/Title"), Text("Quizzes/MC Quiz/Prompt")));
+        Click("Quiz Back");
+        Assert.True(Active("Home") && !Active("Quizzes/MC Quiz"));
+    }
+
+    [Fact]
     public void AMultipleChoiceQuizFromTheListScoresShowsResultsSavesTheScoreAndGoesOn()
     {
         Click("Quizzes");

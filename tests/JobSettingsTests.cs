@@ -264,8 +264,8 @@ public class JobSettingsTests : IDisposable
         UserInput.Click(512, 550);
         ViewerAnimator va = Scene.viewer.GetComponent<ViewerAnimator>();
         ScreenAspectManager.instance.splitScreenToggled.Invoke(true);
-        Assert.Equal((-400f, -400f, false, false), (Rect("Content Box Frame").anchoredPosition.y, Rect("Landmark Box").anchoredPosition.y, va.landmarkContentBox.active, Shown("Visibility Buttons")));
+        Assert.Equal((-400f, -400f, false, false), (Rect("Content Box Frame").anchoredPosition.y, ((RectTransform)va.landmarkContentBox.transform).anchoredPosition.y, va.landmarkContentBox.active, Shown("Visibility Buttons")));
         ScreenAspectManager.instance.splitScreenToggled.Invoke(false);
-        Assert.Equal((0f, 0f, true, true), (Rect("Content Box Frame").anchoredPosition.y, Rect("Landmark Box").anchoredPosition.y, va.landmarkContentBox.active, Shown("Visibility Buttons")));
+        Assert.Equal((0f, 0f, true, true), (Rect("Content Box Frame").anchoredPosition.y, ((RectTransform)va.landmarkContentBox.transform).anchoredPosition.y, va.landmarkContentBox.active, Shown("Visibility Buttons")));
     }
 }

@@ -43,6 +43,7 @@ public class JobVisibilityTests : IDisposable
     // The language as a saved setting sets it at the start (SetLanguage would also refresh the views open).
     static void Language(string code) => Localizer.SetLanguage(code);
     static string Text(string name) => UI(name).GetComponent<Text>().text;
+    static string Box(string name) => Scene.gui.GetComponentInChildren<ContentBoxManager>(true).transform.Find(name).GetComponent<Text>().text;
 
     [Fact]
     public void TheToolbarFadesHidesAndShowsTheSelection()
@@ -138,11 +139,11 @@ public class JobVisibilityTests : IDisposable
     {
         Program.QuickView(false, ShowAll);
         ClickPart("000201");
-        Assert.Equal(("Left ribs", "Costae", "One of the twelve pairs of ribs."), (Text("Title"), Text("Latin"), Text("Definition Text")));
+        Assert.Equal(("Left ribs", "Costae", "One of the twelve pairs of ribs."), (Box("Title"), Text("Latin"), Text("Definition Text")));
         Click("Breadcrumb");
         Assert.Equal(new[] { "Ribs", "Left ribs" }, UI("Crumbs").GetComponentsInChildren<Text>().Select(t => t.text));
         Click("Crumb(Clone)");
-        Assert.Equal(("Ribs", "Ribs"), (Text("Title"), UI("Crumbs").GetComponentsInChildren<Text>().Single().text));
+        Assert.Equal(("Ribs", "Ribs"), (Box("Title"), UI("Crumbs").GetComponentsInChildren<Text>().Single().text));
         Language("de");
         ClickPart("000100");
         Assert.Equal("Der Schädel schützt das Gehirn.\nEr besteht aus 22 Knochen.", Text("Definition Text"));
