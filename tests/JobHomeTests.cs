@@ -207,6 +207,17 @@ public class JobHomeTests : IDisposable
     }
 
     [Fact]
+    public void ALandmarkLinkSelectsTheLandmarkZoomsTheCameraToItAndNamesItInTheLandmarkBox()
+    {
+        Open("Femur");
+        float far = ObjectInspectionCamera.instance.distance;
+        Click("Head");
+        Assert.Equal("Head", Find("Landmark Box Content").transform.Find("Title").GetComponent<Text>().text);
+        Assert.Equal((10f, 20f), (ObjectInspectionCamera.instance.x, ObjectInspectionCamera.instance.y));
+        Assert.True(ObjectInspectionCamera.instance.distance < far);
+    }
+
+    [Fact]
     public void BackHomeAfterSteppingIntoAnEarlierUnitTheListHighlightsThatUnit()
     {
         Click("2. Cardiovascular System");
