@@ -57,15 +57,11 @@ public static partial class Scene
         SceneKit.Set(bannerAnim, "animationTime", 0.3f);
         SceneKit.Set(bannerAnim, "waitTime", 1f);
 
-        // The favourites tab and its edit button, where the home list's part has built the list.
-        if (gui.GetComponentInChildren<AssetsScroll>(true) is AssetsScroll list)
-        {
-            ToggleBase edit = Fill<ToggleBase>(list, "favoriteEditButton", null);
-            edit.onValueChanged.AddPersistentListener(list, "ToggleFavoritesEditMode");
-            if (edit.GetComponentInChildren<LocalizedText>(true) == null)
-                SceneKit.UI<LocalizedText>("Edit Label", edit.transform).text = "edit";
-            Fill<ToggleBase>(list.GetComponent<SetAssetScrollTarget>(), "m_FavoriteToggle", null).onValueChanged.AddPersistentListener(list, "ResetElementsWithFavorite");
-        }
+        // The favourites tab and the edit button of the home list.
+        AssetsScroll list = gui.GetComponentInChildren<AssetsScroll>(true);
+        ToggleBase edit = Fill<ToggleBase>(list, "favoriteEditButton", null);
+        edit.onValueChanged.AddPersistentListener(list, "ToggleFavoritesEditMode");
+        SceneKit.UI<LocalizedText>("Edit Label", edit.transform).text = "edit";
 
         // The notecard viewer wakes outside its panel (the animator hides panels before they wake).
         NotecardViewer cardViewer = SceneKit.UI<NotecardViewer>("Notecard Viewer", gui.transform);

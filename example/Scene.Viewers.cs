@@ -16,9 +16,9 @@ public static partial class Scene
         source.leftBarFader = Ui("Left Bar", viewer.transform, 0, 0, 300, 600, typeof(CanvasGroup), typeof(LayoutElement)).GetComponent<CanvasGroup>();
         source.backgroundFader = Ui("Background", viewer.transform, typeof(CanvasGroup)).GetComponent<CanvasGroup>();
         source.backgroundFader.gameObject.SetActive(false);
-        source.refreshButton = Ui("RefreshButton", viewer.transform, typeof(Button)).GetComponent<Button>();
+        // the visibility toolbar's refresh button and multi-select switch
+        source.refreshButton = viewer.transform.Find("Refresh").GetComponent<Button>();
         source.notesButtons = new Selectable[0];
-        // the visibility toolbar's multi-select switch
         var multi = viewer.GetComponentInChildren<VisibilityButtons>(true).transform.Find("Multi Select").GetComponent<ColorAndSpriteToggle>();
         source.multiSelectButton = multi;
         foreach (string key in new[] { "anatomyViewer", "landmarkViewer", "imageViewer", "movieViewer" })
