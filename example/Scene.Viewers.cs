@@ -1,6 +1,7 @@
 // The viewer: AssetViewerManager on the "Viewer" panel (UIAnimationCopySource) with one UIAnimationCopy per kind of
 // item (anatomyViewer, landmarkViewer, imageViewer, movieViewer), the left bar (title, description, links), the image
-// view, the slide strip, the movie screen, prev/next and the section-complete panel.
+// view, the slide strip, the movie screen, prev/next, the section-complete panel, the landmark box and the right bar
+// (filled by the notecard tools). The visibility toolbar and the definition box (Scene.Visibility.cs) join it here.
 using UnityEngine;
 using UnityEngine.UI;
 
