@@ -27,15 +27,13 @@ public class JobNotecardsTests : IDisposable
         Assert.DoesNotContain(log, l => l.StartsWith("Exception") || l.StartsWith("Error"));
     }
 
-    /// <summary>Starts the example; the favourites load as the home list does when it wakes (AssetsScroll.Awake).</summary>
+    /// <summary>Starts the example (the home list loads the favourites when it wakes).</summary>
     void Start()
     {
         AppState.Restart(data);
         Localizer.SetLanguage("en");
         Scene.Build();
         Host.RunFrames(3);
-        FavoritesManager.instance.LoadFromDisk();
-        FavoritesManager.instance.ConvertAllOldViewsAndNotecards();
     }
 
     static GameObject Find(string name) => Scene.gui.GetComponentsInChildren<Transform>().First(t => t.name == name).gameObject;
