@@ -65,12 +65,12 @@ public class RulesData
         Assert.Equal(2, data.systemCount);
         Assert.Equal(4, data.sectionCount);
         Assert.Equal(13, course.Count); // 2 system and 4 section headers, 7 chapters
-        Assert.Equal(9, quizzes.Count); // the same headers, 3 quizzes
+        Assert.Equal(10, quizzes.Count); // the same headers, 4 quizzes
 
         Assert.Equal(7, data.GetSystem(DataLoader.Orderings.Course, 1));
-        Assert.Equal(5, data.GetSystem(DataLoader.Orderings.Quiz, 1));
+        Assert.Equal(6, data.GetSystem(DataLoader.Orderings.Quiz, 1));
         Assert.Equal(11, data.GetSection(DataLoader.Orderings.Course, 3));
-        Assert.Equal(8, data.GetSection(DataLoader.Orderings.Quiz, 3));
+        Assert.Equal(9, data.GetSection(DataLoader.Orderings.Quiz, 3));
         Assert.Equal(2, data.GetSectionMap(1));
         Assert.Equal(new[] { "Heart", "Vessels" }, data.GetSectionHeadersForSystem(1).Select(h => h.name));
 
@@ -83,10 +83,11 @@ public class RulesData
         var limbQuiz = data.GetAssetByID<Quiz>(DataLoader.Orderings.Quiz, "q_limb");
         Assert.IsType<SelectionQuiz>(limbQuiz);
         Assert.Equal("1.2", limbQuiz.numberID); // quizzes are counted on their own
-        Assert.Equal(limbQuiz.index, data.GetAssetByID<Chapter>(DataLoader.Orderings.Course, "knee").lastInSection);
+        var lastQuiz = data.GetAssetByID<Quiz>(DataLoader.Orderings.Quiz, "q_limb_mc");
+        Assert.Equal(lastQuiz.index, data.GetAssetByID<Chapter>(DataLoader.Orderings.Course, "knee").lastInSection); // the section's last quiz
         Assert.Equal(-1, data.GetAssetByID<Chapter>(DataLoader.Orderings.Course, "arteries").lastInSection); // no quiz
-        Assert.True(limbQuiz.lastInSystem);
-        Assert.False(data.GetAssetByID<Quiz>(DataLoader.Orderings.Quiz, "q_skull").lastInSystem);
+        Assert.True(lastQuiz.lastInSystem);
+        Assert.False(limbQuiz.lastInSystem);
 
         try
         {
