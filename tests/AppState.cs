@@ -1,5 +1,8 @@
+using System;
+using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
+using Xunit;
 
 /// <summary>A restart of the program: the engine is reset, and the program's statics that outlive a scene (the back
 /// stack, the favourites edit mode, the checklist totals, the language and its listeners, the course's names and
@@ -32,5 +35,26 @@ static class AppState
         var course = (UnityEngine.Events.UnityAction)System.Delegate.CreateDelegate(typeof(UnityEngine.Events.UnityAction), DataLoader.instance, "OnLanguageChange");
         if (!listeners.Contains(course))
             listeners.Insert(0, course);
+    }
+}
+
+/// <summary>A test in the example's scene: the program restarted, the scene built and started; by the end nothing has
+/// logged an exception or an error.</summary>
+public abstract class SceneTest : IDisposable
+{
+    protected readonly List<string> log = new List<string>();
+
+    protected SceneTest()
+    {
+        AppState.Restart();
+        Host.log += log.Add;
+        Scene.Build();
+        Host.RunFrames(3);
+    }
+
+    public virtual void Dispose()
+    {
+        Host.log -= log.Add;
+        Assert.DoesNotContain(log, l => l.StartsWith("Exception") || l.StartsWith("Error"));
     }
 }

@@ -7,24 +7,9 @@ using Xunit;
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 /// <summary>The start and the body viewer, in the example's scene, driven by the user's input.</summary>
-public class BodyViewerTests : IDisposable
+public class BodyViewerTests : SceneTest
 {
     const string ShowAll = "{0|0|e|~000100}{0|0|e|@~000500}{0|0|e|~000200}{0|0|e|~000300}{0|0|e|~000400}";
-    readonly List<string> log = new List<string>();
-
-    public BodyViewerTests()
-    {
-        AppState.Restart();
-        Host.log += log.Add;
-        Scene.Build();
-        Host.RunFrames(3);
-    }
-
-    public void Dispose()
-    {
-        Host.log -= log.Add;
-        Assert.DoesNotContain(log, l => l.StartsWith("Exception") || l.StartsWith("Error"));
-    }
 
     static ObjectInspectionCamera Cam => ObjectInspectionCamera.instance;
     static GameObject Part(string id) => (GameObject)SystemLoader.instance.activeStructures[id];

@@ -7,25 +7,8 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>The home course list and opening each kind of item, in the example's scene, by the user's clicks.</summary>
-public class JobHomeTests : IDisposable
+public class JobHomeTests : SceneTest
 {
-    readonly List<string> log = new List<string>();
-
-    public JobHomeTests()
-    {
-        // A fresh data folder: no saved cards, and the rate counter (a dialog every tenth opening) starts at 0.
-        AppState.Restart();
-        Host.log += log.Add;
-        Scene.Build();
-        Host.RunFrames(3);
-    }
-
-    public void Dispose()
-    {
-        Host.log -= log.Add;
-        Assert.DoesNotContain(log, l => l.StartsWith("Exception") || l.StartsWith("Error"));
-    }
-
     static IEnumerable<Transform> Active => Scene.gui.GetComponentsInChildren<Transform>();
     static GameObject Find(string nameOrText) => Active.First(t => t.name == nameOrText || t.GetComponent<Text>()?.text == nameOrText).gameObject;
     static T Find<T>(string name) where T : Component => Find(name).GetComponent<T>();

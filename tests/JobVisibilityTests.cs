@@ -7,26 +7,9 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>The visibility toolbar, timelines, the definition box with its breadcrumb, and pronunciation.</summary>
-public class JobVisibilityTests : IDisposable
+public class JobVisibilityTests : SceneTest
 {
     const string ShowAll = "{0|0|e|~000100}{0|0|t|@~000500}{0|0|e|~000200}{0|0|e|~000300}";
-    readonly List<string> log = new List<string>();
-
-    public JobVisibilityTests()
-    {
-        AppState.Restart();
-        Host.log += log.Add;
-        Language("en");
-        Scene.Build();
-        Host.RunFrames(3);
-    }
-
-    public void Dispose()
-    {
-        Host.log -= log.Add;
-        Language("en");
-        Assert.DoesNotContain(log, l => l.StartsWith("Exception") || l.StartsWith("Error"));
-    }
 
     static SelectionFunctions Sel => SelectionFunctions.instance;
     static GameObject Part(string id) => (GameObject)SystemLoader.instance.activeStructures[id];
