@@ -24,7 +24,6 @@ public class JobVisibilityTests : SceneTest
         UserInput.Click(p.x, p.y);
     }
     // The language as a saved setting sets it at the start (SetLanguage would also refresh the views open).
-    static void Language(string code) => Localizer.SetLanguage(code);
     static string Text(string name) => UI(name).GetComponent<Text>().text;
     static string Box(string name) => Scene.gui.GetComponentInChildren<ContentBoxManager>(true).transform.Find(name).GetComponent<Text>().text;
 
@@ -127,7 +126,7 @@ public class JobVisibilityTests : SceneTest
         Assert.Equal(new[] { "Ribs", "Left ribs" }, UI("Crumbs").GetComponentsInChildren<Text>().Select(t => t.text));
         Click("Crumb(Clone)");
         Assert.Equal(("Ribs", "Ribs"), (Box("Title"), UI("Crumbs").GetComponentsInChildren<Text>().Single().text));
-        Language("de");
+        Localizer.SetLanguage("de");
         ClickPart("000100");
         Assert.Equal("Der Schädel schützt das Gehirn.\nEr besteht aus 22 Knochen.", Text("Definition Text"));
     }
