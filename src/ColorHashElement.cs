@@ -3,17 +3,9 @@ using UnityEngine;
 /// <summary>
 /// A ColorManager entry: the structure a picking colour stands for.
 /// </summary>
-public class ColorHashElement
+public class ColorHashElement : BodyStructure
 {
-    private GameObject obj;
-
-    public ColorHashElement(GameObject obj)
+    public ColorHashElement(GameObject obj) : base(obj)
     {
-        this.obj = obj;
-    }
-
-    public static explicit operator GameObject(ColorHashElement element)
-    {
-        return element == null ? null : element.obj;
     }
 }
