@@ -9,7 +9,7 @@ using UnityEngine.UI;
 public static class Program
 {
     const string Help = "Commands: press|move|release X Y, click X Y, dblclick X Y, rdrag X1 Y1 X2 Y2, wheel D, touch on|off, "
-        + "ui NAME|TEXT, drag DX DY NAME, lang CODE, key KEY, type NAME TEXT, qv [male] TIMELINE, select ID|off ID|parent, frames N, size W H, split on|off, rect NAME, show, state, help, quit. "
+        + "ui NAME|TEXT, drag DX DY NAME, lang CODE, key KEY, type NAME TEXT, select ID|off ID|parent, frames N, size W H, split on|off, rect NAME, show, state, help, quit. "
         + "Start with W H DPI to run on another screen (e.g. 1334 750 326 for a phone)";
 
     public static void Main(string[] args)
@@ -94,27 +94,9 @@ public static class Program
                     s.SelectObjectByID(w[1], true);
                 Host.RunFrames(2);
                 break;
-            case "qv":
-                bool male = w.Length > 1 && w[1] == "male";
-                QuickView(male, rest(male ? 2 : 1));
-                break;
             default: return false;
         }
         return true;
-    }
-
-    /// <summary>
-    /// What opening a standard view does for the body (StandardView.Execute, View.LoadQV, Chapter's transition): the
-    /// selection strategy, the male or female body, the view's timeline, and the 3D viewer shown; for any timeline.
-    /// </summary>
-    public static void QuickView(bool male, string timeline)
-    {
-        if (!Scene.viewer.activeInHierarchy)
-            UIAnimator.instance.AnimateTransition("home", "anatomyViewer");
-        SelectionFunctions.instance.activeSelectionStrategy = new BasicModelSelection();
-        Main_VB.instance.SetCullingMask(male ? "MaleLayer" : "FemaleLayer");
-        TimelineManagerFunctions.instance.StartInitTimeline(timeline);
-        Host.RunFrames(45);
     }
 
     static GameObject FindActive(string name)

@@ -496,8 +496,6 @@ public class AssetViewerManager : MonoBehaviourSingleton<AssetViewerManager>
 	}
 
 	private void OnLanguageChange() {
-		// Before any item is opened there is nothing to reload.
-		if(currAsset == null) return;
 		assetName = currAsset.name;
 
 		// The selected link's sibling index is remembered because the links are destroyed and

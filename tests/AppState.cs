@@ -1,7 +1,10 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
 using Xunit;
 
 /// <summary>A restart of the program: the engine is reset, and the program's statics that outlive a scene (the back
@@ -50,6 +53,23 @@ public abstract class SceneTest : IDisposable
         Host.log += log.Add;
         Scene.Build();
         Host.RunFrames(3);
+    }
+
+    /// <summary>Opens the female (or male) body from the home list as the user does: the unit, the section, the row;
+    /// then closes the first-time tip.</summary>
+    protected static void OpenBody(bool male = false)
+    {
+        Tap(t => t.GetComponent<Text>()?.text == "2. Cardiovascular System");
+        Tap(t => t.GetComponent<Text>()?.text == "Whole body");
+        Tap(t => t.GetComponent<AssetsScrollElement>() && t.Find("Name").GetComponent<Text>().text == (male ? "Male body" : "Female body"));
+        if (Scene.onboarding.transform.Find("Panel").gameObject.activeSelf)
+            Tap(t => t.name == "Next");
+    }
+
+    static void Tap(Func<Transform, bool> what)
+    {
+        Assert.True(EventSystem.HostClick(Scene.gui.GetComponentsInChildren<Transform>().First(what).gameObject));
+        Host.RunFrames(40);
     }
 
     public virtual void Dispose()

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -9,8 +10,6 @@ using Xunit;
 /// <summary>The start and the body viewer, in the example's scene, driven by the user's input.</summary>
 public class BodyViewerTests : SceneTest
 {
-    const string ShowAll = "{0|0|e|~000100}{0|0|e|@~000500}{0|0|e|~000200}{0|0|e|~000300}{0|0|e|~000400}";
-
     static ObjectInspectionCamera Cam => ObjectInspectionCamera.instance;
     static GameObject Part(string id) => (GameObject)SystemLoader.instance.activeStructures[id];
     static Vector3 At(string id) => Main_VB.instance.mainCamera.WorldToScreenPoint(Part(id).GetComponent<Renderer>().bounds.center);
@@ -42,7 +41,7 @@ public class BodyViewerTests : SceneTest
     [Fact]
     public void AClickSelectsAPartASecondDeselectsItAndEmptySpaceDeselectsAll()
     {
-        Program.QuickView(false, ShowAll);
+        OpenBody();
         var ids = new List<string>();
         var states = new List<bool>();
         SelectionFunctions.instance.onSelectWithID.AddListener(ids.Add);
@@ -64,7 +63,7 @@ public class BodyViewerTests : SceneTest
     [Fact]
     public void ALeftDragOrbitsARightDragOrPanModePansTheWheelZoomsAndNoneSelects()
     {
-        Program.QuickView(false, ShowAll);
+        OpenBody();
         Vector3 p = At("000100");
         UserInput.Press(p.x, p.y);
         UserInput.Move(p.x + 100, p.y);
@@ -93,7 +92,7 @@ public class BodyViewerTests : SceneTest
     [Fact]
     public void ADoubleClickSelectsThePartAndTheCameraStepsToFrameIt()
     {
-        Program.QuickView(false, ShowAll);
+        OpenBody();
         Vector3 p = At("000100");
         UserInput.Press(p.x, p.y, 1);
         UserInput.Release(p.x, p.y, 2);
@@ -110,19 +109,20 @@ public class BodyViewerTests : SceneTest
     [Fact]
     public void ClicksFurtherApartThanTheDoubleClickWindowAreTwoClicks()
     {
-        Program.QuickView(false, ShowAll);
+        OpenBody();
+        float distance = Cam.distance;
         Vector3 p = At("000100");
         UserInput.Press(p.x, p.y, 1);
         UserInput.Release(p.x, p.y, 22);
         UserInput.Press(p.x, p.y, 1);
         UserInput.Release(p.x, p.y, 30);
-        Assert.Equal((10f, Layer("Default")), (Cam.distance, Part("000100").layer));
+        Assert.Equal((distance, Layer("Default")), (Cam.distance, Part("000100").layer));
     }
 
     [Fact]
     public void ScriptedMovesJumpAtOnceOrStepToTheTargetAndReportTheEnd()
     {
-        Program.QuickView(false, ShowAll);
+        OpenBody();
         int ended = 0;
         CameraFunctions.instance.onCameraAnimationEnded.AddListener(() => ended++);
         CameraFunctions.instance.CameraMove("1,2,3,90,10,5,0", true);
@@ -140,11 +140,12 @@ public class BodyViewerTests : SceneTest
     [Fact]
     public void TheCullingMaskShowsOneBodysPartsAndOnlyThoseArePicked()
     {
-        Program.QuickView(false, ShowAll);
+        OpenBody();
         Vector3 p = At("000300");
         UserInput.Click(p.x, p.y);
         Assert.Equal(Layer("SelectedLayer"), Part("000300").layer);
-        Program.QuickView(true, ShowAll);
+        Assert.True(EventSystem.HostClick(Scene.gui.GetComponentsInChildren<Transform>().First(t => t.name == "NextButton").gameObject));
+        Host.RunFrames(40);
         UserInput.Click(p.x, p.y);
         Assert.Equal((Layer("SelectedLayer"), Layer("FemaleLayer")), (Part("000400").layer, Part("000300").layer));
         Assert.True(Main_VB.instance.CheckCullingMask("MaleLayer") && !Main_VB.instance.CheckCullingMask("FemaleLayer"));

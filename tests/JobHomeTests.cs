@@ -42,7 +42,7 @@ public class JobHomeTests : SceneTest
         Assert.Equal(7, Find("AssetsContent").transform.childCount);
         Click("2. Cardiovascular System");
         Assert.Contains("Cardiovascular System", Rows);
-        Assert.Equal(new[] { "Heart", "Vessels" }, Find("SectionsContent").GetComponentsInChildren<Text>().Select(t => t.text));
+        Assert.Equal(new[] { "Heart", "Vessels", "Whole body" }, Find("SectionsContent").GetComponentsInChildren<Text>().Select(t => t.text));
         Click("Vessels");
         Assert.Contains("Major arteries", Rows);
         Assert.Equal(7, Find("AssetsContent").transform.childCount);
@@ -151,7 +151,7 @@ public class JobHomeTests : SceneTest
         Localizer.SetLanguage("de");
         Host.RunFrames(5);
         Assert.Contains("Herz-Kreislauf-System", Rows);
-        Assert.Equal(new[] { "Herz", "Gefäße" }, Find("SectionsContent").GetComponentsInChildren<Text>().Select(t => t.text));
+        Assert.Equal(new[] { "Herz", "Gefäße", "Ganzer Körper" }, Find("SectionsContent").GetComponentsInChildren<Text>().Select(t => t.text));
         Open("Herz");
         Assert.Equal("Linke Herzkammer", Find<Text>("Link(Clone)").text);
         Localizer.SetLanguage("en");
@@ -211,19 +211,5 @@ public class JobHomeTests : SceneTest
         Back();
         Assert.True(Find("1. Skeletal System").GetComponentInParent<ToggleBase>().isOn);
         Assert.Contains("Femur", Rows);
-    }
-
-    [Fact]
-    public void DataLoaderIndexesUnitsSectionsAndQuizzesByRow()
-    {
-        DataLoader data = DataLoader.instance;
-        List<AssetList.AssetListObject> course = data.GetTopics(DataLoader.Orderings.Course);
-        Assert.Equal((0, 7), (data.GetSystem(DataLoader.Orderings.Course, 0), data.GetSystem(DataLoader.Orderings.Course, 1)));
-        Assert.Equal(new[] { 1, 4, 8, 11 }, Enumerable.Range(0, data.sectionCount).Select(i => data.GetSection(DataLoader.Orderings.Course, i)));
-        Assert.Equal(2, data.GetSectionMap(1));
-        var skull = (AssetList.Chapter)course[3];
-        Assert.Equal((3, 2), (skull.index, skull.lastInSection));
-        Assert.Equal("Skull quiz", data.GetTopics(DataLoader.Orderings.Quiz)[skull.lastInSection].name);
-        Assert.Equal(-1, ((AssetList.Chapter)course[12]).lastInSection);
     }
 }

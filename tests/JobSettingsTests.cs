@@ -256,12 +256,12 @@ public class JobSettingsTests : IDisposable
     [Fact]
     public void TheCaretCollapsesAndExpandsTheLeftBarAndSplitScreenMovesTheBoxes()
     {
-        Program.QuickView(false, "{0|0|e|~000100}");
+        Open("Skull");
         Click("Left Bar Caret");
         Assert.Equal((-300f, true), (Rect("Left Bar").anchoredPosition.x, SlideshowToggleGroupManager.instance.ExpandedView));
         Click("Left Bar Caret");
         Assert.Equal((0f, false), (Rect("Left Bar").anchoredPosition.x, SlideshowToggleGroupManager.instance.ExpandedView));
-        UserInput.Click(512, 550);
+        UserInput.Click(512, 384);
         ViewerAnimator va = Scene.viewer.GetComponent<ViewerAnimator>();
         ScreenAspectManager.instance.splitScreenToggled.Invoke(true);
         Assert.Equal((-400f, -400f, false, false), (Rect("Content Box Frame").anchoredPosition.y, ((RectTransform)va.landmarkContentBox.transform).anchoredPosition.y, va.landmarkContentBox.active, Shown("Visibility Buttons")));

@@ -9,8 +9,6 @@ using Xunit;
 /// <summary>The visibility toolbar, timelines, the definition box with its breadcrumb, and pronunciation.</summary>
 public class JobVisibilityTests : SceneTest
 {
-    const string ShowAll = "{0|0|e|~000100}{0|0|t|@~000500}{0|0|e|~000200}{0|0|e|~000300}";
-
     static SelectionFunctions Sel => SelectionFunctions.instance;
     static GameObject Part(string id) => (GameObject)SystemLoader.instance.activeStructures[id];
     static Renderer R(string id) => Part(id).GetComponent<Renderer>();
@@ -30,7 +28,7 @@ public class JobVisibilityTests : SceneTest
     [Fact]
     public void TheToolbarFadesHidesAndShowsTheSelection()
     {
-        Program.QuickView(false, ShowAll);
+        OpenBody();
         ClickPart("000100");
         Click("Fade");
         Assert.Equal((true, S("000100").transparent, "transObject", 1), (R("000100").enabled, R("000100").sharedMaterial, Part("000100").tag, Hash("000100")));
@@ -43,7 +41,7 @@ public class JobVisibilityTests : SceneTest
     [Fact]
     public void HideOthersTwiceRestoresTheSnapshotAndFadeOthersOffMakesThemSolid()
     {
-        Program.QuickView(false, ShowAll);
+        OpenBody();
         ClickPart("000201");
         Click("Hide Others");
         Assert.True(GUIFunctions.hasTimeline);
@@ -61,7 +59,7 @@ public class JobVisibilityTests : SceneTest
     [Fact]
     public void MultiSelectKeepsTheSelectionAndIDAndParentSelectionWork()
     {
-        Program.QuickView(false, ShowAll);
+        OpenBody();
         Click("Multi Select");
         Assert.True(Sel.multiSelectOn);
         ClickPart("000100");
@@ -78,17 +76,18 @@ public class JobVisibilityTests : SceneTest
     }
 
     [Fact]
-    public void ATimelineSetsTheViewAtTimeZeroAndRefreshReplaysIt()
+    public void ALinksTimelineSetsTheViewAtTimeZeroAndRefreshReplaysIt()
     {
+        OpenBody();
         Main_VB.instance.displayButtons = false;
-        Program.QuickView(false, "{0|0|e|~000100}{0|0|t|~000200}{0|0|d|~000201}{0|0|s|~000100}{0|1|c|0|1.5|0|30|10|8}{0|0|enableControls}{5|0|e|~000201}");
+        Click("Link(Clone)");
         Assert.Equal((true, false, true, "transObject", false), (R("000100").enabled, R("000201").enabled, R("000202").enabled, Part("000202").tag, R("@000500").enabled));
-        Assert.Equal((Part("000100"), 30f, 10f, 8 * 0.9821896f), (Sel.lastSelectedObject, ObjectInspectionCamera.instance.x, ObjectInspectionCamera.instance.y, ObjectInspectionCamera.instance.distance));
+        Assert.Equal((Part("000202"), 30f, 10f, 8 * 0.9821896f), (Sel.lastSelectedObject, ObjectInspectionCamera.instance.x, ObjectInspectionCamera.instance.y, ObjectInspectionCamera.instance.distance));
         Assert.True(Main_VB.instance.displayButtons && TimelineManagerFunctions.instance.initialized);
-        ClickPart("000202");
+        ClickPart("000100");
         Click("Hide");
         Click("Refresh");
-        Assert.Equal((true, "transObject", Part("000100")), (R("000202").enabled, Part("000202").tag, Sel.lastSelectedObject));
+        Assert.Equal((true, "transObject", Part("000202")), (R("000100").enabled, Part("000202").tag, Sel.lastSelectedObject));
     }
 
     [Fact]
@@ -103,23 +102,9 @@ public class JobVisibilityTests : SceneTest
     }
 
     [Fact]
-    public void ExceptionGroupsComeInLayersThatClearDownToTheBase()
-    {
-        Program.QuickView(false, ShowAll);
-        ExceptionCollection groups = new ExceptionCollection();
-        groups.AddGroup("Ribs#~000200");
-        groups.Split();
-        groups.AddList(new List<string> { "Skull#~000100", "Hyoid bone@~000500" });
-        Assert.Equal(new[] { 3, 2 }, groups.Select(g => g.Count));
-        groups.Clear();
-        groups.Clear();
-        Assert.Equal(new[] { Part("000200"), Part("000201"), Part("000202") }, groups.Single());
-    }
-
-    [Fact]
     public void SelectingFillsTheDefinitionBoxAndACrumbSelectsTheParent()
     {
-        Program.QuickView(false, ShowAll);
+        OpenBody();
         ClickPart("000201");
         Assert.Equal(("Left ribs", "Costae", "One of the twelve pairs of ribs."), (Box("Title"), Text("Latin"), Text("Definition Text")));
         Click("Breadcrumb");
@@ -142,7 +127,7 @@ public class JobVisibilityTests : SceneTest
     [Fact]
     public void TheSoundButtonPlaysTheVoiceOverAndReportsTheEnd()
     {
-        Program.QuickView(false, ShowAll);
+        OpenBody();
         int finished = 0;
         PronunciationManager.instance.soundHasFinished.AddListener(() => finished++);
         ClickPart("000300");

@@ -63,16 +63,16 @@ public class RulesData
         List<AssetListObject> course = data.GetTopics(DataLoader.Orderings.Course);
         List<AssetListObject> quizzes = data.GetTopics(DataLoader.Orderings.Quiz);
         Assert.Equal(2, data.systemCount);
-        Assert.Equal(4, data.sectionCount);
-        Assert.Equal(13, course.Count); // 2 system and 4 section headers, 7 chapters
-        Assert.Equal(10, quizzes.Count); // the same headers, 4 quizzes
+        Assert.Equal(5, data.sectionCount);
+        Assert.Equal(16, course.Count); // 2 system and 5 section headers, 9 chapters
+        Assert.Equal(11, quizzes.Count); // the same headers, 4 quizzes
 
         Assert.Equal(7, data.GetSystem(DataLoader.Orderings.Course, 1));
         Assert.Equal(6, data.GetSystem(DataLoader.Orderings.Quiz, 1));
         Assert.Equal(11, data.GetSection(DataLoader.Orderings.Course, 3));
         Assert.Equal(9, data.GetSection(DataLoader.Orderings.Quiz, 3));
         Assert.Equal(2, data.GetSectionMap(1));
-        Assert.Equal(new[] { "Heart", "Vessels" }, data.GetSectionHeadersForSystem(1).Select(h => h.name));
+        Assert.Equal(new[] { "Heart", "Vessels", "Whole body" }, data.GetSectionHeadersForSystem(1).Select(h => h.name));
 
         var femur = data.GetAssetByID<Chapter>(DataLoader.Orderings.Course, "femur");
         Assert.IsType<BoneView>(femur);
