@@ -38,7 +38,7 @@ public static partial class Scene
         SceneKit.Button("Email", tools, "Email").onClick.AddPersistentListener(avm, "EmailButton");
         SceneKit.Button("Screenshot", tools, "Save to Photos").onClick.AddPersistentListener(avm, "SaveButton");
 
-        // Notes layer: text boxes are copies of an inactive template; the drawing layer's blocked zone is the right bar.
+        // Notes layer: text boxes are copies of an inactive template; the drawing layer.
         NotecardManager notes = notecards.GetComponent<NotecardManager>();
         InputField box = Field("Note", notecards.transform);
         box.gameObject.SetActive(false);
@@ -46,7 +46,6 @@ public static partial class Scene
         TelestraterManager drawing = SceneKit.UI<TelestraterManager>("Drawing", notecards.transform);
         SceneKit.Set(drawing, "drawer", drawing.gameObject.AddComponent<LineDrawer>());
         SceneKit.Set(notes, "telestrater", drawing);
-        drawing.AddOffLimitZone("rightBar", new Rect(Screen.width - 200, 0, 200, Screen.height));
 
         // The banner slides in by its width, holds, and slides back.
         GameObject banner = SceneKit.UI<RectTransform>("Banner", gui.transform).gameObject;

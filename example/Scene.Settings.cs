@@ -48,7 +48,7 @@ public static partial class Scene
         Stretch(bar.transform, 0, 1, 0, 60);
         ToggleBase settingsButton = SceneKit.Toggle<ToggleBase>("Settings Button", bar.transform, "Settings");
         Button helpButton = SceneKit.Button("Help Button", bar.transform, "?");
-        Text wideTitle = SceneKit.Text("Wide Title", bar.transform, "Anatomy & Physiology");
+        Text wideTitle = SceneKit.Text("Wide Title", bar.transform, "Anatomy");
         SceneKit.Set(bar, "m_Cutoffs", new[] { new HorizontalLayoutGroupWithDisabling.CutoffElement { cutoffSize = 900, objsToRemove = new[] { wideTitle.gameObject } } });
 
         BuildSettingsWindow(settingsButton);

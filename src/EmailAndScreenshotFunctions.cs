@@ -4,31 +4,18 @@ using UnityEngine;
 
 /// <summary>
 /// Mail and screenshot tools. The device mail composer is stood in for: the mail it is asked to
-/// show is logged and kept in lastMail. Screenshots go to PNG files under
+/// show is logged. Screenshots go to PNG files under
 /// persistentDataPath/Screenshots.
 /// </summary>
 public static class EmailAndScreenshotFunctions
 {
-    public class Mail
-    {
-        public string subject;
-        public string body;
-        public string attachment;
-    }
-
-    public static Mail lastMail { get; private set; }
-
     /// <summary>
     /// The keys are localised; link is appended to the link text when not empty.
     /// </summary>
     public static void ShowEmailComposerWithLink(string subjectKey, string bodyKey, string linkKey, string link, bool attachScreenshot)
     {
-        lastMail = new Mail {
-            subject = Localizer.Get(subjectKey),
-            body = Localizer.Get(bodyKey) + "\n\n" + Localizer.Get(linkKey) + (link == string.Empty ? string.Empty : " " + link),
-            attachment = attachScreenshot ? SaveScreenshotToDevice() : null
-        };
-        Debug.Log("Mail composer: \"" + lastMail.subject + "\"\n" + lastMail.body + (attachScreenshot ? "\nattached: " + lastMail.attachment : string.Empty));
+        string body = Localizer.Get(bodyKey) + "\n\n" + Localizer.Get(linkKey) + (link == string.Empty ? string.Empty : " " + link);
+        Debug.Log("Mail composer: \"" + Localizer.Get(subjectKey) + "\"\n" + body + (attachScreenshot ? "\nattached: " + SaveScreenshotToDevice() : string.Empty));
     }
 
     public static string SaveScreenshotToDevice()

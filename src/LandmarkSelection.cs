@@ -55,11 +55,11 @@ public partial class LandmarkSelection : ISelectionStrategy
     }
 
     /// <summary>
-    /// Reopening a bone view from home (no Unload in between) replaces its entries.
+    /// Dictionary.Add throws if the same id is added twice before Unload.
     /// </summary>
     public void AddToColorMap(string id, AssetList.BoneView.ILandmarkData data)
     {
-        colorMaps[id] = data;
+        colorMaps.Add(id, data);
     }
 
     public AssetList.BoneView.ILandmarkData GetDataByID(string id)

@@ -13,7 +13,6 @@ public class LineDrawer : MonoBehaviour
     [SerializeField] private float lineWidth = 4f;
     [SerializeField] private float minSegmentLength = 3f;
 
-    public List<List<Vector2>> strokes { get; private set; } = new List<List<Vector2>>();
     private List<Vector2> currentStroke;
     private RectTransform canvas;
 
@@ -30,7 +29,6 @@ public class LineDrawer : MonoBehaviour
         Vector2 point = Input.mousePosition;
         if(currentStroke == null) {
             currentStroke = new List<Vector2>();
-            strokes.Add(currentStroke);
             AddSegment(point, point);
         } else {
             Vector2 last = currentStroke[currentStroke.Count - 1];
@@ -46,7 +44,6 @@ public class LineDrawer : MonoBehaviour
     public void Deactivate()
     {
         currentStroke = null;
-        strokes.Clear();
         if(canvas != null) {
             Destroy(canvas.gameObject);
             canvas = null;

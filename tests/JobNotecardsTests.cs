@@ -57,7 +57,8 @@ public class JobNotecardsTests : IDisposable
             Click("Tools");
     }
     static NotecardManager Notes => NotecardManager.instance;
-    static List<List<Vector2>> Strokes => Notes.GetComponentInChildren<LineDrawer>().strokes;
+    /// <summary>The drawn line's segments on the drawing overlay.</summary>
+    static int Segments => GameObject.Find("VectorCanvas")?.GetComponentsInChildren<UnityEngine.UI.Image>().Length ?? 0;
 
     static void Drag(float x1, float x2, float y)
     {
@@ -128,17 +129,13 @@ public class JobNotecardsTests : IDisposable
     }
 
     [Fact]
-    public void ADragDrawsALineOutsideTheOffLimitZoneAndCountsAsAChange()
+    public void ADragDrawsALineAndCountsAsAChange()
     {
         Open("skull");
         Click("Draw");
-        Drag(Screen.width - 150, Screen.width - 50, 300);
-        Assert.Empty(Strokes);
         Assert.False(Notes.ShouldPromptSaveOnClose());
         Drag(100, 400, 300);
-        Assert.Single(Strokes);
-        Assert.True(Strokes[0].Count > 5 && Notes.ShouldPromptSaveOnClose());
-        Assert.NotEmpty(GameObject.Find("VectorCanvas").GetComponentsInChildren<UnityEngine.UI.Image>());
+        Assert.True(Segments > 5 && Notes.ShouldPromptSaveOnClose());
     }
 
     [Fact]
@@ -157,7 +154,7 @@ public class JobNotecardsTests : IDisposable
         Click("Tools Back");
         Click("button 0");
         Assert.False(Notes.isActive || Notes.ShouldPromptSaveOnClose());
-        Assert.Empty(Strokes);
+        Assert.Equal(0, Segments);
     }
 
     [Fact]
@@ -165,10 +162,9 @@ public class JobNotecardsTests : IDisposable
     {
         Open("skull");
         Click("Email");
-        EmailAndScreenshotFunctions.Mail mail = EmailAndScreenshotFunctions.lastMail;
-        Assert.Equal("Anatomy screenshot", mail.subject);
-        Assert.Equal("Have a look at this view.\n\nMade with the anatomy viewer.", mail.body);
-        Assert.True(File.Exists(mail.attachment));
+        string mail = log.Last(l => l.StartsWith("Mail composer"));
+        Assert.StartsWith("Mail composer: \"Anatomy screenshot\"\nHave a look at this view.\n\nMade with the anatomy viewer.\nattached: ", mail);
+        Assert.True(File.Exists(mail.Substring(mail.IndexOf("attached: ") + 10)));
         Click("Screenshot");
         Assert.Equal(2, Directory.GetFiles(data + "/Screenshots", "*.png").Length);
     }

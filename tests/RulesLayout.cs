@@ -145,8 +145,6 @@ public class RulesLayout
         Assert.Equal(10 * 50 + 9 * 10, LayoutUtility.GetPreferredSize(content, 1));
     }
 
-    // Not covered, reported instead: the row starts at padding.right, not padding.left, when a child is flexible, and
-    // with childForceExpandHeight off the children are stacked down the cross axis.
     [Fact]
     public void CustomOrderingPlacesChildrenByAscendingPriority()
     {

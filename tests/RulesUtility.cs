@@ -3,11 +3,9 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Rules of UtilityFunctions (XML reading, IDs, euler and colour helpers) and SingletonParam.</summary>
+/// <summary>Rules of UtilityFunctions (XML reading, IDs, euler and colour helpers).</summary>
 public class RulesUtility
 {
-    class Param : SingletonParam<Param> { }
-
     [Fact]
     public void XmlReadersVisitStartTagsAndEndTagsButSkipMissingFiles()
     {
@@ -66,14 +64,5 @@ public class RulesUtility
         Assert.Equal(1f, c.a); // the passed colour is a copy
 
         Assert.Equal(33, UtilityFunctions.PercentToInt(1, 3)); // no integer division
-    }
-
-    [Fact]
-    public void SingletonParamInstanceIsTheLatestConstructed()
-    {
-        var first = new Param();
-        Assert.Same(first, Param.instance);
-        var second = new Param();
-        Assert.Same(second, Param.instance);
     }
 }

@@ -40,10 +40,4 @@ namespace UnityEngine.UI
 
         public abstract void ResetWithContent(T obj, bool justText, bool useAsync);
     }
-
-    /// <summary>A header row of a large list (unit and section names).</summary>
-    public class HeaderScrollRectElement : LargeListScrollRectElement
-    {
-        public override bool isHeader { get { return true; } }
-    }
 }
