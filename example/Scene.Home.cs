@@ -151,7 +151,8 @@ public static partial class Scene
         GameObject spares = Ui("SpareRows", listArea.transform);
         headers.SetActive(false);
         spares.SetActive(false);
-        GameObject headerPrefab = Ui("HeaderRow", null, typeof(HeaderScrollRectElement));
+        GameObject headerPrefab = Ui("HeaderRow", null, typeof(HeaderScrollRectElement), typeof(VerticalLayoutGroup));
+        headerPrefab.GetComponent<VerticalLayoutGroup>().padding = new RectOffset(0, 0, 20, 19); // the 39 the list adds to a header's text
         SceneKit.Set(headerPrefab.GetComponent<HeaderScrollRectElement>(), "target", Label("Text", headerPrefab.transform));
         for (int i = 0; i < 7; i++)
             Row("Row" + i, content.transform);

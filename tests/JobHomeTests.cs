@@ -40,8 +40,8 @@ public class JobHomeTests : SceneTest
     {
         Assert.Equal(new[] { "Skeletal System", "Skull", "Skull", "Bones of the skull", "Lower limb", "Femur", "Knee joint" }, Rows);
         Assert.Equal(7, Find("AssetsContent").transform.childCount);
-        Click("2. Cardiovascular System");
-        Assert.Contains("Cardiovascular System", Rows);
+        Click("2. Cardiovascular System", 80);
+        Assert.Equal(("Cardiovascular System", 0f), (Rows[0], Find<RectTransform>("SectionsBar").anchoredPosition.x)); // the last unit's jump holds
         Assert.Equal(new[] { "Heart", "Vessels", "Whole body" }, Find("SectionsContent").GetComponentsInChildren<Text>().Select(t => t.text));
         Click("Vessels");
         Assert.Contains("Major arteries", Rows);
