@@ -13,7 +13,11 @@ public static partial class Scene
         viewer.AddComponent<CanvasGroup>();
         var source = viewer.AddComponent<UIAnimationCopySource>();
         AnimatedBy(source, viewer, "", true, 1200, 0);
-        ((RectTransform)viewer.transform).anchoredPosition = new Vector2(1200, 0);
+        var area = (RectTransform)viewer.transform;
+        area.anchorMin = Vector2.zero;
+        area.anchorMax = Vector2.one;
+        area.sizeDelta = Vector2.zero;
+        area.anchoredPosition = new Vector2(1200, 0);
         source.leftBarFader = Ui("Left Bar", viewer.transform, 0, 0, 300, 600, typeof(CanvasGroup), typeof(LayoutElement)).GetComponent<CanvasGroup>();
         source.backgroundFader = Ui("Background", viewer.transform, typeof(CanvasGroup)).GetComponent<CanvasGroup>();
         source.backgroundFader.gameObject.SetActive(false);
@@ -57,13 +61,11 @@ public static partial class Scene
         GameObject link = Ui("Link", null, typeof(Text));
         link.AddComponent<ColorAndSpriteToggle>();
         SceneKit.Set(avm, "linkPrefab", link);
-        foreach ((string name, string field, string method) in new[] { ("PrevButton", "prevButton", "GoToPreviousAsset"), ("NextButton", "nextButton", "GoToNextAsset"),
-            ("PrevSlide", null, "TransitionToPreviousSlide"), ("NextSlide", null, "TransitionToNextSlide") })
+        foreach ((string name, string field, string method) in new[] { ("PrevButton", "prevButton", "GoToPreviousAsset"), ("NextButton", "nextButton", "GoToNextAsset") })
         {
             Button b = Ui(name, viewer.transform, typeof(Button)).GetComponent<Button>();
             b.onClick.AddPersistentListener(avm, method);
-            if (field != null)
-                SceneKit.Set(avm, field, b);
+            SceneKit.Set(avm, field, b);
         }
         // swipes worked out from Input: FingerGestures (next and previous item) and the slides' own
         viewer.AddComponent<PointerGestures>();
@@ -74,30 +76,39 @@ public static partial class Scene
         SceneKit.Set(avm, "mainCanvasRectTransform", (RectTransform)gui.transform);
 
         // Illustration and slide images, labels toggle, fullscreen exit.
+        // The picture lies over the main region, anchored at the canvas's top-left corner as its fullscreen link needs.
         GameObject image = viewer.transform.Find("Image").gameObject;
-        image.transform.SetParent(main.transform, false);
-        ((RectTransform)image.transform).sizeDelta = new Vector2(900, 600);
+        var picture = (RectTransform)image.transform;
+        picture.anchorMin = picture.anchorMax = new Vector2(0, 1);
+        picture.anchoredPosition = new Vector2(750, -300);
+        picture.sizeDelta = new Vector2(900, 600);
         image.GetComponent<ToggleBase>().onValueChanged.AddPersistentListener(avm, "ToggleImageFullscreen");
-        // "image": fullscreen (in) slides the picture over the left bar.
+        // "image": fullscreen (in) spreads the picture over the canvas; out puts it back where it was.
         var full = image.AddComponent<BasicUIAnimation>();
-        AnimatedBy(full, image, "image", true, 0, 0);
+        SceneKit.Set(full, "m_AnimatorKey", "image");
+        full.startEnabled = true;
         SceneKit.Set(full, "m_KeepActive", true);
-        SceneKit.Set(image.GetComponent<UIAnimationLinkBase>(), "inValue", new UIAnimationLink.ValueData { value = -300 });
+        SceneKit.Set(full, "links", new System.Collections.Generic.List<UIAnimationLink> { image.AddComponent<UIAnimationLinkFullscreen>() });
         SceneKit.Set(avm, "m_SlideshowImage", Ui("SlideImage", main.transform, 900, 0, 900, 600, typeof(UnityEngine.UI.Image)).GetComponent<UnityEngine.UI.Image>());
         ToggleBase labels = Toggle("LabelsToggle", viewer.transform);
         labels.onValueChanged.AddPersistentListener(avm, "ImageLabelsToggle");
+        labels.gameObject.SetActive(false); // the slideshow shows it for a slide with toggleable labels
         avm.imageLabelsToggle = labels;
         Button leave = Ui("LeaveFullscreen", viewer.transform, typeof(Button)).GetComponent<Button>();
+        leave.onClick.AddPersistentListener(avm, "ResetImage");
         leave.gameObject.SetActive(false);
         SceneKit.Set(avm, "leaveImageFullscreenButton", leave);
 
         // Slide strip: toggles per slide, made from the prefab.
         GameObject slides = Ui("SlideshowViewerUI", main.transform);
+        slides.AddComponent<HiddenAfterWake>(); // shown for a show of several slides
         avm.SlideshowViewerUI = slides;
         ScrollRect stripScroll = Ui("Strip", slides.transform, typeof(ScrollRect)).GetComponent<ScrollRect>();
         stripScroll.viewport = (RectTransform)stripScroll.transform;
         GameObject strip = Ui("SlideToggles", stripScroll.transform, typeof(ToggleGroupOverride));
         stripScroll.content = (RectTransform)strip.transform;
+        foreach ((string name, string method) in new[] { ("PrevSlide", "TransitionToPreviousSlide"), ("NextSlide", "TransitionToNextSlide") })
+            Ui(name, slides.transform, typeof(Button)).GetComponent<Button>().onClick.AddPersistentListener(avm, method);
         avm.slideshowToggle = Toggle("SlideToggle", null);
         avm.slideshowToggleList = new System.Collections.Generic.List<ColorAndSpriteToggle>();
         var stgm = slides.AddComponent<SlideshowToggleGroupManager>();

@@ -101,10 +101,12 @@ public class JobHomeTests : SceneTest
     public void AnIllustrationPlacesItsLabelsAndZoomsFullscreen()
     {
         Open("Bones of the skull");
+        Assert.DoesNotContain(Active, t => t.name == "LabelsToggle" || t.name == "NextSlide");
         RectTransform mandible = Find<RectTransform>("Mandible");
         Assert.Equal((new Vector2(0.7f, 0.2f), new Vector2(1, 0.5f)), (mandible.anchorMin, mandible.pivot));
         AssetViewerManager viewer = AssetViewerManager.instance;
         Transform picture = viewer.imageView.transform;
+        Vector2 home = ((RectTransform)picture).anchoredPosition;
         Click("Image");
         Assert.True(viewer.imageIsFullscreen);
         UserInput.Wheel(1);
@@ -119,6 +121,10 @@ public class JobHomeTests : SceneTest
         Host.RunFrames(20);
         UserInput.Click(600, 300);
         Host.RunFrames(40);
+        Assert.False(viewer.imageIsFullscreen);
+        Assert.Equal(home, ((RectTransform)picture).anchoredPosition);
+        Click("Image");
+        Click("LeaveFullscreen");
         Assert.False(viewer.imageIsFullscreen);
     }
 
