@@ -510,6 +510,7 @@ public class AssetViewerManager : MonoBehaviourSingleton<AssetViewerManager>
 		foreach(Transform child in linkBox.transform) {
 			Destroy(child.gameObject);
 		}
+		linkBox.transform.DetachChildren();
 
 		currAsset.ReloadForNewLanguage();
 

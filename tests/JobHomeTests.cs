@@ -160,9 +160,11 @@ public class JobHomeTests : SceneTest
         Assert.Equal(new[] { "Herz", "Gefäße" }, Find("SectionsContent").GetComponentsInChildren<Text>().Select(t => t.text));
         Open("Herz");
         Assert.Equal("Linke Herzkammer", Find<Text>("Link(Clone)").text);
+        Click("Linke Herzkammer");
         Localizer.SetLanguage("en");
         Host.RunFrames(5);
         Assert.Equal(("Heart", "Left ventricle"), (Title, Find<Text>("Link(Clone)").text));
+        Assert.True(Find<ToggleBase>("Link(Clone)").isOn);
     }
 
     [Fact]

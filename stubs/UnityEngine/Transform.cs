@@ -41,6 +41,15 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>Unparents all children: each becomes a root, keeping its world position.</summary>
+        public void DetachChildren()
+        {
+            while (m_Children.Count > 0)
+            {
+                m_Children[0].SetParent(null);
+            }
+        }
+
         public void SetParent(Transform p)
         {
             SetParent(p, true);
