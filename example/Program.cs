@@ -84,7 +84,7 @@ public static class Program
                 break;
             case "select":
                 SelectionFunctions s = SelectionFunctions.instance;
-                if (w[1] == "parent" ? !s.lastSelectedObject : !SystemLoader.instance.activeStructures.ContainsKey(w[w.Length - 1]))
+                if (w[1] == "parent" ? !s.lastSelectedObject || !SystemLoader.instance.activeStructures.ContainsKey(s.lastSelectedObject.transform.parent.gameObject.GetID()) : !SystemLoader.instance.activeStructures.ContainsKey(w[w.Length - 1]))
                     Console.WriteLine("nothing selected, or no structure with that ID");
                 else if (w[1] == "parent")
                     s.SelectParent(s.lastSelectedObject.transform.parent, true);
