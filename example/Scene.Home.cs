@@ -142,7 +142,7 @@ public static partial class Scene
         GameObject viewport = Ui("Viewport", scroll.transform);
         scroll.viewport = (RectTransform)viewport.transform;
         GameObject content = Ui("AssetsContent", viewport.transform);
-        content.AddComponent<ListHeightFitter>();
+        content.AddComponent<ContentSizeFitter>().verticalFit = ContentSizeFitter.FitMode.PreferredSize;
         var crt = (RectTransform)content.transform;
         crt.anchorMin = new Vector2(0, 1);
         crt.pivot = new Vector2(0.5f, 1);
@@ -218,17 +218,5 @@ public static partial class Scene
         SceneKit.Set(e, "deleteButton", del.GetComponent<Button>());
         row.transform.SetParent(parent, false);
         UnityEngine.Object.Destroy(awake);
-    }
-}
-
-/// <summary>The content size fitter of the list (vertical, preferred size), which the engine stand-in lacks.</summary>
-public class ListHeightFitter : UnityEngine.EventSystems.UIBehaviour, ILayoutSelfController
-{
-    public void SetLayoutHorizontal() { }
-
-    public void SetLayoutVertical()
-    {
-        var rt = (RectTransform)transform;
-        rt.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, LayoutUtility.GetPreferredSize(rt, 1));
     }
 }

@@ -100,7 +100,6 @@ namespace UnityEngine
         internal readonly List<(string path, Type type, string property, AnimationCurve curve)> m_Curves = new List<(string, Type, string, AnimationCurve)>();
 
         public float frameRate { get; set; } = 60f;
-        public bool legacy { get; set; } = true;
 
         public float length
         {
@@ -232,8 +231,6 @@ namespace UnityEngine
 
         public bool isPlaying => playing != null;
 
-        public bool IsPlaying(string name) => playing != null && playing.name == name;
-
         public void AddClip(AnimationClip clip, string newName)
         {
             clip.name = newName;
@@ -306,11 +303,9 @@ namespace UnityEngine
     public sealed class AudioSource : Behaviour
     {
         [SerializeField] AudioClip m_Clip;
-        [SerializeField] bool m_Loop;
         bool playing;
 
         public AudioClip clip { get { return m_Clip; } set { m_Clip = value; } }
-        public bool loop { get { return m_Loop; } set { m_Loop = value; } }
         public float time { get; set; }
         public bool isPlaying => playing;
 
@@ -318,12 +313,6 @@ namespace UnityEngine
         {
             time = 0f;
             playing = m_Clip != null && gameObject.activeInHierarchy && enabled;
-        }
-
-        public void Stop()
-        {
-            playing = false;
-            time = 0f;
         }
 
         internal override void EngineUpdate()
@@ -335,8 +324,8 @@ namespace UnityEngine
             time += Time.deltaTime;
             if (time >= m_Clip.length)
             {
-                time = m_Loop ? time % m_Clip.length : 0f;
-                playing = m_Loop;
+                time = 0f;
+                playing = false;
             }
         }
 

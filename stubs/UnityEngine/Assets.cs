@@ -43,11 +43,6 @@ namespace UnityEngine
             return (T)Load(path, typeof(T));
         }
 
-        public static Object Load(string path)
-        {
-            return Load(path, typeof(Object));
-        }
-
         public static Object Load(string path, Type systemTypeInstance)
         {
             if (cache.TryGetValue((path, systemTypeInstance), out Object cached) && cached)
@@ -202,11 +197,6 @@ namespace UnityEngine
             return LoadAsync(path, typeof(Object));
         }
 
-        public static ResourceRequest LoadAsync<T>(string path) where T : Object
-        {
-            return LoadAsync(path, typeof(T));
-        }
-
         public static ResourceRequest LoadAsync(string path, Type type)
         {
             var r = new ResourceRequest(Load(path, type));
@@ -258,8 +248,6 @@ namespace UnityEngine
             m_Bytes = bytes;
         }
 
-        public byte[] bytes => m_Bytes;
-
         public string text
         {
             get
@@ -274,8 +262,6 @@ namespace UnityEngine
 
     public enum TextureFormat
     {
-        Alpha8 = 1,
-        ARGB32 = 5,
         RGB24 = 3,
         RGBA32 = 4
     }
@@ -447,8 +433,6 @@ namespace UnityEngine
         public int GetInt(string propertyName) => (int)GetFloat(propertyName);
         public Texture GetTexture(string propertyName) => Get<Texture>(propertyName);
         public void SetColor(string propertyName, Color value) => properties[propertyName] = value;
-        public void SetFloat(string propertyName, float value) => properties[propertyName] = value;
-        public void SetInt(string propertyName, int value) => properties[propertyName] = (float)value;
         public void SetTexture(string propertyName, Texture value) => properties[propertyName] = value;
     }
 

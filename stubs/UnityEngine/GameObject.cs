@@ -42,7 +42,6 @@ namespace UnityEngine
         }
 
         public Transform transform => m_Transform;
-        public GameObject gameObject => this;
         public bool activeSelf => m_ActiveSelf;
         public bool activeInHierarchy => m_ActiveSelf && !m_Destroyed && !m_IsAsset && (m_Transform.m_Parent == null || m_Transform.m_Parent.gameObject.activeInHierarchy);
 
@@ -151,7 +150,7 @@ namespace UnityEngine
             }
             foreach (RequireComponent r in componentType.GetCustomAttributes(typeof(RequireComponent), true))
             {
-                foreach (Type t in new[] { r.m_Type0, r.m_Type1 })
+                foreach (Type t in new[] { r.m_Type0 })
                 {
                     if (t != null && GetComponent(t) == null)
                     {
@@ -355,18 +354,13 @@ namespace UnityEngine
 
         public T GetComponent<T>() => m_GameObject.GetComponent<T>();
         public Component GetComponent(Type type) => m_GameObject.GetComponent(type);
-        public Component GetComponent(string type) => m_GameObject.GetComponent(type);
         public T[] GetComponents<T>() => m_GameObject.GetComponents<T>();
         public T GetComponentInChildren<T>() => m_GameObject.GetComponentInChildren<T>();
-        public T GetComponentInChildren<T>(bool includeInactive) => m_GameObject.GetComponentInChildren<T>(includeInactive);
-        public Component GetComponentInChildren(Type type, bool includeInactive = false) => m_GameObject.GetComponentInChildren(type, includeInactive);
         public T[] GetComponentsInChildren<T>() => m_GameObject.GetComponentsInChildren<T>();
         public T[] GetComponentsInChildren<T>(bool includeInactive) => m_GameObject.GetComponentsInChildren<T>(includeInactive);
         public T GetComponentInParent<T>() => m_GameObject.GetComponentInParent<T>();
-        public T GetComponentInParent<T>(bool includeInactive) => m_GameObject.GetComponentInParent<T>(includeInactive);
         public T[] GetComponentsInParent<T>(bool includeInactive = false) => m_GameObject.GetComponentsInParent<T>(includeInactive);
         public void SendMessage(string methodName, object value) => m_GameObject.SendMessage(methodName, value);
-        public void SendMessage(string methodName, object value, SendMessageOptions options) => m_GameObject.SendMessage(methodName, value, options);
     }
 
     /// <summary>A component that can be enabled; OnEnable/OnDisable follow enabled and the GameObject's activity.</summary>
@@ -500,11 +494,6 @@ namespace UnityEngine
                 cache[(type, name)] = found;
             }
             return found;
-        }
-
-        internal static bool Has(Behaviour b, string name)
-        {
-            return b is MonoBehaviour && Find(b.GetType(), name) != null;
         }
 
         internal static void Call(Behaviour b, string name)

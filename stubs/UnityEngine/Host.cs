@@ -368,7 +368,6 @@ namespace UnityEngine
         public static float time { get; private set; }
         public static float deltaTime { get; private set; }
         public static float unscaledDeltaTime { get; private set; }
-        public static float unscaledTime => time;
         public static int frameCount { get; private set; }
 
         internal static void Advance(float step)
@@ -398,7 +397,6 @@ namespace UnityEngine
         readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
         object waitFor;
         int waitFrame;
-        float waitUntil;
         bool running;
 
         internal Coroutine(MonoBehaviour owner, IEnumerator routine)
@@ -431,8 +429,6 @@ namespace UnityEngine
                     return phase == Wait.Fixed && Time.frameCount > waitFrame;
                 case WaitForEndOfFrame _:
                     return phase == Wait.EndOfFrame;
-                case WaitForSeconds _:
-                    return phase == Wait.Frame && Time.time >= waitUntil - 1e-5f && Time.frameCount > waitFrame;
                 case Coroutine c:
                     return phase == Wait.Frame && c.m_Done;
                 case AsyncOperation op:
@@ -478,10 +474,6 @@ namespace UnityEngine
                         stack.Push(nested);
                         continue;
                     }
-                    if (current is WaitForSeconds w)
-                    {
-                        waitUntil = Time.time + w.m_Seconds;
-                    }
                     waitFor = current;
                     waitFrame = Time.frameCount;
                     if (current is Coroutine c && c.m_Done)
@@ -498,34 +490,14 @@ namespace UnityEngine
         }
     }
 
-    public sealed class WaitForSeconds : YieldInstruction
-    {
-        internal readonly float m_Seconds;
-
-        public WaitForSeconds(float seconds)
-        {
-            m_Seconds = seconds;
-        }
-    }
-
     public sealed class WaitForEndOfFrame : YieldInstruction { }
 
     public sealed class WaitForFixedUpdate : YieldInstruction { }
-
-    /// <summary>A yield that waits while keepWaiting is true.</summary>
-    public abstract class CustomYieldInstruction : IEnumerator
-    {
-        public abstract bool keepWaiting { get; }
-        public object Current => null;
-        public bool MoveNext() => keepWaiting;
-        public void Reset() { }
-    }
 
     /// <summary>A background operation (scene load, resource load, unload) that completes on a later frame.</summary>
     public class AsyncOperation : YieldInstruction
     {
         public bool isDone { get; private set; }
-        public float progress => isDone ? 1f : 0f;
 
         internal virtual void Complete()
         {
@@ -542,9 +514,7 @@ namespace UnityEngine
 
     public enum ThreadPriority
     {
-        Low = 0,
         BelowNormal = 1,
-        Normal = 2,
         High = 4
     }
 
@@ -608,12 +578,8 @@ namespace UnityEngine
 
 namespace UnityEngine.SceneManagement
 {
-    /// <summary>Scene loading by name (scenes are the host's registered builders).</summary>
+    /// <summary>Only the namespace is used: a script imports it and calls nothing in it.</summary>
     public static class SceneManager
     {
-        public static AsyncOperation LoadSceneAsync(string sceneName)
-        {
-            return Host.LoadScene(sceneName);
-        }
     }
 }

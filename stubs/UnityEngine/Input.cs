@@ -1,7 +1,7 @@
 // Stand-in for the Unity engine: Input (mouse, touches, keys, axes) fed by the host, with Touch, TouchPhase and KeyCode.
 //
 // Host setters: Input.SetMousePosition(Vector3), Input.SetMouseButton(int button, bool down), Input.SetMouseScroll(float),
-// Input.SetKey(KeyCode, bool down), Input.SetTouches(params Touch[]), Input.SetAxis(string, float) for other axes.
+// Input.SetKey(KeyCode, bool down), Input.SetTouches(params Touch[]).
 // "Down"/"Up" states hold for the next frame only; after each frame, Began/Moved touches become Stationary and
 // Ended/Canceled ones are dropped, scroll and mouse deltas return to zero.
 using System.Collections.Generic;
@@ -19,7 +19,6 @@ namespace UnityEngine
 
     public struct Touch
     {
-        public int fingerId { get; set; }
         public Vector2 position { get; set; }
         public Vector2 deltaPosition { get; set; }
         public int tapCount { get; set; }
@@ -32,7 +31,6 @@ namespace UnityEngine
         static Vector3 mouse, lastMouse;
         static readonly bool[] buttons = new bool[3], lastButtons = new bool[3];
         static readonly HashSet<KeyCode> keys = new HashSet<KeyCode>(), lastKeys = new HashSet<KeyCode>();
-        static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
         static Touch[] touchList = new Touch[0];
         static float scroll;
 
@@ -73,11 +71,6 @@ namespace UnityEngine
             touchList = current;
         }
 
-        public static void SetAxis(string axisName, float value)
-        {
-            axes[axisName] = value;
-        }
-
         public static Touch GetTouch(int index)
         {
             if (index < 0 || index >= touchList.Length)
@@ -104,7 +97,7 @@ namespace UnityEngine
                 case "Mouse ScrollWheel":
                     return scroll * 0.1f;
                 default:
-                    return axes.TryGetValue(axisName, out float v) ? v : 0f;
+                    return 0f;
             }
         }
 
@@ -137,7 +130,6 @@ namespace UnityEngine
             System.Array.Clear(lastButtons, 0, 3);
             keys.Clear();
             lastKeys.Clear();
-            axes.Clear();
             touchList = new Touch[0];
             scroll = 0f;
             simulateMouseWithTouches = true;

@@ -36,11 +36,6 @@ namespace UnityEngine
             }
         }
 
-        public int GetInstanceID()
-        {
-            return m_Id;
-        }
-
         void Check()
         {
             if (m_Destroyed)
@@ -116,24 +111,9 @@ namespace UnityEngine
             return (T)Instantiate((Object)original);
         }
 
-        public static T Instantiate<T>(T original, Transform parent) where T : Object
-        {
-            return (T)Instantiate((Object)original, parent, false);
-        }
-
-        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object
-        {
-            return (T)Instantiate((Object)original, parent, worldPositionStays);
-        }
-
         public static Object Instantiate(Object original)
         {
             return Instantiate(original, null, true);
-        }
-
-        public static Object Instantiate(Object original, Transform parent)
-        {
-            return Instantiate(original, parent, false);
         }
 
         /// <summary>Clones a GameObject hierarchy (or a component's) copying serialized fields and remapping inner references; other objects are copied.</summary>
@@ -331,8 +311,7 @@ namespace UnityEngine
 
     public enum SendMessageOptions
     {
-        RequireReceiver,
-        DontRequireReceiver
+        RequireReceiver
     }
 
     public class UnityException : Exception
@@ -379,17 +358,10 @@ namespace UnityEngine
     public sealed class RequireComponent : Attribute
     {
         public Type m_Type0;
-        public Type m_Type1;
 
         public RequireComponent(Type requiredComponent)
         {
             m_Type0 = requiredComponent;
-        }
-
-        public RequireComponent(Type requiredComponent, Type requiredComponent2)
-        {
-            m_Type0 = requiredComponent;
-            m_Type1 = requiredComponent2;
         }
     }
 }

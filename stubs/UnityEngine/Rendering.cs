@@ -17,14 +17,7 @@ namespace UnityEngine
             set { m_Enabled = value; }
         }
 
-        /// <summary>The box the mesh fills in local space (a unit box unless set).</summary>
-        public Bounds localBounds
-        {
-            get { return m_LocalBounds; }
-            set { m_LocalBounds = value; }
-        }
-
-        /// <summary>The world axis-aligned box around localBounds placed by the transform.</summary>
+        /// <summary>The world axis-aligned box around the mesh's local box (a unit box) placed by the transform.</summary>
         public Bounds bounds
         {
             get
@@ -138,22 +131,6 @@ namespace UnityEngine
         [field: SerializeField] public int cullingMask { get; set; } = -1;
         public float aspect => Screen.height == 0 ? 1f : (float)Screen.width / Screen.height;
 
-        /// <summary>The enabled camera tagged MainCamera.</summary>
-        public static Camera main
-        {
-            get
-            {
-                foreach (GameObject go in Host.AllGameObjects())
-                {
-                    if (go.activeInHierarchy && go.tag == "MainCamera" && go.GetComponent<Camera>() is Camera c && c.enabled)
-                    {
-                        return c;
-                    }
-                }
-                return null;
-            }
-        }
-
         Vector2 HalfExtent(float z)
         {
             float h = Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad) * z;
@@ -256,12 +233,9 @@ namespace UnityEngine
 
     public class BoxCollider : Collider { }
 
-    public class MeshCollider : Collider { }
-
     public struct RaycastHit
     {
         public Collider collider { get; internal set; }
-        public Transform transform => collider != null ? collider.transform : null;
         public Vector3 point { get; internal set; }
         public float distance { get; internal set; }
         public Vector2 textureCoord { get; internal set; }
@@ -271,18 +245,6 @@ namespace UnityEngine
     public static class Physics
     {
         public const int DefaultRaycastLayers = -5;
-
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo)
-        {
-            return Raycast(ray, out hitInfo, Mathf.Infinity, DefaultRaycastLayers);
-        }
-
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask)
-        {
-            RaycastHit[] all = RaycastAll(ray, maxDistance, layerMask);
-            hitInfo = all.Length > 0 ? all[0] : default(RaycastHit);
-            return all.Length > 0;
-        }
 
         /// <summary>Every hit, nearest first.</summary>
         public static RaycastHit[] RaycastAll(Ray ray, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)

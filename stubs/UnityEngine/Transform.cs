@@ -20,7 +20,6 @@ namespace UnityEngine
             set { SetParent(value, true); }
         }
 
-        public Transform root => m_Parent == null ? this : m_Parent.root;
         public int childCount => m_Children.Count;
 
         public Transform GetChild(int index)
@@ -223,12 +222,6 @@ namespace UnityEngine
         }
 
         public Vector3 lossyScale => m_Parent == null ? m_LocalScale : Vector3.Scale(m_Parent.lossyScale, m_LocalScale);
-
-        public Vector3 eulerAngles
-        {
-            get { return rotation.eulerAngles; }
-            set { rotation = Quaternion.Euler(value); }
-        }
 
         public Vector3 right => rotation * Vector3.right;
 

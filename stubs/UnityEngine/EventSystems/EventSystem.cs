@@ -75,9 +75,7 @@ namespace UnityEngine.EventSystems
     {
         public enum InputButton
         {
-            Left = 0,
-            Right = 1,
-            Middle = 2
+            Left = 0
         }
 
         public PointerEventData(EventSystem eventSystem) : base(eventSystem)
@@ -231,11 +229,6 @@ namespace UnityEngine.EventSystems
         }
 
         /// <summary>True while the host delivers a pointer event to UI.</summary>
-        public bool IsPointerOverGameObject()
-        {
-            return s_HostPointerOver;
-        }
-
         public bool IsPointerOverGameObject(int pointerId)
         {
             return s_HostPointerOver;

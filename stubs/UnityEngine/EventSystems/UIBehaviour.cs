@@ -36,9 +36,5 @@ namespace UnityEngine.EventSystems
         protected virtual void OnTransformParentChanged()
         {
         }
-
-        protected virtual void OnCanvasGroupChanged()
-        {
-        }
     }
 }

@@ -27,11 +27,6 @@ namespace UnityEngine.Events
         [SerializeField] List<PersistentCall> m_PersistentCalls = new List<PersistentCall>();
         readonly List<Delegate> m_Calls = new List<Delegate>();
 
-        public int GetPersistentEventCount()
-        {
-            return m_PersistentCalls.Count;
-        }
-
         public Object GetPersistentTarget(int index)
         {
             return m_PersistentCalls[index].m_Target;

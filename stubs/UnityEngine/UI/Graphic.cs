@@ -19,12 +19,6 @@ namespace UnityEngine.UI
             set { m_Color = value; }
         }
 
-        /// <summary>The canvas renderer's colour: the tint multiplied with color when drawn.</summary>
-        public Color canvasRendererColor
-        {
-            get { return m_RendererColor; }
-        }
-
         public RectTransform rectTransform
         {
             get { return transform as RectTransform; }

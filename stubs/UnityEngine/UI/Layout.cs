@@ -1,5 +1,5 @@
-// Stand-in for Unity's UI: the layout system (layout interfaces, LayoutElement, LayoutUtility, LayoutRebuilder),
-// with RectOffset, DrivenRectTransformTracker and DrivenTransformProperties from namespace UnityEngine.
+// Stand-in for Unity's UI: the layout system (layout interfaces, LayoutElement, ContentSizeFitter, LayoutUtility,
+// LayoutRebuilder), with RectOffset, DrivenRectTransformTracker and DrivenTransformProperties from namespace UnityEngine.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -38,31 +38,20 @@ namespace UnityEngine
     [Flags]
     public enum DrivenTransformProperties
     {
-        None = 0,
-        All = -1,
         AnchoredPositionX = 2,
         AnchoredPositionY = 4,
-        AnchoredPositionZ = 8,
-        Rotation = 16,
-        ScaleX = 32,
-        ScaleY = 64,
-        ScaleZ = 128,
         AnchorMinX = 256,
         AnchorMinY = 512,
         AnchorMaxX = 1024,
         AnchorMaxY = 2048,
         SizeDeltaX = 4096,
         SizeDeltaY = 8192,
-        PivotX = 16384,
         PivotY = 32768,
         AnchoredPosition = AnchoredPositionX | AnchoredPositionY,
-        AnchoredPosition3D = AnchoredPosition | AnchoredPositionZ,
-        Scale = ScaleX | ScaleY | ScaleZ,
         AnchorMin = AnchorMinX | AnchorMinY,
         AnchorMax = AnchorMaxX | AnchorMaxY,
         Anchors = AnchorMin | AnchorMax,
-        SizeDelta = SizeDeltaX | SizeDeltaY,
-        Pivot = PivotX | PivotY
+        SizeDelta = SizeDeltaX | SizeDeltaY
     }
 
     /// <summary>Records which rect properties a layout controller drives (the editor locks them; nothing else reads it).</summary>
@@ -177,6 +166,33 @@ namespace UnityEngine.UI
             if (IsActive())
             {
                 LayoutRebuilder.MarkLayoutForRebuild(transform as RectTransform);
+            }
+        }
+    }
+
+    /// <summary>Sizes its own rect to its layout size; only the vertical fit to the preferred size is stood in.</summary>
+    public class ContentSizeFitter : UIBehaviour, ILayoutSelfController
+    {
+        public enum FitMode
+        {
+            Unconstrained = 0,
+            PreferredSize = 2
+        }
+
+        [SerializeField] FitMode m_VerticalFit = FitMode.Unconstrained;
+
+        public FitMode verticalFit { get { return m_VerticalFit; } set { m_VerticalFit = value; } }
+
+        public void SetLayoutHorizontal()
+        {
+        }
+
+        public void SetLayoutVertical()
+        {
+            if (m_VerticalFit == FitMode.PreferredSize)
+            {
+                var rect = (RectTransform)transform;
+                rect.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, LayoutUtility.GetPreferredSize(rect, 1));
             }
         }
     }

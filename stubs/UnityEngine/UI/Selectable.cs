@@ -45,10 +45,7 @@ namespace UnityEngine.UI
     {
         public enum Transition
         {
-            None,
-            ColorTint,
-            SpriteSwap,
-            Animation
+            ColorTint
         }
 
         protected enum SelectionState
@@ -120,11 +117,6 @@ namespace UnityEngine.UI
             }
         }
 
-        protected SelectionState currentSelectionState
-        {
-            get { return m_CurrentSelectionState; }
-        }
-
         protected override void Awake()
         {
             if (m_TargetGraphic == null)
@@ -155,11 +147,6 @@ namespace UnityEngine.UI
                 }
             }
             return true;
-        }
-
-        protected override void OnCanvasGroupChanged()
-        {
-            OnSetProperty();
         }
 
         protected override void OnEnable()

@@ -56,11 +56,6 @@ namespace UnityEngine
             get { return 16; }
         }
 
-        public bool dynamic
-        {
-            get { return true; }
-        }
-
         public int lineHeight
         {
             get { return Mathf.RoundToInt(fontSize * TextGenerator.LineHeight); }
