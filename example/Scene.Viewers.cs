@@ -149,7 +149,11 @@ public static partial class Scene
     }
 }
 
-/// <summary>Hides its object after the first frame's Start calls: a panel saved hidden whose scripts woke with the scene.</summary>
+/// <summary>
+/// Hides its object after the first frame's Start calls. The viewer and its copy panels wait hidden until an item opens,
+/// yet their scripts must wake with the scene (the viewer manager's instance, its language and swipe listeners, each
+/// copy's animation event listeners); a panel that Unity saves hidden never wakes, so they are saved shown and hide here.
+/// </summary>
 public class HiddenAfterWake : MonoBehaviour
 {
     void Start()
