@@ -64,16 +64,19 @@ public class KeyboardMouseFunctions : MonoBehaviourSingleton<KeyboardMouseFuncti
     }
 
     /// <summary>
-    /// Pans while the middle or right button (or TogglePan) is held: the body follows the
-    /// pointer's motion at the near plane since the anchor Main_VB.clickVector, times the drag
-    /// speed, and the anchor moves on to the pointer. Camera moves bring the body back to its start.
+    /// Pans while the middle or right button (or TogglePan) is on and a button or finger is down:
+    /// the body follows the pointer's (the first touch's, else the mouse's) motion at the near
+    /// plane since the anchor Main_VB.clickVector, times the drag speed, and the anchor moves on to
+    /// the pointer. Camera moves bring the body back to its start.
     /// </summary>
     public void CustomMouseDrag()
     {
         Camera cam = Main_VB.instance.mainCamera;
-        Vector3 pointer = cam.ScreenToWorldPoint(new Vector3(Input.mousePosition.x, Input.mousePosition.y, cam.nearClipPlane));
+        Vector3 screen = Input.touchCount > 0 ? (Vector3)Input.GetTouch(0).position : Input.mousePosition;
+        Vector3 pointer = cam.ScreenToWorldPoint(new Vector3(screen.x, screen.y, cam.nearClipPlane));
+        bool down = Input.touchCount > 0 || Input.GetMouseButton(0) || Input.GetMouseButton(1) || Input.GetMouseButton(2);
         // After an instant camera move the anchor is no longer under the pointer, so it is only taken again.
-        if (cam.transform.position == panCameraPosition && cam.transform.rotation == panCameraRotation)
+        if (down && cam.transform.position == panCameraPosition && cam.transform.rotation == panCameraRotation)
             Main_VB.instance.fullBody.transform.position += (pointer - Main_VB.instance.clickVector) * Main_VB.instance.GetDragBodySpeed();
         Main_VB.instance.clickVector = pointer;
         panCameraPosition = cam.transform.position;

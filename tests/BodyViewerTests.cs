@@ -80,6 +80,16 @@ public class BodyViewerTests : SceneTest
         UserInput.Release(500, 300);
         Assert.Equal(30f, Cam.x, 3);
         Assert.True(Vector3.Dot(body.position - before, Cam.transform.rotation * Vector3.up) < -0.1f);
+        UserInput.touch = true;
+        before = body.position;
+        UserInput.Press(400, 300);
+        UserInput.Move(300, 300);
+        UserInput.Release(300, 300);
+        UserInput.touch = false;
+        Assert.True(Vector3.Dot(body.position - before, Cam.transform.right) < -0.1f);
+        before = body.position;
+        UserInput.Move(700, 500);
+        Assert.Equal(before, body.position);
         CameraFunctions.instance.CameraMove("0,0,10,0");
         Host.RunFrames(2);
         Assert.Equal(Vector3.zero, body.position);
