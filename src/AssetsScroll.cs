@@ -99,6 +99,7 @@ public class AssetsScroll : LargeListScrollRect
 					if (!MonoBehaviourSingleton<HomeScreenAnimator>.instance.currCheckState &&
 					    !MonoBehaviourSingleton<HomeScreenAnimator>.instance.currQuizState)
 					{
+						MonoBehaviourSingleton<SectionsPopulator>.instance.Clear();
 						MonoBehaviourSingleton<SectionsPopulator>.instance.PopulateWithSections(GetSystemToggle(j).gameObject, j, ScrollContentToSection);
 						MonoBehaviourSingleton<UIAnimator>.instance.AnimateTransition("sectionsBar", true);
 					}

@@ -46,6 +46,8 @@ public class JobHomeTests : SceneTest
         Click("Vessels");
         Assert.Contains("Major arteries", Rows);
         Assert.Equal(7, Find("AssetsContent").transform.childCount);
+        Click("1. Skeletal System");
+        Assert.Equal(new[] { "Skull", "Lower limb" }, Find("SectionsContent").GetComponentsInChildren<Text>().Select(t => t.text));
     }
 
     [Fact]
