@@ -200,6 +200,9 @@ public class JobHomeTests : SceneTest
         Assert.Equal("Head", Find("Landmark Box Content").transform.Find("Title").GetComponent<Text>().text);
         Assert.Equal((10f, 20f), (ObjectInspectionCamera.instance.x, ObjectInspectionCamera.instance.y));
         Assert.True(ObjectInspectionCamera.instance.distance < far);
+        Click("Neck");
+        Assert.Equal("Neck", Find("Landmark Box Content").transform.Find("Title").GetComponent<Text>().text);
+        Assert.Equal((-20f, 10f), (ObjectInspectionCamera.instance.x, ObjectInspectionCamera.instance.y));
     }
 
     [Fact]
