@@ -10,8 +10,6 @@ public class AppStart : MonoBehaviour
 {
     IEnumerator Start()
     {
-        // Picking on the body (as in a selection quiz) works before any view has set its own way.
-        SelectionFunctions.instance.activeSelectionStrategy = new BasicModelSelection();
         return SystemLoader.instance.LoadAnatomy();
     }
 }

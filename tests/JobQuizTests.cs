@@ -95,6 +95,9 @@ public class JobQuizTests : IDisposable
     [Fact]
     public void ASelectionQuizLoadsItsSceneChecksThePickedStructureAndRevealsTheAnswer()
     {
+        Click("Femur"); // a bone view first, with its own way of picking
+        UserInput.Key(KeyCode.Escape);
+        Host.RunFrames(40);
         Click("Quizzes");
         Click("Find the bones");
         Assert.Equal("limb_quiz", SystemLoader.instance.currExtraScene);

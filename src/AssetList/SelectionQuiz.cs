@@ -56,6 +56,8 @@ namespace AssetList
         public override IEnumerator Execute(System.Action onComplete)
         {
             GUIMisc.interactable = false;
+            // Picks on the model select structures, whatever view set its own way before.
+            SelectionFunctions.instance.activeSelectionStrategy = new BasicModelSelection();
             RateRegisterDialogBox.IncrementRateCounter();
             QuizData data = new QuizData();
             // The root element's attributes set up the scene; parsing then starts at the first
