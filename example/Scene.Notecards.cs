@@ -25,6 +25,7 @@ public static partial class Scene
         Fill(avm, "favoriteButton", () => SceneKit.Toggle<ToggleBase>("Favorite", main, "Favorite")).onValueChanged.AddPersistentListener(avm, "ToggleFavorites");
         SceneKit.Button("Tools", main, "Tools").onClick.AddPersistentListener(avm, "TransitionToButtonSet", "buttonSet1");
         ToggleBase save = Fill(avm, "noteFavoriteButton", () => SceneKit.Toggle<ToggleBase>("Save Notecard", tools));
+        save.gameObject.SetActive(false); // shown in notes mode
         GameObject savePanel = SceneKit.UI<RectTransform>("Save Panel", bar).gameObject;
         savePanel.SetActive(false);
         save.onValueChanged.AddPersistentListener(savePanel, "SetActive");

@@ -72,13 +72,14 @@ public class NotecardManager : MonoBehaviourSingleton<NotecardManager>
     }
 
     /// <summary>
-    /// Ends the notes: drawing stops; with clear the text boxes are removed and the unsaved
-    /// changes dropped.
+    /// Ends the notes: drawing stops and the viewer leaves notes mode; with clear the text boxes
+    /// are removed and the unsaved changes dropped.
     /// </summary>
     public void Deactivate(bool clear)
     {
         telestraterIsActive = false;
         isActive = false;
+        AssetViewerManager.instance.ToggleNotesMode(false);
 
         if (clear)
         {

@@ -76,6 +76,7 @@ public class JobNotecardsTests : IDisposable
     public void SavedViewIsWrittenSlidesTheBannerAndIsListedAndOpenedAfterARestart()
     {
         Open("skull");
+        Click("Text Box");
         Click("Save Notecard");
         Assert.True(Find("NoteName").GetComponent<InputField>().HostType("Front"));
         EventSystem.HostClick(Find("Save"));
@@ -103,8 +104,10 @@ public class JobNotecardsTests : IDisposable
         Open("arteries", false);
         Click("Favorite");
         Open("skull");
+        Click("Text Box");
         Click("Save Notecard");
         Click("Save");
+        Click("Tools Back");
         Click("Tools Back");
         Click("Favorite");
         Assert.Equal(new[] { "Skull", "1.1 My notecard", "Major arteries" }, FavoritesManager.instance.entries.Select(e => e.name));
@@ -158,6 +161,7 @@ public class JobNotecardsTests : IDisposable
         Click("button 0");
         Assert.False(Notes.isActive || Notes.ShouldPromptSaveOnClose());
         Assert.Empty(Strokes);
+        Assert.Equal(("Back", false), (Find("Tools Back").GetComponentInChildren<Text>().text, Find("Draw").GetComponent<ToggleBase>().isOn));
     }
 
     [Fact]
