@@ -46,6 +46,8 @@ public class JobHomeTests : SceneTest
         Click("Vessels");
         Assert.Contains("Major arteries", Rows);
         Assert.Equal(7, Find("AssetsContent").transform.childCount);
+        Click("1. Skeletal System");
+        Assert.Equal(new[] { "Skull", "Lower limb" }, Find("SectionsContent").GetComponentsInChildren<Text>().Select(t => t.text));
     }
 
     [Fact]
@@ -206,6 +208,9 @@ public class JobHomeTests : SceneTest
         Assert.Equal("Head", Find("Landmark Box Content").transform.Find("Title").GetComponent<Text>().text);
         Assert.Equal((10f, 20f), (ObjectInspectionCamera.instance.x, ObjectInspectionCamera.instance.y));
         Assert.True(ObjectInspectionCamera.instance.distance < far);
+        Click("Neck");
+        Assert.Equal("Neck", Find("Landmark Box Content").transform.Find("Title").GetComponent<Text>().text);
+        Assert.Equal((-20f, 10f), (ObjectInspectionCamera.instance.x, ObjectInspectionCamera.instance.y));
     }
 
     [Fact]
