@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -13,7 +12,8 @@ public class LineDrawer : MonoBehaviour
     [SerializeField] private float lineWidth = 4f;
     [SerializeField] private float minSegmentLength = 3f;
 
-    private List<Vector2> currentStroke;
+    // the stroke's last point; null while no stroke is being drawn
+    private Vector2? lastPoint;
     private RectTransform canvas;
 
     /// <summary>
@@ -22,28 +22,26 @@ public class LineDrawer : MonoBehaviour
     public bool UpdateLine(bool inputAllowed)
     {
         if(!inputAllowed || !Input.GetMouseButton(0)) {
-            currentStroke = null;
+            lastPoint = null;
             return false;
         }
 
         Vector2 point = Input.mousePosition;
-        if(currentStroke == null) {
-            currentStroke = new List<Vector2>();
+        if(lastPoint == null) {
             AddSegment(point, point);
         } else {
-            Vector2 last = currentStroke[currentStroke.Count - 1];
-            if((point - last).magnitude < minSegmentLength) {
+            if((point - lastPoint.Value).magnitude < minSegmentLength) {
                 return false;
             }
-            AddSegment(last, point);
+            AddSegment(lastPoint.Value, point);
         }
-        currentStroke.Add(point);
+        lastPoint = point;
         return true;
     }
 
     public void Deactivate()
     {
-        currentStroke = null;
+        lastPoint = null;
         if(canvas != null) {
             Destroy(canvas.gameObject);
             canvas = null;
