@@ -39,7 +39,7 @@ public static partial class Scene
         SceneKit.Button("Email", tools, "Email").onClick.AddPersistentListener(avm, "EmailButton");
         SceneKit.Button("Screenshot", tools, "Save to Photos").onClick.AddPersistentListener(avm, "SaveButton");
 
-        // Notes layer: text boxes are copies of an inactive template; the drawing layer.
+        // Notes layer: text boxes are copies of an inactive template, and the drawing layer.
         NotecardManager notes = notecards.GetComponent<NotecardManager>();
         InputField box = Field("Note", notecards.transform);
         box.gameObject.SetActive(false);
