@@ -66,7 +66,8 @@ public abstract class SceneTest : IDisposable
             Tap(t => t.name == "Next");
     }
 
-    static void Tap(Func<Transform, bool> what)
+    /// <summary>Clicks the first active GUI object that fits, then lets the screen settle.</summary>
+    protected static void Tap(Func<Transform, bool> what)
     {
         Assert.True(EventSystem.HostClick(Scene.gui.GetComponentsInChildren<Transform>().First(what).gameObject));
         Host.RunFrames(40);

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -154,8 +153,7 @@ public class BodyViewerTests : SceneTest
         Vector3 p = At("000300");
         UserInput.Click(p.x, p.y);
         Assert.Equal(Layer("SelectedLayer"), Part("000300").layer);
-        Assert.True(EventSystem.HostClick(Scene.gui.GetComponentsInChildren<Transform>().First(t => t.name == "NextButton").gameObject));
-        Host.RunFrames(40);
+        Tap(t => t.name == "NextButton");
         UserInput.Click(p.x, p.y);
         Assert.Equal((Layer("SelectedLayer"), Layer("FemaleLayer")), (Part("000400").layer, Part("000300").layer));
         Assert.True(Main_VB.instance.CheckCullingMask("MaleLayer") && !Main_VB.instance.CheckCullingMask("FemaleLayer"));
