@@ -109,6 +109,7 @@ public static partial class Scene
         GameObject secContent = Ui("SectionsContent", sections.transform, 0, 60, 300, 480);
         sections.AddComponent<ToggleGroupOverride>();
         var secs = sections.AddComponent<SectionsPopulator>();
+        secs.initPositionX = -300;
         SceneKit.Set(secs, "headerBtn", header.GetComponent<Button>());
         GameObject secToggle = Ui("SectionToggle", null, typeof(UnityEngine.UI.Image));
         ToggleBoldText bold = Ui("Text", secToggle.transform, typeof(ToggleBoldText)).GetComponent<ToggleBoldText>();

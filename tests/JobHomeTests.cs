@@ -48,6 +48,9 @@ public class JobHomeTests : SceneTest
         Assert.Equal(7, Find("AssetsContent").transform.childCount);
         Click("1. Skeletal System");
         Assert.Equal(new[] { "Skull", "Lower limb" }, Find("SectionsContent").GetComponentsInChildren<Text>().Select(t => t.text));
+        Open("Femur");
+        Back();
+        Assert.Equal((-300f, 0), (Find<RectTransform>("SectionsBar").anchoredPosition.x, Find("SectionsContent").transform.childCount)); // an item put it away
     }
 
     [Fact]
