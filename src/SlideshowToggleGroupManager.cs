@@ -37,11 +37,14 @@ public class SlideshowToggleGroupManager : MonoBehaviourSingleton<SlideshowToggl
     }
 
     /// <summary>
-    /// Called after each UI animation, once the layout has settled.
+    /// Called after each UI animation, once the layout has settled. A fullscreen picture keeps the
+    /// canvas's size that its animation gave it.
     /// </summary>
     public void ResetViewSizes()
     {
-        SetViewRectWidths();
+        if(!AssetViewerManager.instance.imageIsFullscreen) {
+            SetViewRectWidths();
+        }
         PositionSlideshowButtonLayout(false);
     }
 

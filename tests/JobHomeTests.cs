@@ -113,7 +113,7 @@ public class JobHomeTests : SceneTest
         Transform picture = viewer.imageView.transform;
         Vector2 home = ((RectTransform)picture).anchoredPosition;
         Click("Image");
-        Assert.True(viewer.imageIsFullscreen);
+        Assert.Equal((true, new Vector2(1024, 768)), (viewer.imageIsFullscreen, ((RectTransform)picture).sizeDelta)); // over the canvas
         UserInput.Wheel(1);
         Assert.True(picture.localScale.x > 1);
         for (int i = 0; i < 2; i++)
