@@ -77,7 +77,7 @@ public static partial class Scene
         Material bone = Mat("Bone", new Color(0.9f, 0.85f, 0.7f)), organ = Mat("Organ", new Color(0.8f, 0.3f, 0.3f));
         Transform component = SceneKit.Obj("component").transform;
         Part("Skull#~000100", component, new Vector3(0, 2.5f, 0), Vector3.one, bone);
-        Part("Hyoid bone@~000500", component, new Vector3(0, 1.7f, 0), new Vector3(0.4f, 0.2f, 0.2f), bone);
+        Part("Hyoid bone#@~000500", component, new Vector3(0, 1.7f, 0), new Vector3(0.4f, 0.2f, 0.2f), bone);
         Transform ribs = SceneKit.Obj("Ribs#~000200", component).transform;
         Part("Left ribs#~000201", ribs, new Vector3(-0.75f, 0.6f, 0), new Vector3(0.6f, 1.2f, 0.6f), bone);
         Part("Right ribs#~000202", ribs, new Vector3(0.75f, 0.6f, 0), new Vector3(0.6f, 1.2f, 0.6f), bone);
