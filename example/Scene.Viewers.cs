@@ -76,9 +76,11 @@ public static partial class Scene
         SceneKit.Set(avm, "mainCanvasRectTransform", (RectTransform)gui.transform);
 
         // Illustration and slide images, labels toggle, fullscreen exit.
-        // The picture lies over the main region, anchored at the canvas's top-left corner as its fullscreen link needs.
+        // The picture, in the image viewer's panel, lies over the main region, anchored at the canvas's top-left corner
+        // as its fullscreen link needs.
         GameObject image = viewer.transform.Find("Image").gameObject;
         var picture = (RectTransform)image.transform;
+        picture.SetParent(viewer.transform.Find("ImageViewerUI"), false);
         picture.anchorMin = picture.anchorMax = new Vector2(0, 1);
         picture.anchoredPosition = new Vector2(750, -300);
         picture.sizeDelta = new Vector2(900, 600);
@@ -118,7 +120,7 @@ public static partial class Scene
         SceneKit.Set(stgm, "mainRegion", (RectTransform)main.transform);
         SceneKit.Set(stgm, "leftBar", (RectTransform)left);
 
-        Button movie = Ui("MovieScreen", main.transform, typeof(UnityEngine.UI.Image), typeof(Button)).GetComponent<Button>();
+        Button movie = Ui("MovieScreen", viewer.transform.Find("MovieViewerUI"), 300, 0, 900, 600, typeof(UnityEngine.UI.Image), typeof(Button)).GetComponent<Button>();
         movie.targetGraphic = movie.GetComponent<UnityEngine.UI.Image>();
         SceneKit.Set(avm, "movieScreen", movie);
         SceneKit.UI<MoviePlayer>("MoviePlayer", viewer.transform);

@@ -72,6 +72,7 @@ public class JobHomeTests : SceneTest
     {
         Open("Skull");
         Assert.Equal("Skull", Title);
+        Assert.DoesNotContain(Active, t => t == AssetViewerManager.instance.imageView.transform || t.name == "MovieScreen"); // the other kinds' own
         Assert.True(Shown("000100") && !Shown("@000500"));
         Assert.Equal(1 << LayerMask.NameToLayer("MaleLayer"), Main_VB.instance.mainCamera.cullingMask & (1 << LayerMask.NameToLayer("MaleLayer")));
         Click("Mandible");
