@@ -99,17 +99,18 @@ public static partial class Scene
 
         // Sections bar, animated in when a unit is picked.
         // It stays active (keepActive), parked out of view, so it can be filled before it slides in.
-        GameObject sections = Panel("SectionsBar", gui.transform, "sectionsBar", true, -300);
+        const float parkedX = -300;
+        GameObject sections = Panel("SectionsBar", gui.transform, "sectionsBar", true, parkedX);
         SceneKit.Set(sections.GetComponent<BasicUIAnimation>(), "m_KeepActive", true);
         sections.transform.SetSiblingIndex(home.GetSiblingIndex());
-        ((RectTransform)sections.transform).anchoredPosition = new Vector2(-300, 0);
+        ((RectTransform)sections.transform).anchoredPosition = new Vector2(parkedX, 0);
         GameObject header = Ui("SectionsHeader", sections.transform, 0, 0, 300, 60, typeof(UnityEngine.UI.Image), typeof(Button));
         Ui("Icon", header.transform, typeof(UnityEngine.UI.Image));
         Label("Text", header.transform);
         GameObject secContent = Ui("SectionsContent", sections.transform, 0, 60, 300, 480);
         sections.AddComponent<ToggleGroupOverride>();
         var secs = sections.AddComponent<SectionsPopulator>();
-        secs.initPositionX = -300;
+        secs.initPositionX = parkedX;
         SceneKit.Set(secs, "headerBtn", header.GetComponent<Button>());
         GameObject secToggle = Ui("SectionToggle", null, typeof(UnityEngine.UI.Image));
         ToggleBoldText bold = Ui("Text", secToggle.transform, typeof(ToggleBoldText)).GetComponent<ToggleBoldText>();
