@@ -209,8 +209,17 @@ public class SelectionFunctions : MonoBehaviourSingleton<SelectionFunctions>
     {
         if (obj.childCount != 0)
         {
+            GameObject duplicate;
             foreach (Transform t in obj)
             {
+                // A child highlighted through its visible duplicate (see HighlightChildren) is
+                // cleared and taken off the list through that duplicate too.
+                if (SystemLoader.instance.TryGetDuplicate(t.gameObject.GetID(), out duplicate) && duplicate.transform.GetComponent<Renderer>().enabled)
+                {
+                    ClearSelected(duplicate);
+                    selectedObjects.RemoveAll(go => go == duplicate);
+                }
+
                 if (t.GetComponent<Renderer>() != null)
                 {
                     ClearSelected(t);
