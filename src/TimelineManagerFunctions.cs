@@ -56,11 +56,10 @@ public class TimelineManagerFunctions : MonoBehaviourSingleton<TimelineManagerFu
         // third keyframe maps to 2.
         keyHash[t] = keyframes.Count;
         keyframes.Add(theFrame);
-        // The first loop already pads disabledObjects up to keyframes.Count, so the copying loop
-        // after it does not run for a new frame and each new frame starts with an empty hidden
-        // set.
+        // The first loop pads disabledObjects up to the previous frame, so the copying loop after
+        // it adds the new frame's hidden set as a copy of the previous frame's.
         if (keyframes.Count >= 2) {
-            while (disabledObjects.Count < keyframes.Count) {
+            while (disabledObjects.Count < keyframes.Count - 1) {
                 disabledObjects.Add(new Dictionary<string, GameObject>());
             }
             while (keyframes.Count > disabledObjects.Count) {
@@ -448,12 +447,11 @@ public class TimelineManagerFunctions : MonoBehaviourSingleton<TimelineManagerFu
 			{
 				ActionObject myAction = (ActionObject)nextFrame.actions[i];
 				GameObject obj = myAction.obj;
-				// Processing stops at the first action without an object rather than skipping it.
-				// AddAction never stores such actions, so this only triggers if the object was
-				// destroyed later.
+				// An action without an object is skipped. AddAction never stores such actions, so
+				// this only triggers if the object was destroyed later.
 				if (obj == null) 
 				{
-					break;
+					continue;
 				} 
 				else 
 				{
