@@ -239,8 +239,9 @@ public static class GUIFunctions
 	//Set all to be hidden
 	public static void HideAll()
 	{
-		// Covers all renderers, not only the active ones, and leaves the undo snapshots as they
-		// are.
+		ClearOthersTimelines();
+
+		// Covers all renderers, not only the active ones.
 		MonoBehaviourSingleton<SystemLoader>.instance.RunOnAllRenderers(delegate(Renderer currentRenderer)
 		{
 			if(currentRenderer.enabled)
