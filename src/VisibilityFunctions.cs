@@ -474,10 +474,10 @@ public class VisibilityFunctions : Singleton<VisibilityFunctions>
 			CameraFunctions.instance.objAniY = ObjectInspectionCamera.instance.initY;
 			
 			// Same 1.375 side-view rule as for a single part, but the side comes from the group
-			// centre alone, with no name check.
+			// centre alone, already relative to the body, with no name check.
 			if (xDimension * 1.375f < zDimension)
 			{
-				if (CameraFunctions.instance.objAniPivotPosition.x - Main_VB.instance.initBodyPosition.x <= 0f)
+				if (CameraFunctions.instance.objAniPivotPosition.x <= 0f)
 				{
 					CameraFunctions.instance.objAniX = 90f;
 				}
@@ -489,13 +489,13 @@ public class VisibilityFunctions : Singleton<VisibilityFunctions>
 			else
 			{
 				// The pivot is already relative to the body, so its y is used directly as the
-				// height.
+				// height and its z directly in the front/back tests.
 				float nerveHeight = CameraFunctions.instance.objAniPivotPosition.y;
 			
 				if (nerveHeight >= 3f)
 				{
 					if (-0.3825f * nerveHeight + 1.2f < 
-						CameraFunctions.instance.objAniPivotPosition.z - Main_VB.instance.initBodyPosition.z)
+						CameraFunctions.instance.objAniPivotPosition.z)
 					{
 						CameraFunctions.instance.objAniX = 180f;
 					} 
@@ -508,7 +508,7 @@ public class VisibilityFunctions : Singleton<VisibilityFunctions>
 				else
 				{
 					if ((nerveHeight - 4f) / -17f < 
-						CameraFunctions.instance.objAniPivotPosition.z - Main_VB.instance.initBodyPosition.z)
+						CameraFunctions.instance.objAniPivotPosition.z)
 					{
 						CameraFunctions.instance.objAniX = 180f;
 					}
