@@ -37,12 +37,13 @@ public partial class LandmarkSelection : ISelectionStrategy
     public Shader revealSecretShader { get { return secretLandmarkShader; } }
 
     /// <summary>
-    /// Registers Unload on asset navigation so the colour map resets per bone. Each call adds the
-    /// handler again.
+    /// Registers Unload on asset navigation so the colour map resets per bone, once however often
+    /// a bone view is opened.
     /// </summary>
     public void Init(string id)
     {
 
+        AssetViewerManager.instance.GoToNextOrPreviousAsset -= Unload;
         AssetViewerManager.instance.GoToNextOrPreviousAsset += Unload;
         isolatedBoneID = id;
         AssignLandmarkTexture((GameObject)SystemLoader.instance.activeStructures[id]);
