@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.Text;
 using UnityEngine;
 
@@ -31,8 +32,9 @@ public static class HistoryManager
             // aspect, so both are undone here for the view to come back unchanged.
             ObjectInspectionCamera cam = ObjectInspectionCamera.instance;
             float aspectBalance = Screen.height > Screen.width ? 1.0870588f : 0.9821896f;
-            timeline.Append("{0|0|c|" + cam.pivotPosition.x + "|" + (cam.pivotPosition.y + 1.5f) + "|" + cam.pivotPosition.z
-                            + "|" + cam.x + "|" + cam.y + "|" + (cam.distance / aspectBalance) + "}");
+            timeline.Append("{0|0|c|" + cam.pivotPosition.x.ToString(CultureInfo.InvariantCulture) + "|" + (cam.pivotPosition.y + 1.5f).ToString(CultureInfo.InvariantCulture)
+                            + "|" + cam.pivotPosition.z.ToString(CultureInfo.InvariantCulture) + "|" + cam.x.ToString(CultureInfo.InvariantCulture)
+                            + "|" + cam.y.ToString(CultureInfo.InvariantCulture) + "|" + (cam.distance / aspectBalance).ToString(CultureInfo.InvariantCulture) + "}");
         }
 
         SystemLoader.instance.RunOnAllRenderers(delegate(Renderer r)

@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Xml;
 using System;
 
@@ -197,14 +198,14 @@ public class SystemLoader : MonoBehaviourSingleton<SystemLoader> {
 							currScene = reader.GetAttribute("id");
 							
 							Vector3 v = Vector3.one;
-							// A missing scale attribute leaves that axis at 1; Convert.ToSingle
-							// follows the current culture's decimal separator.
+							// A missing scale attribute leaves that axis at 1; the values carry dot
+							// decimals whatever the device's culture.
 							if(reader.GetAttribute("xScale") != null)
-								v.x = Convert.ToSingle(reader.GetAttribute("xScale"));
+								v.x = Convert.ToSingle(reader.GetAttribute("xScale"), CultureInfo.InvariantCulture);
 							if(reader.GetAttribute("yScale") != null)
-								v.y = Convert.ToSingle(reader.GetAttribute("yScale"));
+								v.y = Convert.ToSingle(reader.GetAttribute("yScale"), CultureInfo.InvariantCulture);
 							if(reader.GetAttribute("zScale") != null)
-								v.z = Convert.ToSingle(reader.GetAttribute("zScale"));
+								v.z = Convert.ToSingle(reader.GetAttribute("zScale"), CultureInfo.InvariantCulture);
 							extraModelData.Add(currScene, new ExternalModelObject(v));
 							break;
 						case "e": //exception

@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 
 /// <summary>
 /// Singleton that turns a text timeline into keyframes and applies them. keyframes, keyHash and
@@ -136,9 +137,8 @@ public class TimelineManagerFunctions : MonoBehaviourSingleton<TimelineManagerFu
 	public void AddTimelineAction(string inValue) 
 	{
 		string[] parts = inValue.Split(new char[]{'|'});
-		// Convert.ToSingle and float.Parse use the current culture, so the decimal separator in
-		// the timeline must match it.
-		float t = System.Convert.ToSingle(parts[0]);
+		// Times and camera values carry dot decimals whatever the device's culture.
+		float t = System.Convert.ToSingle(parts[0], CultureInfo.InvariantCulture);
 
 		bool newFrame = false;
 		int i = -1;
@@ -229,9 +229,9 @@ public class TimelineManagerFunctions : MonoBehaviourSingleton<TimelineManagerFu
 				AddActionToFrame(i, parts[3], string.Empty, "select");
 			} else if(parts[2] == "c") {				
                 // Pivot and view values come from fields 3 to 8, the duration from field 1.
-                float toPivotX = float.Parse(parts[3]), toPivotY = float.Parse(parts[4]), toPivotZ = float.Parse(parts[5]);
-                float toX = float.Parse(parts[6]), toY = float.Parse(parts[7]), toD = float.Parse(parts[8]);
-                float dur = float.Parse(parts[1]);
+                float toPivotX = float.Parse(parts[3], CultureInfo.InvariantCulture), toPivotY = float.Parse(parts[4], CultureInfo.InvariantCulture), toPivotZ = float.Parse(parts[5], CultureInfo.InvariantCulture);
+                float toX = float.Parse(parts[6], CultureInfo.InvariantCulture), toY = float.Parse(parts[7], CultureInfo.InvariantCulture), toD = float.Parse(parts[8], CultureInfo.InvariantCulture);
+                float dur = float.Parse(parts[1], CultureInfo.InvariantCulture);
                 // Starts from the previous end state (cam.to*) so consecutive moves chain.
                 // Replaces any camera data already set on this frame, so the last "c" at a given
                 // time wins.
@@ -357,19 +357,19 @@ public class TimelineManagerFunctions : MonoBehaviourSingleton<TimelineManagerFu
 							float partX = (nextFrame.cameraData.fromX + pct * (nextFrame.cameraData.toX - nextFrame.cameraData.fromX)) - MonoBehaviourSingleton<ObjectInspectionCamera>.instance.x;
 							float partY = (nextFrame.cameraData.fromY + pct * (nextFrame.cameraData.toY - nextFrame.cameraData.fromY)) - MonoBehaviourSingleton<ObjectInspectionCamera>.instance.y;
 							float partD = ((nextFrame.cameraData.fromD - pct * (nextFrame.cameraData.fromD - nextFrame.cameraData.toD))) / MonoBehaviourSingleton<ObjectInspectionCamera>.instance.distance;
-							MonoBehaviourSingleton<CameraFunctions>.instance.CameraOrbit(partX + ","
-																			+ partY + ","
-																			+ partD + ",0");
+							MonoBehaviourSingleton<CameraFunctions>.instance.CameraOrbit(partX.ToString(CultureInfo.InvariantCulture) + ","
+																			+ partY.ToString(CultureInfo.InvariantCulture) + ","
+																			+ partD.ToString(CultureInfo.InvariantCulture) + ",0");
 							MonoBehaviourSingleton<ObjectInspectionCamera>.instance.pivotPosition = nextFrame.cameraData.toPivot;
 							break;
 						case "cameraMove":
 							if(timelinePlay) {
-								MonoBehaviourSingleton<CameraFunctions>.instance.CameraMove(nextFrame.cameraData.toPivot.x + ","
-                                                                                            + (nextFrame.cameraData.toPivot.y - 1.5f) + ","
-                                                                                            + nextFrame.cameraData.toPivot.z + ","
-                                                                                            + nextFrame.cameraData.toX + ","
-                                                                                            + nextFrame.cameraData.toY + ","
-                                                                                            + nextFrame.cameraData.toD + ",0");
+								MonoBehaviourSingleton<CameraFunctions>.instance.CameraMove(nextFrame.cameraData.toPivot.x.ToString(CultureInfo.InvariantCulture) + ","
+                                                                                            + (nextFrame.cameraData.toPivot.y - 1.5f).ToString(CultureInfo.InvariantCulture) + ","
+                                                                                            + nextFrame.cameraData.toPivot.z.ToString(CultureInfo.InvariantCulture) + ","
+                                                                                            + nextFrame.cameraData.toX.ToString(CultureInfo.InvariantCulture) + ","
+                                                                                            + nextFrame.cameraData.toY.ToString(CultureInfo.InvariantCulture) + ","
+                                                                                            + nextFrame.cameraData.toD.ToString(CultureInfo.InvariantCulture) + ",0");
 							}
 							break;
 						default:
@@ -412,30 +412,30 @@ public class TimelineManagerFunctions : MonoBehaviourSingleton<TimelineManagerFu
 							float partX = (nextFrame.cameraData.fromX + pct * (nextFrame.cameraData.toX - nextFrame.cameraData.fromX)) - MonoBehaviourSingleton<ObjectInspectionCamera>.instance.x;
 							float partY = (nextFrame.cameraData.fromY + pct * (nextFrame.cameraData.toY - nextFrame.cameraData.fromY)) - MonoBehaviourSingleton<ObjectInspectionCamera>.instance.y;
 							float partD = ((nextFrame.cameraData.fromD - pct * (nextFrame.cameraData.fromD - nextFrame.cameraData.toD))) / MonoBehaviourSingleton<ObjectInspectionCamera>.instance.distance;
-							MonoBehaviourSingleton<CameraFunctions>.instance.CameraOrbit(partX + ","
-																			+ partY + ","
-																			+ partD + ",0");
+							MonoBehaviourSingleton<CameraFunctions>.instance.CameraOrbit(partX.ToString(CultureInfo.InvariantCulture) + ","
+																			+ partY.ToString(CultureInfo.InvariantCulture) + ","
+																			+ partD.ToString(CultureInfo.InvariantCulture) + ",0");
 							MonoBehaviourSingleton<ObjectInspectionCamera>.instance.pivotPosition = nextFrame.cameraData.toPivot;
 							// Waits one frame after the instant orbit and pivot set, then starts
 							// the timed orbit from the updated camera values.
 							yield return null;
 
 							if(timelinePlay) {								
-								MonoBehaviourSingleton<CameraFunctions>.instance.CameraOrbit((nextFrame.cameraData.toX - MonoBehaviourSingleton<ObjectInspectionCamera>.instance.x) + ","
-                                                                                 + (nextFrame.cameraData.toY - MonoBehaviourSingleton<ObjectInspectionCamera>.instance.y) + ","
-                                                                                 + (nextFrame.cameraData.toD / MonoBehaviourSingleton<ObjectInspectionCamera>.instance.distance) + "," 
-                                                                                 + (onAmnt));
+								MonoBehaviourSingleton<CameraFunctions>.instance.CameraOrbit((nextFrame.cameraData.toX - MonoBehaviourSingleton<ObjectInspectionCamera>.instance.x).ToString(CultureInfo.InvariantCulture) + ","
+                                                                                 + (nextFrame.cameraData.toY - MonoBehaviourSingleton<ObjectInspectionCamera>.instance.y).ToString(CultureInfo.InvariantCulture) + ","
+                                                                                 + (nextFrame.cameraData.toD / MonoBehaviourSingleton<ObjectInspectionCamera>.instance.distance).ToString(CultureInfo.InvariantCulture) + "," 
+                                                                                 + onAmnt.ToString(CultureInfo.InvariantCulture));
 							}
 							break;
 						case "cameraMove":
 							if(timelinePlay) {
-								MonoBehaviourSingleton<CameraFunctions>.instance.CameraMove(nextFrame.cameraData.toPivot.x + ","
-                                                                                            + (nextFrame.cameraData.toPivot.y - 1.5f) + ","
-                                                                                            + nextFrame.cameraData.toPivot.z + ","
-                                                                                            + nextFrame.cameraData.toX + ","
-                                                                                            + nextFrame.cameraData.toY + ","
-                                                                                            + nextFrame.cameraData.toD + ","
-                                                                                            + onAmnt);
+								MonoBehaviourSingleton<CameraFunctions>.instance.CameraMove(nextFrame.cameraData.toPivot.x.ToString(CultureInfo.InvariantCulture) + ","
+                                                                                            + (nextFrame.cameraData.toPivot.y - 1.5f).ToString(CultureInfo.InvariantCulture) + ","
+                                                                                            + nextFrame.cameraData.toPivot.z.ToString(CultureInfo.InvariantCulture) + ","
+                                                                                            + nextFrame.cameraData.toX.ToString(CultureInfo.InvariantCulture) + ","
+                                                                                            + nextFrame.cameraData.toY.ToString(CultureInfo.InvariantCulture) + ","
+                                                                                            + nextFrame.cameraData.toD.ToString(CultureInfo.InvariantCulture) + ","
+                                                                                            + onAmnt.ToString(CultureInfo.InvariantCulture));
 							}
 							break;
 						default:

@@ -1,6 +1,7 @@
 using UnityEngine;
 using UnityEngine.Events;
 using System.Collections;
+using System.Globalization;
 
 /// <summary>
 /// Drives timed camera and model moves for ObjectInspectionCamera and the Main_VB body, and raises
@@ -74,8 +75,8 @@ public class CameraFunctions : MonoBehaviourSingleton<CameraFunctions> {
 
 	/// <summary>
 	/// inValue is comma separated: either "px,py,pz,x,y,distance,duration" (7 values) or
-	/// "x,y,distance,duration", which keeps the camera's current pivot. Values go through
-	/// float.Parse with the current culture, so a bad or short string throws.
+	/// "x,y,distance,duration", which keeps the camera's current pivot. Values carry dot
+	/// decimals whatever the device's culture; a bad or short string throws.
 	/// </summary>
 	public void CameraMove(string inValue, bool isCustom)
 	{
@@ -84,19 +85,19 @@ public class CameraFunctions : MonoBehaviourSingleton<CameraFunctions> {
         float x, y, dist, duration;
         if (splitValues.Length == 7)
         {
-            pivotPos = new Vector3(float.Parse(splitValues[0]), float.Parse(splitValues[1]), float.Parse(splitValues[2]));
-            x = float.Parse(splitValues[3]);
-            y = float.Parse(splitValues[4]);
-            dist = float.Parse(splitValues[5]);
-            duration = float.Parse(splitValues[6]);
+            pivotPos = new Vector3(float.Parse(splitValues[0], CultureInfo.InvariantCulture), float.Parse(splitValues[1], CultureInfo.InvariantCulture), float.Parse(splitValues[2], CultureInfo.InvariantCulture));
+            x = float.Parse(splitValues[3], CultureInfo.InvariantCulture);
+            y = float.Parse(splitValues[4], CultureInfo.InvariantCulture);
+            dist = float.Parse(splitValues[5], CultureInfo.InvariantCulture);
+            duration = float.Parse(splitValues[6], CultureInfo.InvariantCulture);
         }
         else
         {
             pivotPos = MonoBehaviourSingleton<ObjectInspectionCamera>.instance.pivotPosition;
-            x = float.Parse(splitValues[0]);
-            y = float.Parse(splitValues[1]);
-            dist = float.Parse(splitValues[2]);
-            duration = float.Parse(splitValues[3]);
+            x = float.Parse(splitValues[0], CultureInfo.InvariantCulture);
+            y = float.Parse(splitValues[1], CultureInfo.InvariantCulture);
+            dist = float.Parse(splitValues[2], CultureInfo.InvariantCulture);
+            duration = float.Parse(splitValues[3], CultureInfo.InvariantCulture);
         }
 
         // Only presets are rescaled for aspect; custom moves keep their distance as given.
@@ -167,10 +168,10 @@ public class CameraFunctions : MonoBehaviourSingleton<CameraFunctions> {
 		string[] splitValues = inValue.Split(',');
 		newPivotPosition = MonoBehaviourSingleton<ObjectInspectionCamera>.instance.pivotPosition;
 		
-		float x = float.Parse(splitValues[0]);
-		float y = float.Parse(splitValues[1]);
-		float dist = float.Parse(splitValues[2]);
-		float duration = float.Parse(splitValues[3]);
+		float x = float.Parse(splitValues[0], CultureInfo.InvariantCulture);
+		float y = float.Parse(splitValues[1], CultureInfo.InvariantCulture);
+		float dist = float.Parse(splitValues[2], CultureInfo.InvariantCulture);
+		float duration = float.Parse(splitValues[3], CultureInfo.InvariantCulture);
 
 		aniX = MonoBehaviourSingleton<ObjectInspectionCamera>.instance.x + x;
 		aniY = MonoBehaviourSingleton<ObjectInspectionCamera>.instance.y + y;

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -154,6 +155,41 @@ public class JobHomeTests : SceneTest
         UserInput.Move(700, 300, 3);
         UserInput.Release(700, 300, 40);
         Assert.True(toggles.GetChild(1).GetComponent<ToggleBase>().isOn);
+    }
+
+    [Fact]
+    public void OnADeviceWithCommaDecimalsTheItemsReadTheirDotDecimalData()
+    {
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        try
+        {
+            AppState.Restart();
+            Scene.Build();
+            Host.RunFrames(3);
+            Open("Bones of the skull");
+            Assert.Equal(new Vector2(0.7f, 0.2f), Find<RectTransform>("Mandible").anchorMin);
+            Back();
+            Open("Knee joint");
+            Assert.Equal(new Vector2(0.3f, 0.6f), Find<RectTransform>("Patella").anchorMin);
+            Back();
+            Open("Femur");
+            Click("OK");
+            ObjectInspectionCamera cam = ObjectInspectionCamera.instance;
+            Assert.Equal(10f, cam.y);
+            Assert.Equal(0.8f, cam.pivotPosition.y, 3);
+            float distance = cam.distance;
+            Click("Zoom In");
+            Assert.Equal(distance / 2, cam.distance, 3);
+            Back();
+            Click("2. Cardiovascular System");
+            Open("Heart");
+            Assert.Equal(new Vector3(0.5f, 0.5f, 0.5f), GameObject.Find("component").transform.Cast<Transform>().First(t => t.name.Contains("heart")).localScale);
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
+        }
     }
 
     [Fact]

@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Globalization;
 using System.Xml;
 using UnityEngine;
 using UnityEngine.UI;
@@ -49,7 +50,7 @@ namespace AssetList
                 name = reader.GetAttribute("name_" + Localizer.currentLanguage);
                 // Convert.ToSingle on a missing attribute gives 0 for that channel. Alpha stays 1
                 // with this Color constructor.
-                color = new Color(Convert.ToSingle(reader.GetAttribute("red")), Convert.ToSingle(reader.GetAttribute("green")), Convert.ToSingle(reader.GetAttribute("blue")));
+                color = new Color(Convert.ToSingle(reader.GetAttribute("red"), CultureInfo.InvariantCulture), Convert.ToSingle(reader.GetAttribute("green"), CultureInfo.InvariantCulture), Convert.ToSingle(reader.GetAttribute("blue"), CultureInfo.InvariantCulture));
             }
         }
 
@@ -94,7 +95,7 @@ namespace AssetList
             public Landmark(XmlTextReader reader)
             {
                 name = reader.GetAttribute("name_" + Localizer.currentLanguage);
-                color = new Color(Convert.ToSingle(reader.GetAttribute("red")), Convert.ToSingle(reader.GetAttribute("green")), Convert.ToSingle(reader.GetAttribute("blue")));
+                color = new Color(Convert.ToSingle(reader.GetAttribute("red"), CultureInfo.InvariantCulture), Convert.ToSingle(reader.GetAttribute("green"), CultureInfo.InvariantCulture), Convert.ToSingle(reader.GetAttribute("blue"), CultureInfo.InvariantCulture));
                 id = reader.GetAttribute("id");
                 string s1 = reader.GetAttribute("anglex");
                 string s2 = reader.GetAttribute("angley");
@@ -102,18 +103,18 @@ namespace AssetList
 
                 // anglex, angley and yMod are optional and stay 0 when absent.
                 if (s1 != null)
-                    angleX = Convert.ToSingle(s1);
+                    angleX = Convert.ToSingle(s1, CultureInfo.InvariantCulture);
 
                 if (s2 != null)
-                    angleY = Convert.ToSingle(s2);
+                    angleY = Convert.ToSingle(s2, CultureInfo.InvariantCulture);
 
                 if (s3 != null)
-                    yMod = Convert.ToSingle(s3);
+                    yMod = Convert.ToSingle(s3, CultureInfo.InvariantCulture);
 
                 // The bex, bey and bez values are half-extents, and Bounds takes the full size.
                 // For example, bex 0.5 gives a size of 1, spanning the centre ±0.5.
-                bounds = new Bounds(new Vector3(Convert.ToSingle(reader.GetAttribute("bcx")), Convert.ToSingle(reader.GetAttribute("bcy")), Convert.ToSingle(reader.GetAttribute("bcz"))),
-                                    new Vector3(Convert.ToSingle(reader.GetAttribute("bex")) * 2.0f, Convert.ToSingle(reader.GetAttribute("bey")) * 2.0f, Convert.ToSingle(reader.GetAttribute("bez")) * 2.0f));
+                bounds = new Bounds(new Vector3(Convert.ToSingle(reader.GetAttribute("bcx"), CultureInfo.InvariantCulture), Convert.ToSingle(reader.GetAttribute("bcy"), CultureInfo.InvariantCulture), Convert.ToSingle(reader.GetAttribute("bcz"), CultureInfo.InvariantCulture)),
+                                    new Vector3(Convert.ToSingle(reader.GetAttribute("bex"), CultureInfo.InvariantCulture) * 2.0f, Convert.ToSingle(reader.GetAttribute("bey"), CultureInfo.InvariantCulture) * 2.0f, Convert.ToSingle(reader.GetAttribute("bez"), CultureInfo.InvariantCulture) * 2.0f));
 
                 // Keeps the toggles in step with the current selection: only the toggle whose
                 // landmark id matches is on. Toggles are changed through SetNoCallback.

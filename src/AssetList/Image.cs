@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Globalization;
 using System.IO;
 using System.Xml;
 using UnityEngine;
@@ -137,12 +138,12 @@ namespace AssetList
                 {
                     case "labelStyle":
                     {
-                        (attrs[0] as FontData).color = new Color(Convert.ToSingle(reader.GetAttribute("r")), Convert.ToSingle(reader.GetAttribute("g")), Convert.ToSingle(reader.GetAttribute("b")), 1.0f);
+                        (attrs[0] as FontData).color = new Color(Convert.ToSingle(reader.GetAttribute("r"), CultureInfo.InvariantCulture), Convert.ToSingle(reader.GetAttribute("g"), CultureInfo.InvariantCulture), Convert.ToSingle(reader.GetAttribute("b"), CultureInfo.InvariantCulture), 1.0f);
 
                         // Alpha is optional and stays 1.0 when "a" is absent. A missing r, g or b
                         // reads as 0.
                         if (reader.GetAttribute("a") != null)
-                            (attrs[0] as FontData).color.a = Convert.ToSingle(reader.GetAttribute("a"));
+                            (attrs[0] as FontData).color.a = Convert.ToSingle(reader.GetAttribute("a"), CultureInfo.InvariantCulture);
 
                         // Without "f" the font is reset to null, so a style never inherits the
                         // previous style's font.
@@ -166,8 +167,8 @@ namespace AssetList
                         // Add returns the label's index, which the text update below uses. A
                         // missing falgn gives UpperLeft; otherwise falgn must name a TextAnchor
                         // member.
-                        int labelNum = AssetViewerManager.instance.imageView.Add(new Vector2(Convert.ToSingle(reader.GetAttribute("px")), Convert.ToSingle(reader.GetAttribute("py"))),
-                                                                                              new Vector2(Convert.ToSingle(reader.GetAttribute("x")), Convert.ToSingle(reader.GetAttribute("y"))), (attrs[0] as FontData).color, (attrs[0] as FontData).font, (attrs[0] as FontData).size,
+                        int labelNum = AssetViewerManager.instance.imageView.Add(new Vector2(Convert.ToSingle(reader.GetAttribute("px"), CultureInfo.InvariantCulture), Convert.ToSingle(reader.GetAttribute("py"), CultureInfo.InvariantCulture)),
+                                                                                              new Vector2(Convert.ToSingle(reader.GetAttribute("x"), CultureInfo.InvariantCulture), Convert.ToSingle(reader.GetAttribute("y"), CultureInfo.InvariantCulture)), (attrs[0] as FontData).color, (attrs[0] as FontData).font, (attrs[0] as FontData).size,
                                                                                               reader.GetAttribute("falgn") == null ? TextAnchor.UpperLeft : (TextAnchor)Enum.Parse(typeof(TextAnchor), reader.GetAttribute("falgn")),
                                                                                               delegate (UnityEngine.UI.Text newText)
                                                                                               {
@@ -179,16 +180,16 @@ namespace AssetList
                                                                                                   if (reader.AttributeCount > 4)
                                                                                                   {
                                                                                                       if (reader.GetAttribute("lspc") != null)
-                                                                                                          newText.lineSpacing = Convert.ToSingle(reader.GetAttribute("lspc"));
+                                                                                                          newText.lineSpacing = Convert.ToSingle(reader.GetAttribute("lspc"), CultureInfo.InvariantCulture);
 
                                                                                                       if (reader.GetAttribute("angle") != null)
-                                                                                                          newText.transform.rotation = Quaternion.Euler(0, 0, Convert.ToSingle(reader.GetAttribute("angle")));
+                                                                                                          newText.transform.rotation = Quaternion.Euler(0, 0, Convert.ToSingle(reader.GetAttribute("angle"), CultureInfo.InvariantCulture));
 
                                                                                                       // sy is read only together with sx. ovr and bfMin
                                                                                                       // are considered only when sx is present.
                                                                                                       if (reader.GetAttribute("sx") != null)
                                                                                                       {
-                                                                                                          newText.rectTransform.sizeDelta = new Vector2(Convert.ToSingle(reader.GetAttribute("sx")), Convert.ToSingle(reader.GetAttribute("sy")));
+                                                                                                          newText.rectTransform.sizeDelta = new Vector2(Convert.ToSingle(reader.GetAttribute("sx"), CultureInfo.InvariantCulture), Convert.ToSingle(reader.GetAttribute("sy"), CultureInfo.InvariantCulture));
 
                                                                                                           if (reader.GetAttribute("ovr") != null)
                                                                                                           {

@@ -3,6 +3,7 @@ using UnityEngine.UI;
 using System.Linq;
 using System.Collections.Generic;
 using System.Collections;
+using System.Globalization;
 using System.IO;
 using System.Xml;
 
@@ -258,11 +259,11 @@ namespace AssetList {
 						// The new style replaces attrs[0] and applies to every later label until
 						// the next labelStyle, including labels on later slides of the same parse.
 						attrs[0] = new FontData();
-						(attrs[0] as FontData).color = new Color(System.Convert.ToSingle(reader.GetAttribute("r")), System.Convert.ToSingle(reader.GetAttribute("g")),
-														  System.Convert.ToSingle(reader.GetAttribute("b")), 1f);
+						(attrs[0] as FontData).color = new Color(System.Convert.ToSingle(reader.GetAttribute("r"), CultureInfo.InvariantCulture), System.Convert.ToSingle(reader.GetAttribute("g"), CultureInfo.InvariantCulture),
+														  System.Convert.ToSingle(reader.GetAttribute("b"), CultureInfo.InvariantCulture), 1f);
 						// Alpha stays 1 when "a" is absent.
 						if(reader.GetAttribute("a") != null) {
-							(attrs[0] as FontData).color.a = System.Convert.ToSingle(reader.GetAttribute("a"));
+							(attrs[0] as FontData).color.a = System.Convert.ToSingle(reader.GetAttribute("a"), CultureInfo.InvariantCulture);
 						}
 
 						if(reader.GetAttribute("f") != null) {
@@ -303,51 +304,51 @@ namespace AssetList {
 						}
 
 						if(reader.GetAttribute("lspc") != null) {
-							lineSpacing = System.Convert.ToSingle(reader.GetAttribute("lspc"));
+							lineSpacing = System.Convert.ToSingle(reader.GetAttribute("lspc"), CultureInfo.InvariantCulture);
 						}
 
 						if(reader.GetAttribute("angle") != null) {
-							angle = System.Convert.ToSingle(reader.GetAttribute("angle"));
+							angle = System.Convert.ToSingle(reader.GetAttribute("angle"), CultureInfo.InvariantCulture);
 						}
 
 						if(reader.GetAttribute("sx") != null) {
-							sizeDeltaX = System.Convert.ToSingle(reader.GetAttribute("sx"));
+							sizeDeltaX = System.Convert.ToSingle(reader.GetAttribute("sx"), CultureInfo.InvariantCulture);
 						}
 						if(reader.GetAttribute("sy") != null) {
-							sizeDeltaY = System.Convert.ToSingle(reader.GetAttribute("sy"));
+							sizeDeltaY = System.Convert.ToSingle(reader.GetAttribute("sy"), CultureInfo.InvariantCulture);
 						}
 
 						if(reader.GetAttribute("ovr") != null) {
-							overflowValue = System.Convert.ToSingle(reader.GetAttribute("ovr"));
+							overflowValue = System.Convert.ToSingle(reader.GetAttribute("ovr"), CultureInfo.InvariantCulture);
 						}
 						if(reader.GetAttribute("bfMin") != null) {
-							resizeTextMinSize = System.Convert.ToSingle(reader.GetAttribute("bfMin"));
+							resizeTextMinSize = System.Convert.ToSingle(reader.GetAttribute("bfMin"), CultureInfo.InvariantCulture);
 						}
 						if(reader.GetAttribute("bfMax") != null) {
-							resizeTextMaxSize = System.Convert.ToSingle(reader.GetAttribute("bfMax"));
+							resizeTextMaxSize = System.Convert.ToSingle(reader.GetAttribute("bfMax"), CultureInfo.InvariantCulture);
 						}
 
 						if(reader.GetAttribute("sprite") != null) {
 							sprite = reader.GetAttribute("sprite");
 						}
 						if(reader.GetAttribute("bracketWidth") != null) {
-							bracketWidth = System.Convert.ToSingle(reader.GetAttribute("bracketWidth"));
+							bracketWidth = System.Convert.ToSingle(reader.GetAttribute("bracketWidth"), CultureInfo.InvariantCulture);
 						}
 						if(reader.GetAttribute("bracketHeight") != null) {
-							bracketHeight = System.Convert.ToSingle(reader.GetAttribute("bracketHeight"));
+							bracketHeight = System.Convert.ToSingle(reader.GetAttribute("bracketHeight"), CultureInfo.InvariantCulture);
 						}
 						// X and Y offsets are independent; a missing one stays 0.
 						if(reader.GetAttribute("bracketX") != null) {
-							bracketOffset += new Vector2(System.Convert.ToSingle(reader.GetAttribute("bracketX")), 0f);
+							bracketOffset += new Vector2(System.Convert.ToSingle(reader.GetAttribute("bracketX"), CultureInfo.InvariantCulture), 0f);
 						}
 						if(reader.GetAttribute("bracketY") != null) {
-							bracketOffset += new Vector2(0f, System.Convert.ToSingle(reader.GetAttribute("bracketY")));
+							bracketOffset += new Vector2(0f, System.Convert.ToSingle(reader.GetAttribute("bracketY"), CultureInfo.InvariantCulture));
 						}
 						if(reader.GetAttribute("circlex") != null) {
-							circleWidth = System.Convert.ToSingle(reader.GetAttribute("circlex"));
+							circleWidth = System.Convert.ToSingle(reader.GetAttribute("circlex"), CultureInfo.InvariantCulture);
 						}
 						if(reader.GetAttribute("circley") != null) {
-							circleHeight = System.Convert.ToSingle(reader.GetAttribute("circley"));
+							circleHeight = System.Convert.ToSingle(reader.GetAttribute("circley"), CultureInfo.InvariantCulture);
 						}
 
 						// The count includes the required px, py, x and y attributes.
@@ -358,8 +359,8 @@ namespace AssetList {
 						// px/py give the pivot and x/y the anchor; missing values convert to 0.
 						// Alignment defaults to UpperLeft.
 						slides[idx].labels.Add(new LabelData(attrs[0] as FontData,
-															 new Vector2(System.Convert.ToSingle(reader.GetAttribute("px")), System.Convert.ToSingle(reader.GetAttribute("py"))),
-															 new Vector2(System.Convert.ToSingle(reader.GetAttribute("x")), System.Convert.ToSingle(reader.GetAttribute("y"))),
+															 new Vector2(System.Convert.ToSingle(reader.GetAttribute("px"), CultureInfo.InvariantCulture), System.Convert.ToSingle(reader.GetAttribute("py"), CultureInfo.InvariantCulture)),
+															 new Vector2(System.Convert.ToSingle(reader.GetAttribute("x"), CultureInfo.InvariantCulture), System.Convert.ToSingle(reader.GetAttribute("y"), CultureInfo.InvariantCulture)),
 															 (reader.GetAttribute("falgn") == null ? TextAnchor.UpperLeft :
 																 (TextAnchor)System.Enum.Parse(typeof(TextAnchor), reader.GetAttribute("falgn"))),
 															 optionalLabelData));
