@@ -372,6 +372,7 @@ public class CameraFunctions : MonoBehaviourSingleton<CameraFunctions> {
 														{
 															animating = false;
 															animationID = null;
+															onCameraAnimationEnded.Invoke();
 														}
 																	
 														MonoBehaviourSingleton<ObjectInspectionCamera>.instance.UpdateCamera(0.0f);
