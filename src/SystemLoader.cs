@@ -394,7 +394,7 @@ public class SystemLoader : MonoBehaviourSingleton<SystemLoader> {
 			if(file == null) {
 				file = Resources.Load<TextAsset>("definitions/" + defaultDefinitionID);
 			} else if(!file.text.Trim().EndsWith(">")) {
-				file = Resources.Load<TextAsset>("definitions/" + prefix + file.text);
+				file = Resources.Load<TextAsset>("definitions/" + prefix + file.text.Trim());
 			}
 			return file;
 		},
@@ -418,9 +418,8 @@ public class SystemLoader : MonoBehaviourSingleton<SystemLoader> {
 			}
 		});
 		
-		// A null result, when no element matches the current language, makes these Replace calls
-		// throw.
-		retVal = retVal.Replace("[br]", "\n");
+		// No element for the current language gives an empty definition.
+		retVal = (retVal ?? string.Empty).Replace("[br]", "\n");
 		retVal = retVal.Replace("[Br]", "\n");
 		
 		return retVal;
