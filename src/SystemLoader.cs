@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Xml;
 using System;
 
@@ -197,14 +198,14 @@ public class SystemLoader : MonoBehaviourSingleton<SystemLoader> {
 							currScene = reader.GetAttribute("id");
 							
 							Vector3 v = Vector3.one;
-							// A missing scale attribute leaves that axis at 1; Convert.ToSingle
-							// follows the current culture's decimal separator.
+							// A missing scale attribute leaves that axis at 1; the values carry dot
+							// decimals whatever the device's culture.
 							if(reader.GetAttribute("xScale") != null)
-								v.x = Convert.ToSingle(reader.GetAttribute("xScale"));
+								v.x = Convert.ToSingle(reader.GetAttribute("xScale"), CultureInfo.InvariantCulture);
 							if(reader.GetAttribute("yScale") != null)
-								v.y = Convert.ToSingle(reader.GetAttribute("yScale"));
+								v.y = Convert.ToSingle(reader.GetAttribute("yScale"), CultureInfo.InvariantCulture);
 							if(reader.GetAttribute("zScale") != null)
-								v.z = Convert.ToSingle(reader.GetAttribute("zScale"));
+								v.z = Convert.ToSingle(reader.GetAttribute("zScale"), CultureInfo.InvariantCulture);
 							extraModelData.Add(currScene, new ExternalModelObject(v));
 							break;
 						case "e": //exception
@@ -393,7 +394,7 @@ public class SystemLoader : MonoBehaviourSingleton<SystemLoader> {
 			if(file == null) {
 				file = Resources.Load<TextAsset>("definitions/" + defaultDefinitionID);
 			} else if(!file.text.Trim().EndsWith(">")) {
-				file = Resources.Load<TextAsset>("definitions/" + prefix + file.text);
+				file = Resources.Load<TextAsset>("definitions/" + prefix + file.text.Trim());
 			}
 			return file;
 		},
@@ -417,9 +418,8 @@ public class SystemLoader : MonoBehaviourSingleton<SystemLoader> {
 			}
 		});
 		
-		// A null result, when no element matches the current language, makes these Replace calls
-		// throw.
-		retVal = retVal.Replace("[br]", "\n");
+		// No element for the current language gives an empty definition.
+		retVal = (retVal ?? string.Empty).Replace("[br]", "\n");
 		retVal = retVal.Replace("[Br]", "\n");
 		
 		return retVal;
