@@ -126,7 +126,7 @@ public static partial class Scene
         SceneKit.UI<MoviePlayer>("MoviePlayer", viewer.transform);
 
         // The definition box follows selections in the 3D viewer; the landmark box (name of the picked landmark) in
-        // the bone views' landmark viewer. The femur's scene.
+        // the bone views' landmark viewer. The femur's scene: a bone split into its shaft and an empty pivot, as models come.
         viewer.transform.Find("Content Box Frame").SetParent(viewer.transform.Find("AnatomyViewerUI"), false);
         var frame = Ui("Landmark Box", viewer.transform.Find("LandmarkViewerUI"), 900, 0, 300, 200).AddComponent<ContentBoxAnimation>();
         AnimatedBy(frame, frame.gameObject, "landmarkContentBox", true, 0, -200);
@@ -145,7 +145,9 @@ public static partial class Scene
         Host.RegisterScene("femur", () =>
         {
             Transform root = SceneKit.Obj("femur_scene").transform;
-            Part("Femur#~femur", root, new Vector3(0, 0.8f, 0), new Vector3(0.3f, 1.6f, 0.3f), Mat("Leg Bones", Color.white));
+            Transform femur = SceneKit.Obj("Femur#~femur", root).transform;
+            Part("Femur shaft#~femur_shaft", femur, new Vector3(0, 0.8f, 0), new Vector3(0.3f, 1.6f, 0.3f), Mat("Leg Bones", Color.white));
+            SceneKit.Obj("Femur pivot", femur);
         });
 
         // Section complete: to the quiz, to the checklist, to the next chapter.

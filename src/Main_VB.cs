@@ -570,6 +570,11 @@ public class Main_VB: MonoBehaviourSingleton<Main_VB>
 			float count = 0;
 			foreach (Transform child in obj)
 			{
+				//A child without a renderer below it has no bounds to add.
+				if (child.gameObject.GetComponentInChildren<Renderer>(true) == null)
+				{
+					continue;
+				}
 				//Recursive until parent bounds are found.
 				var cbounds = DetermineObjectBounds(child, yMultiplier);
 				//Determine Max Size

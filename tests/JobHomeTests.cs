@@ -195,7 +195,7 @@ public class JobHomeTests : SceneTest
     public void ABoneViewLoadsItsBoneListsKeyLandmarksNamesTheBoneAndOpensAgainFromHome()
     {
         Open("Femur");
-        Assert.True(Shown("femur"));
+        Assert.True(Shown("femur_shaft"));
         Assert.Equal("Head", Find<Text>("Link(Clone)").text);
         Assert.Equal("femur", Find("Landmark Box Content").transform.Find("Title").GetComponent<Text>().text);
         Back();
@@ -212,6 +212,8 @@ public class JobHomeTests : SceneTest
         Assert.Equal("Head", Find("Landmark Box Content").transform.Find("Title").GetComponent<Text>().text);
         Assert.Equal((10f, 20f), (ObjectInspectionCamera.instance.x, ObjectInspectionCamera.instance.y));
         Assert.True(ObjectInspectionCamera.instance.distance < far);
+        // the split femur's centre (its shaft's; the empty pivot adds nothing), raised by the landmark's yMod
+        Assert.True(Vector3.Distance(new Vector3(0, 0.9f, 0), ObjectInspectionCamera.instance.pivotPosition) < 0.001f);
         Click("Neck");
         Assert.Equal("Neck", Find("Landmark Box Content").transform.Find("Title").GetComponent<Text>().text);
         Assert.Equal((-20f, 10f), (ObjectInspectionCamera.instance.x, ObjectInspectionCamera.instance.y));
