@@ -96,9 +96,9 @@ public class PronunciationManager : MonoBehaviourSingleton<PronunciationManager>
         id_number = null;
         if (splitLoc != -1)
         {
-            // Everything after the first '~' is the ID, e.g. "mesh~2012" gives "2012"; names
-            // without '~' report no sound.
-            id_number = objectName.Substring(splitLoc + 1, objectName.Length - (splitLoc + 1));
+            // Everything after the first '~' is the ID, e.g. "mesh~2012" gives "2012", stripped as
+            // in PlaySound; names without '~' report no sound.
+            id_number = GetSoundID(objectName.Substring(splitLoc + 1, objectName.Length - (splitLoc + 1)));
             retVal = DoesSoundExistForID(id_number);
 
         }
@@ -146,8 +146,8 @@ public class PronunciationManager : MonoBehaviourSingleton<PronunciationManager>
         if (retVal == true)
         {
             string loadName = clipLinks[id_number];
-            // Loading also replaces currentVO but not currentVOName, so a later PlaySound for the
-            // old name can play this clip.
+            // Loading replaces the cached clip, so its name is kept with it.
+            currentVOName = loadName;
             currentVO = Resources.Load<AudioClip>(resourcePath + loadName);
             if(currentVO == null)
             {
