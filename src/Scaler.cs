@@ -57,12 +57,12 @@ public abstract class Scaler : MonoBehaviour
     /// </summary>
     protected static float GetDPI()
     {
-        AndroidJavaClass activityClass = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
-        AndroidJavaObject activity = activityClass.GetStatic<AndroidJavaObject>("currentActivity");
-        AndroidJavaObject metrics = new AndroidJavaObject("android.util.DisplayMetrics");
-        activity.Call<AndroidJavaObject>("getWindowManager")
-          .Call<AndroidJavaObject>("getDefaultDisplay")
-          .Call("getMetrics", metrics);
+        using AndroidJavaClass activityClass = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
+        using AndroidJavaObject activity = activityClass.GetStatic<AndroidJavaObject>("currentActivity");
+        using AndroidJavaObject metrics = new AndroidJavaObject("android.util.DisplayMetrics");
+        using AndroidJavaObject windowManager = activity.Call<AndroidJavaObject>("getWindowManager");
+        using AndroidJavaObject display = windowManager.Call<AndroidJavaObject>("getDefaultDisplay");
+        display.Call("getMetrics", metrics);
         float x_density = metrics.Get<float>("xdpi");
         float y_density = metrics.Get<float>("ydpi");
         float avg_density = (x_density + y_density) * 0.5f;

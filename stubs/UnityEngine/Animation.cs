@@ -337,9 +337,11 @@ namespace UnityEngine
     }
 
     /// <summary>The Java bridge of an Android player; here no Java runs, so calls do nothing and give default values (objects are blank).</summary>
-    public class AndroidJavaObject
+    public class AndroidJavaObject : IDisposable
     {
         public AndroidJavaObject(string className, params object[] args) { }
+
+        public void Dispose() { }
 
         public void Call(string methodName, params object[] args) { }
 
