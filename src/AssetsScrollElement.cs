@@ -29,6 +29,7 @@ public class AssetsScrollElement : AssetListScrollRectElement<AssetListObjectLoa
 
     private Button btn;
     private DataLoader.Orderings currContentType;
+    private Coroutine thumbnailLoad;
 
     /// <summary>
     /// Set by the owning list; rename, delete and favorite toggling call it without a null check,
@@ -110,10 +111,12 @@ public class AssetsScrollElement : AssetListScrollRectElement<AssetListObjectLoa
             }
 
             // Cleared first so a recycled row does not show the previous entry's thumbnail while
-            // the async load is still running.
+            // the async load is still running; the previous entry's load is stopped so it cannot
+            // finish last.
             thumbnail.sprite = null;
+            if (thumbnailLoad != null) StopCoroutine(thumbnailLoad);
             if (useAsync) {//async load
-                StartCoroutine(obj.LoadThumbnailSprite((Sprite s) => { //set thumbnail
+                thumbnailLoad = StartCoroutine(obj.LoadThumbnailSprite((Sprite s) => { //set thumbnail
                     thumbnail.sprite = s;
                 }));
             }
