@@ -202,7 +202,7 @@ public class ContentBoxManager : ContentOrLandmarkBoxManager
 			}
 
 			// make sure scroll view starts at the bottom, i.e., we are showing the bottom of the breadcrumb hierarchy
-			breadcrumb.verticalNormalizedPosition = 1f;
+			breadcrumb.verticalNormalizedPosition = 0f;
 		}
 	}
 
