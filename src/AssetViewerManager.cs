@@ -141,8 +141,6 @@ public class AssetViewerManager : MonoBehaviourSingleton<AssetViewerManager>
 	}
 
 	void Start() {
-		Controls.OnSwipe += SwipeHandler;
-
 		GoToNextOrPreviousAsset += () => {
 			Singleton<IndexAndSearchFunctions>.instance.currentSearchQuery = string.Empty;
 		};
@@ -570,8 +568,8 @@ public class AssetViewerManager : MonoBehaviourSingleton<AssetViewerManager>
 				MonoBehaviourSingleton<UIAnimator>.instance.AnimateTransition(currAsset.animTarget, "home");
 			});
 
-			// The last topic in the course has no next chapter, so that shortcut is hidden.
-			if(currAsset.index == Singleton<DataLoader>.instance.GetTopics(DataLoader.Orderings.Course).Count - 1) {
+			// The course's last chapter has no next chapter, so that shortcut is hidden.
+			if(!Singleton<DataLoader>.instance.GetTopics(DataLoader.Orderings.Course).Skip(currAsset.index + 1).Any(t => t is AssetList.Chapter)) {
 				toNextChapterButton.gameObject.SetActive(false);
 			} else {
 				toNextChapterButton.gameObject.SetActive(true);
@@ -613,16 +611,16 @@ public class AssetViewerManager : MonoBehaviourSingleton<AssetViewerManager>
 	}
 
 	public void ToggleImageFullscreen(bool value){
-		// Both listeners remove themselves once they run, so each toggle adds only one pending
-		// call.
-		MonoBehaviourSingleton<UIAnimator>.instance.onAnimationComplete.AddListener(MoveInputBlockingPanelToFront);
-		if(value) {
-			MonoBehaviourSingleton<UIAnimator>.instance.onAnimationComplete.AddListener(TurnOnImageFullscreenButton);
-		}
-
 		// A tap that ends a swipe-drag must not switch fullscreen. The toggle's visual state is
 		// reverted without firing the callback.
 		if(!isDragging) {
+			// Both listeners remove themselves once they run, so each transition adds only one
+			// pending call.
+			MonoBehaviourSingleton<UIAnimator>.instance.onAnimationComplete.AddListener(MoveInputBlockingPanelToFront);
+			if(value) {
+				MonoBehaviourSingleton<UIAnimator>.instance.onAnimationComplete.AddListener(TurnOnImageFullscreenButton);
+			}
+
 			if(value){
 				AnalyticsWrapper.SendEvent("Illustration", "Fullscreen");
 			}
@@ -761,8 +759,7 @@ public class AssetViewerManager : MonoBehaviourSingleton<AssetViewerManager>
 	/* end swipe gesture stuffs */
 
 	private void SwipeHandler(InputEventData eventData) {
-		// Controls.OnSwipe is subscribed both in Start and OnEnable. This check skips handling
-		// while the viewer is hidden.
+		// This check skips handling while the viewer is hidden.
 		if(gameObject.activeSelf) {
 			MyOnSwipe(eventData.SwipeDirection);
 		}
@@ -845,9 +842,9 @@ public class AssetViewerManager : MonoBehaviourSingleton<AssetViewerManager>
 		scrollRegion.transform.parent.gameObject.SetActive(!state);
 		sectionCompleteRegion.SetActive(state);
 
-		// On the last topic, Next is disabled only while the section-complete screen is shown.
-		// Before that, it is still needed to reach that screen.
-		if(currAsset.index == Singleton<DataLoader>.instance.GetTopics(DataLoader.Orderings.Course).Count - 1) {
+		// On the course's last chapter, Next is disabled only while the section-complete screen is
+		// shown. Before that, it is still needed to reach that screen.
+		if(!Singleton<DataLoader>.instance.GetTopics(DataLoader.Orderings.Course).Skip(currAsset.index + 1).Any(t => t is AssetList.Chapter)) {
 			nextButton.interactable = !state;
 		} else {
 			nextButton.interactable = true;
@@ -861,8 +858,7 @@ public class AssetViewerManager : MonoBehaviourSingleton<AssetViewerManager>
 
 	private void JumpToNextAsset() {
 		int nextIndex = currAsset.index + 1;
-		// The scan stops at the last index, so the last entry is jumped to even if it is not a
-		// chapter.
+		// Next is offered only while a chapter follows, so the scan ends on one.
 		while(nextIndex < Singleton<DataLoader>.instance.GetTopics(DataLoader.Orderings.Course).Count - 1 && !(Singleton<DataLoader>.instance.GetTopics(DataLoader.Orderings.Course)[nextIndex] is AssetList.Chapter)) {
 			nextIndex++;
 		}
