@@ -15,6 +15,7 @@ public class UIAnimator : MonoBehaviourSingleton<UIAnimator>
     public UnityEvent onAnimationComplete;
 	private Dictionary<string,UIAnimation> animations;
 	private Animation anim;
+	private UIAnimation enteringObject; // the object the latest transition brings in
 
     public const float duration = 0.75f;
 	
@@ -311,6 +312,7 @@ public class UIAnimator : MonoBehaviourSingleton<UIAnimator>
 		// The single shared clip is rebuilt on every transition, so only one transition can run at
 		// a time.
 		anim.clip.ClearCurves();
+		enteringObject = inObject;
 		
 		if(outObject != null && (outObject.animEvent != null))
 		{
@@ -365,9 +367,9 @@ public class UIAnimator : MonoBehaviourSingleton<UIAnimator>
 				outObject.animEvent.OnDone();
 			}
 			
-			// Exiting objects are deactivated unless keepActive is set; entering objects keep the
-			// active state set earlier.
-			if( !outObject.keepActive )
+			// Exiting objects are deactivated unless keepActive is set or a later transition brings
+			// them back in; entering objects keep the active state set earlier.
+			if( !outObject.keepActive && outObject != enteringObject )
 				outObject.SetActive(false);
 		}
 		

@@ -21,14 +21,14 @@ public class JobHomeTests : SceneTest
     static void Open(string item) => Click(Active.First(t => t.GetComponent<AssetsScrollElement>() && t.Find("Name").GetComponent<Text>().text == item).name);
     static string[] Rows => Find("AssetsContent").GetComponentsInChildren<Text>().Where(t => t.name != "Score").Select(t => t.text).ToArray();
     /// <summary>The back key; the first one closes the first-time tip when it shows.</summary>
-    static void Back()
+    static void Back(int frames = 40)
     {
         for (int i = Scene.onboarding.transform.Find("Panel").gameObject.activeSelf ? 2 : 1; i > 0; i--)
         {
             Input.SetKey(KeyCode.Escape, true);
             Host.RunFrame();
             Input.SetKey(KeyCode.Escape, false);
-            Host.RunFrames(40);
+            Host.RunFrames(frames);
         }
     }
     static string Title => Find("Left Bar").transform.Find("Title").GetComponent<Text>().text;
@@ -82,6 +82,11 @@ public class JobHomeTests : SceneTest
         Back();
         Assert.True(Find("Home").activeInHierarchy);
         Assert.Empty(Scene.viewer.transform.Find("Left Bar/Links").Cast<Transform>());
+        Open("Skull");
+        Back(2);
+        Open("Skull"); // while the slide home still plays: the viewer stays on once both slides are over
+        Assert.Contains(Active, t => t.name == "AnatomyViewerUI");
+        Assert.DoesNotContain(Active, t => t.name == "Home");
     }
 
     [Fact]
