@@ -202,6 +202,7 @@ public class UIAnimator : MonoBehaviourSingleton<UIAnimator>
         }
         else if (animateIn == true)
         {
+            objectToAnimate.SetActive(true);
             AnimateTransitionInner(null, objectToAnimate);
         }
         else
