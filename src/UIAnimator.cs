@@ -65,8 +65,8 @@ public class UIAnimator : MonoBehaviourSingleton<UIAnimator>
         Debug.Log(anim.name);
         Debug.Log(anim.gameObject);
         Debug.Log(anim.clip.length);
-        // Clip length divided by frame rate; a 1.5 second clip at 30 frames per second gives 0.05.
-        return anim.clip.length / anim.clip.frameRate;
+        // One over the frame rate; a clip at 30 frames per second gives about 0.033.
+        return 1f / anim.clip.frameRate;
     }
 
     /// <summary>
