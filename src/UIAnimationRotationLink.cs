@@ -19,9 +19,8 @@ public class UIAnimationRotationLink : UIAnimationLink
 	{
 		// A 0.5s clip at 30 fps gives 30 frames and 31 samples.
 		float frames = Mathf.Round(clip.length * clip.frameRate);
-		// Cached on first call from the first clip's length; later clips with a different length
-		// reuse the wrong sample count.
-		if (cachedValues == null)
+		// Cached from the clip's length, and made again when a later clip has another frame count.
+		if (cachedValues == null || cachedValues.Count != frames + 1)
 		{
 			cachedValues = new List<List<float>>();
 			Quaternion a = Quaternion.Euler(inValue);
