@@ -158,6 +158,9 @@ public class RulesLayout
         Assert.Equal(new[] { 0f, 60f, 100f, 180f }, new[] { Left(b), Left(d), Left(c), Left(a) }); // equal priority keeps order
         Assert.Equal(new[] { 50f, 30f, 70f, 100f }, new[] { b.rect.width, d.rect.width, c.rect.width, a.rect.width });
         Assert.All(new[] { a, b, c, d }, r => Assert.Equal(40, r.rect.height));
+        group.childForceExpandHeight = false; // each child then keeps its height, aligned at the row's top
+        Host.RunFrame();
+        Assert.All(new[] { a, b, c, d }, r => Assert.Equal((10f, 0f), (r.rect.height, Top(r))));
     }
 
     [Fact]

@@ -41,11 +41,10 @@ namespace UnityEngine.UI
             List<RectTransform> sChildren = rChildren.OrderBy((RectTransform o) => { return o.GetComponent<LayoutElement>().layoutPriority; }).ToList();
             
             float size = rectTransform.rect.size[axis];
-            // With isVertical false this is true only for axis 1, so the cross axis takes the
-            // force-expand branch.
-            bool forceExpandSize = ((isVertical ^ (axis == 1)) ?
-                (axis == 0 ? childForceExpandWidth : childForceExpandHeight) : false);
-            if (forceExpandSize)
+            // With isVertical false this is true only for axis 1, the cross axis, where each child
+            // is aligned within the row.
+            bool alongOtherAxis = isVertical ^ (axis == 1);
+            if (alongOtherAxis)
             {
                 // Each child gets innerSize clamped between its min size and either the full size
                 // (if flexible) or its preferred size, then is aligned on its own.
