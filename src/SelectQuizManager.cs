@@ -121,8 +121,7 @@ public class SelectQuizManager : SubQuizManager
 
     /// <summary>
     /// Lerps the prompt size and moves the show-answer button and feedback text from y 47 to 91
-    /// over 0.3 s. Progress can overshoot 1 on the last step and the loop exits without applying
-    /// it, so the final frame may sit short of endSize.
+    /// over 0.3 s, then sets the end values, as the last step's progress can overshoot 1.
     /// </summary>
     IEnumerator AnimatePromptRegionSizeDelta(Vector2 startSize, Vector2 endSize)
     {
@@ -147,6 +146,9 @@ public class SelectQuizManager : SubQuizManager
             progress += Time.deltaTime / duration;
             yield return null;
         }
+        promptRegionRect.sizeDelta = endSize;
+        showAnswerButtonRect.anchoredPosition = showAnswerEnd;
+        feedbackRect.anchoredPosition = feedbackEnd;
     }
 
     /// <summary>
