@@ -15,6 +15,7 @@ public class UIAnimator : MonoBehaviourSingleton<UIAnimator>
     public UnityEvent onAnimationComplete;
 	private Dictionary<string,UIAnimation> animations;
 	private Animation anim;
+	private UIAnimation enteringObject; // the object the latest transition brings in
 
     public const float duration = 0.75f;
 	
@@ -64,8 +65,8 @@ public class UIAnimator : MonoBehaviourSingleton<UIAnimator>
         Debug.Log(anim.name);
         Debug.Log(anim.gameObject);
         Debug.Log(anim.clip.length);
-        // Clip length divided by frame rate; a 1.5 second clip at 30 frames per second gives 0.05.
-        return anim.clip.length / anim.clip.frameRate;
+        // One over the frame rate; a clip at 30 frames per second gives about 0.033.
+        return 1f / anim.clip.frameRate;
     }
 
     /// <summary>
@@ -201,6 +202,7 @@ public class UIAnimator : MonoBehaviourSingleton<UIAnimator>
         }
         else if (animateIn == true)
         {
+            objectToAnimate.SetActive(true);
             AnimateTransitionInner(null, objectToAnimate);
         }
         else
@@ -311,6 +313,7 @@ public class UIAnimator : MonoBehaviourSingleton<UIAnimator>
 		// The single shared clip is rebuilt on every transition, so only one transition can run at
 		// a time.
 		anim.clip.ClearCurves();
+		enteringObject = inObject;
 		
 		if(outObject != null && (outObject.animEvent != null))
 		{
@@ -365,9 +368,9 @@ public class UIAnimator : MonoBehaviourSingleton<UIAnimator>
 				outObject.animEvent.OnDone();
 			}
 			
-			// Exiting objects are deactivated unless keepActive is set; entering objects keep the
-			// active state set earlier.
-			if( !outObject.keepActive )
+			// Exiting objects are deactivated unless keepActive is set or a later transition brings
+			// them back in; entering objects keep the active state set earlier.
+			if( !outObject.keepActive && outObject != enteringObject )
 				outObject.SetActive(false);
 		}
 		
