@@ -732,17 +732,17 @@ public class AssetsScroll : LargeListScrollRect
 			StartCoroutine(RefreshAtEndOfFrame());
 
 		// if devices is moving from or to a third, fix the size of the scrollRect
-		bool isThreadScreen;
+		bool isThirdScreen;
 		// Moving into or out of a one-third split resizes the favourites layout. Edit mode is
 		// ended first, and the edit button shows only when not in a third.
-		if (ScreenAspectManager.IsToFromThird(oldWidth, out isThreadScreen) && currOrdering == DataLoader.Orderings.Favorite)
+		if (ScreenAspectManager.IsToFromThird(oldWidth, out isThirdScreen) && currOrdering == DataLoader.Orderings.Favorite)
 		{
 			if (AssetsScrollElement.editModeEnabled)
 			{
 				favoriteEditButton.isOn = false;
 			}
-			favoriteEditButton.gameObject.SetActive(!isThreadScreen);
-			SetScrollContentPosition(!isThreadScreen);
+			favoriteEditButton.gameObject.SetActive(!isThirdScreen);
+			SetScrollContentPosition(!isThirdScreen);
 		} 
 
 		if (gameObject.activeInHierarchy)
