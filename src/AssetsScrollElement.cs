@@ -134,11 +134,11 @@ public class AssetsScrollElement : AssetListScrollRectElement<AssetListObjectLoa
                 if (obj is Notecard) {
                     btn.onClick.AddListener(() => {
                         System.Action<DialogManager.DialogResult> callback = (DialogManager.DialogResult dialogResult) => {
-                            string type = dialogResult.buttonName;
+                            string buttonPressed = dialogResult.buttonName;
                             string input = dialogResult.inputFieldText;
                             // Compared with the localized label, because the dialog returns the
                             // text of the button that was pressed.
-                            if (type == Localizer.Get("ok")) {
+                            if (buttonPressed == Localizer.Get("ok")) {
                                 // An empty input falls back to the localized default name instead
                                 // of saving a blank name.
                                 if (input == String.Empty) {
@@ -210,10 +210,10 @@ public class AssetsScrollElement : AssetListScrollRectElement<AssetListObjectLoa
                 deleteButton.onClick.AddListener(() => {
                     if (obj is Notecard) {
                         System.Action<DialogManager.DialogResult> callback = (DialogManager.DialogResult dialogResult) => {
-                            string type = dialogResult.buttonName;
+                            string buttonPressed = dialogResult.buttonName;
                             // The dialog buttons are already localized here, so the result is
                             // compared with Localizer.Get("yes").
-                            if (type == Localizer.Get("yes")) {
+                            if (buttonPressed == Localizer.Get("yes")) {
                                 (obj as Notecard).Delete();
                                 refresh();
                                 AnalyticsWrapper.SendEvent("Pop-ups", "Delete Notecard", "Yes");
