@@ -34,11 +34,9 @@ namespace UnityEngine.UI
         /// </summary>
         protected void SetChildrenAlongAxisCustom(int axis, bool isVertical)
         {
-            List<RectTransform> rChildren = rectChildren;
-
             // OrderBy is a stable sort, so children with equal priority keep their hierarchy
             // order.
-            List<RectTransform> sChildren = rChildren.OrderBy((RectTransform o) => { return o.GetComponent<LayoutElement>().layoutPriority; }).ToList();
+            List<RectTransform> sChildren = rectChildren.OrderBy((RectTransform o) => { return o.GetComponent<LayoutElement>().layoutPriority; }).ToList();
             
             float size = rectTransform.rect.size[axis];
             // With isVertical false this is true only for axis 1, the cross axis, where each child
