@@ -36,7 +36,7 @@ namespace UnityEngine.UI
         {
             // OrderBy is a stable sort, so children with equal priority keep their hierarchy
             // order.
-            List<RectTransform> sChildren = rectChildren.OrderBy((RectTransform o) => { return o.GetComponent<LayoutElement>().layoutPriority; }).ToList();
+            List<RectTransform> sortedChildren = rectChildren.OrderBy((RectTransform o) => { return o.GetComponent<LayoutElement>().layoutPriority; }).ToList();
             
             float size = rectTransform.rect.size[axis];
             // With isVertical false this is true only for axis 1, the cross axis, where each child
@@ -47,9 +47,9 @@ namespace UnityEngine.UI
                 // Each child gets innerSize clamped between its min size and either the full size
                 // (if flexible) or its preferred size, then is aligned on its own.
                 float innerSize = size - ((axis == 0 ? padding.horizontal : padding.vertical));
-                for (int i = sChildren.Count - 1; i >= 0; i--)
+                for (int i = sortedChildren.Count - 1; i >= 0; i--)
                 {
-                    RectTransform child = sChildren[i];
+                    RectTransform child = sortedChildren[i];
 
                     float minSize = LayoutUtility.GetMinSize(child, axis);
                     float preferredSize = LayoutUtility.GetPreferredSize(child, axis);
@@ -88,9 +88,9 @@ namespace UnityEngine.UI
             }
 
             // Children are placed in priority order, each one spacing past the last.
-            for (int i = 0; i < sChildren.Count; i++)
+            for (int i = 0; i < sortedChildren.Count; i++)
             {
-                RectTransform child = sChildren[i];
+                RectTransform child = sortedChildren[i];
 
                 float minSize = LayoutUtility.GetMinSize(child, axis);
                 float preferredSize = LayoutUtility.GetPreferredSize(child, axis);
