@@ -139,7 +139,7 @@ namespace UnityEngine.UI {
                 case AreaMode.None:
                 return;
                 case AreaMode.HeightControlsWidth: {
-					// Only modify the cell size if we run on the phone, or if we are not allowed to update on the phone 
+					// Only modify the cell size if we run on the tablet, or if we are allowed to update on the phone 
 					// i.e. if we DO want to update the cell size only for the tablet version, then 
 					// if we are on the tablet: updateForPhone doesn't matter and we set the cell size 
 					// if we are on the phone: we do not set the cell size if updating for phone is turned off
@@ -160,7 +160,7 @@ namespace UnityEngine.UI {
                     break;
                 }
                 case AreaMode.WidthControlsHeight: {
-					// Only modify the cell size if we run on the phone, or if we are not allowed to update on the phone 
+					// Only modify the cell size if we run on the tablet, or if we are allowed to update on the phone 
 					if (!updateForPhone && DeviceManager.isPhoneVersion) {
 						rectTransform.SetSizeWithCurrentAnchors (RectTransform.Axis.Vertical, m_BaseHeight);
 						return;
