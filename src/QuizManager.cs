@@ -291,22 +291,22 @@ public class QuizManager : MonoBehaviourSingleton<QuizManager>
                 Destroy(child.gameObject);
             }
 
-            GameObject instance;
+            GameObject detailRow;
             for (int i = 0; i < currQuiz.questions.Count; i++)
             {
-                instance = Instantiate(detailsPrefab);
-                instance.GetComponent<Text>().text = currQuiz.questions[i].prompt;
+                detailRow = Instantiate(detailsPrefab);
+                detailRow.GetComponent<Text>().text = currQuiz.questions[i].prompt;
 
                 if (correctAnswers.Contains(i))
                 {
                     // picker needs this to show the options
                     if (String.IsNullOrEmpty(currQuiz.questions[i].correctAnswer))
                     {
-                        instance.GetComponent<Text>().color = new Color(0.1640625f, 0.609375f, 0.35546875f);
+                        detailRow.GetComponent<Text>().color = new Color(0.1640625f, 0.609375f, 0.35546875f);
                     }
                     else
                     {
-                        instance.GetComponent<Text>().text += "\n<color=#009245>" + currQuiz.questions[i].correctAnswer + "</color>";
+                        detailRow.GetComponent<Text>().text += "\n<color=#009245>" + currQuiz.questions[i].correctAnswer + "</color>";
                     }
                 }
                 else
@@ -315,21 +315,21 @@ public class QuizManager : MonoBehaviourSingleton<QuizManager>
                     {
                         if (String.IsNullOrEmpty(currQuiz.questions[i].correctAnswer))
                         {
-                            instance.GetComponent<Text>().text = instance.GetComponent<Text>().text;
+                            detailRow.GetComponent<Text>().text = detailRow.GetComponent<Text>().text;
                         }
                         else if (currSubManager.ToString() != "SelectQuizManager")
                         {
-                            instance.GetComponent<Text>().text += "\n<color=#C80000>" + currQuiz.questions[i].selectedAnswer + "</color>" + 
+                            detailRow.GetComponent<Text>().text += "\n<color=#C80000>" + currQuiz.questions[i].selectedAnswer + "</color>" + 
                                 "\n" + currQuiz.questions[i].correctAnswer; 
                         }
                     }
                     else if (currSubManager.ToString() != "SelectQuizManager")
                     {
-                        instance.GetComponent<Text>().text += "\n<color=#C80000>" + currQuiz.questions[i].selectedAnswer + "</color>" +
+                        detailRow.GetComponent<Text>().text += "\n<color=#C80000>" + currQuiz.questions[i].selectedAnswer + "</color>" +
                                 "\n" + currQuiz.questions[i].correctAnswer;
                     }
                 }
-                instance.transform.SetParent(detailsContent, false);
+                detailRow.transform.SetParent(detailsContent, false);
             }
 
             currSubManager.QuizTypeAnalytics();
