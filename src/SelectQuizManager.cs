@@ -50,7 +50,7 @@ public class SelectQuizManager : SubQuizManager
     protected void ResizePromptRegion()
     {
         //resize prompt panel if must: 2 lines is regular size
-        Text text = promptRegion.GetComponentInChildren<TextAdjustLocalizedWithOverrides>() as Text;
+        Text text = promptRegion.GetComponentInChildren<TextAdjustLocalizedWithOverrides>();
         int lines = GetNumberOfLines(text);
         if (lines > 2)
         {
