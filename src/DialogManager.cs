@@ -229,7 +229,6 @@ public class DialogManager : Scaler {
 		string[] buttonText = config.buttons;
 		Action<DialogResult> callback = config.callback;
 		bool highlightButton = config.highlightButton;
-		bool localize = config.localize;
 		string inputFieldText = config.inputFieldText;
 		string placeholderText = config.placeholderText;
 		string hyperlinkText = config.hyperlinkText;
