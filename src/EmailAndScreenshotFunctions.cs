@@ -3,8 +3,8 @@ using System.IO;
 using UnityEngine;
 
 /// <summary>
-/// Mail and screenshot tools. ShowEmailComposerWithLink writes the mail it is asked to show to
-/// the log. Screenshots go to PNG files under
+/// Mail and screenshot tools. The device mail composer is stood in for: the mail it is asked to
+/// show is logged. Screenshots go to PNG files under
 /// persistentDataPath/Screenshots.
 /// </summary>
 public static class EmailAndScreenshotFunctions
