@@ -445,7 +445,7 @@ public class TimelineManagerFunctions : MonoBehaviourSingleton<TimelineManagerFu
 		
 			for (int i = 0; i < nextFrame.actions.Count; i++) 
 			{
-				ActionObject myAction = (ActionObject)nextFrame.actions[i];
+				ActionObject myAction = nextFrame.actions[i];
 				GameObject obj = myAction.obj;
 				// An action without an object is skipped. AddAction never stores such actions, so
 				// this only triggers if the object was destroyed later.
