@@ -353,7 +353,7 @@ public class VisibilityFunctions : Singleton<VisibilityFunctions>
             {
                 // Height of the part's centre above the body origin. It picks which front/back
                 // cut-off line applies.
-                float nerveHeight = item.transform.GetComponent<Renderer>().bounds.center.y - Main_VB.instance.fullBody.transform.position.y;
+                float centerHeight = item.transform.GetComponent<Renderer>().bounds.center.y - Main_VB.instance.fullBody.transform.position.y;
 
                 if (item.name.IndexOf("posterior") != -1)
                 {
@@ -364,11 +364,11 @@ public class VisibilityFunctions : Singleton<VisibilityFunctions>
                 {
                     CameraFunctions.instance.objAniX = ObjectInspectionCamera.instance.initX;
                 }
-                else if (nerveHeight >= 3f)
+                else if (centerHeight >= 3f)
                 {
                     // At 3 or more units up the cut-off is -0.3825*h + 1.2; at h = 4 that is about
                     // -0.33. A part whose relative z is past the line is viewed from behind (180).
-                    if (-0.3825f * nerveHeight + 1.2f <
+                    if (-0.3825f * centerHeight + 1.2f <
                         item.transform.GetComponent<Renderer>().bounds.center.z - Main_VB.instance.fullBody.transform.position.z)
                     {
                         CameraFunctions.instance.objAniX = 180f;
@@ -382,7 +382,7 @@ public class VisibilityFunctions : Singleton<VisibilityFunctions>
                 else
                 {
                     // Below 3 units the cut-off is (h - 4) / -17; at h = 0 that is about 0.235.
-                    if ((nerveHeight - 4f) / -17f <
+                    if ((centerHeight - 4f) / -17f <
                         item.transform.GetComponent<Renderer>().bounds.center.z - Main_VB.instance.fullBody.transform.position.z)
                     {
                         CameraFunctions.instance.objAniX = 180f;
@@ -490,11 +490,11 @@ public class VisibilityFunctions : Singleton<VisibilityFunctions>
 			{
 				// The pivot is already relative to the body, so its y is used directly as the
 				// height and its z directly in the front/back tests.
-				float nerveHeight = CameraFunctions.instance.objAniPivotPosition.y;
+				float centerHeight = CameraFunctions.instance.objAniPivotPosition.y;
 			
-				if (nerveHeight >= 3f)
+				if (centerHeight >= 3f)
 				{
-					if (-0.3825f * nerveHeight + 1.2f < 
+					if (-0.3825f * centerHeight + 1.2f < 
 						CameraFunctions.instance.objAniPivotPosition.z)
 					{
 						CameraFunctions.instance.objAniX = 180f;
@@ -507,7 +507,7 @@ public class VisibilityFunctions : Singleton<VisibilityFunctions>
 				}
 				else
 				{
-					if ((nerveHeight - 4f) / -17f < 
+					if ((centerHeight - 4f) / -17f < 
 						CameraFunctions.instance.objAniPivotPosition.z)
 					{
 						CameraFunctions.instance.objAniX = 180f;
