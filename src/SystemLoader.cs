@@ -512,7 +512,7 @@ public class SystemLoader : MonoBehaviourSingleton<SystemLoader> {
 	
 	public static int GetLayerForObj(string objName) {
 		objName = objName.ToLower();
-		// "#female" is tested first because every name containing "#female" also contains "#male".
+		// "#female" is tested first, so a name carrying both marks goes to FemaleLayer.
 		if(objName.IndexOf("#female") != -1 || objName.IndexOf("#veinfemale") != -1) {
 			return LayerMask.NameToLayer("FemaleLayer");
 		} else if(objName.IndexOf("#male") != -1 || objName.IndexOf("#veinmale") != -1) {
