@@ -28,8 +28,8 @@ public static class HistoryManager
         StringBuilder timeline = new StringBuilder();
         if (withCamera)
         {
-            // CameraMove takes the pivot 1.5 lower and rescales preset distances for the screen
-            // aspect, so both are undone here for the view to come back unchanged.
+            // The timeline replays a "c" entry by passing CameraMove a pivot 1.5 lower, and CameraMove
+            // rescales preset distances for the screen aspect, so both are undone here.
             ObjectInspectionCamera cam = ObjectInspectionCamera.instance;
             float aspectBalance = Screen.height > Screen.width ? 1.0870588f : 0.9821896f;
             timeline.Append("{0|0|c|" + cam.pivotPosition.x.ToString(CultureInfo.InvariantCulture) + "|" + (cam.pivotPosition.y + 1.5f).ToString(CultureInfo.InvariantCulture)
