@@ -220,8 +220,8 @@ namespace AssetList
                         }
                         else
                         {
-                            NonKeyLandmark the = new NonKeyLandmark(reader);
-                            selectionStrategy.AddToColorMap(reader.GetAttribute("id"), the);
+                            NonKeyLandmark nonKeyLandmark = new NonKeyLandmark(reader);
+                            selectionStrategy.AddToColorMap(reader.GetAttribute("id"), nonKeyLandmark);
                         }
 
                         break;
