@@ -97,19 +97,19 @@ namespace AssetList
                 name = reader.GetAttribute("name_" + Localizer.currentLanguage);
                 color = new Color(Convert.ToSingle(reader.GetAttribute("red"), CultureInfo.InvariantCulture), Convert.ToSingle(reader.GetAttribute("green"), CultureInfo.InvariantCulture), Convert.ToSingle(reader.GetAttribute("blue"), CultureInfo.InvariantCulture));
                 id = reader.GetAttribute("id");
-                string s1 = reader.GetAttribute("anglex");
-                string s2 = reader.GetAttribute("angley");
-                string s3 = reader.GetAttribute("yMod");
+                string angleXAttr = reader.GetAttribute("anglex");
+                string angleYAttr = reader.GetAttribute("angley");
+                string yModAttr = reader.GetAttribute("yMod");
 
                 // anglex, angley and yMod are optional and stay 0 when absent.
-                if (s1 != null)
-                    angleX = Convert.ToSingle(s1, CultureInfo.InvariantCulture);
+                if (angleXAttr != null)
+                    angleX = Convert.ToSingle(angleXAttr, CultureInfo.InvariantCulture);
 
-                if (s2 != null)
-                    angleY = Convert.ToSingle(s2, CultureInfo.InvariantCulture);
+                if (angleYAttr != null)
+                    angleY = Convert.ToSingle(angleYAttr, CultureInfo.InvariantCulture);
 
-                if (s3 != null)
-                    yMod = Convert.ToSingle(s3, CultureInfo.InvariantCulture);
+                if (yModAttr != null)
+                    yMod = Convert.ToSingle(yModAttr, CultureInfo.InvariantCulture);
 
                 // The bex, bey and bez values are half-extents, and Bounds takes the full size.
                 // For example, bex 0.5 gives a size of 1, spanning the centre ±0.5.
