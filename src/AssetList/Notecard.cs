@@ -247,14 +247,14 @@ namespace AssetList
 				// GetSystemIndexByID result plus one is the next system; for the last system the
 				// card sorts after every course topic, otherwise one before the first section of
 				// the next system.
-				int num = DataLoader.instance.GetSystemIndexByID(this.target) + 1;
-				if (num == DataLoader.instance.systemCount)
+				int nextSystem = DataLoader.instance.GetSystemIndexByID(this.target) + 1;
+				if (nextSystem == DataLoader.instance.systemCount)
 				{
 					this.index = DataLoader.instance.GetTopics(DataLoader.Orderings.Course).Count;
 				}
 				else
 				{
-					int sectionIndex = DataLoader.instance.GetSectionMap(num);
+					int sectionIndex = DataLoader.instance.GetSectionMap(nextSystem);
 					this.index = DataLoader.instance.GetSection(DataLoader.Orderings.Course, sectionIndex) - 1;
 				}
 			}
