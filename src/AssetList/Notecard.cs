@@ -168,7 +168,7 @@ namespace AssetList
 			// read.
 			FileStream fileStream = new FileStream(this.targetImgPath, FileMode.Open);
 			using (BinaryReader binaryReader = new BinaryReader(fileStream)) {
-				fileData = (byte[])(binaryReader.ReadBytes((int)fileStream.Length));
+				fileData = binaryReader.ReadBytes((int)fileStream.Length);
 			}
 
 			// LoadImage resizes the texture to the decoded image, so the stored size only seeds
@@ -223,7 +223,7 @@ namespace AssetList
 				byte[] fileData;
 				FileStream fileStream = new FileStream(this.thumbFilePath, FileMode.Open);
 				using (BinaryReader binaryReader = new BinaryReader(fileStream)) {
-					fileData = (byte[])(binaryReader.ReadBytes((int)fileStream.Length));
+					fileData = binaryReader.ReadBytes((int)fileStream.Length);
 				}
 
 				Texture2D loadThumb = new Texture2D(0, 0, TextureFormat.RGB24, false);
