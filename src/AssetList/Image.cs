@@ -128,8 +128,7 @@ namespace AssetList
             {
                 if (reader.Read())
                 {
-                    string txt = reader.Value;
-                    AssetViewerManager.instance.assetDescription = txt;
+                    AssetViewerManager.instance.assetDescription = reader.Value;
                 }
             }
             else
@@ -230,8 +229,7 @@ namespace AssetList
                             {
                                 if (reader.Read())
                                 {
-                                    string txt = reader.Value;
-                                    AssetViewerManager.instance.imageView.ChangeText(labelNum, txt, (attrs[0] as FontData).style);
+                                    AssetViewerManager.instance.imageView.ChangeText(labelNum, reader.Value, (attrs[0] as FontData).style);
                                 }
 
                                 break;
@@ -254,8 +252,7 @@ namespace AssetList
             {
                 if (reader.Read())
                 {
-                    string txt = reader.Value;
-                    AssetViewerManager.instance.assetDescription = txt;
+                    AssetViewerManager.instance.assetDescription = reader.Value;
                 }
             }
             else if (reader.Name == "image")
@@ -274,10 +271,9 @@ namespace AssetList
             {
                 if (reader.Read())
                 {
-                    string txt = reader.Value;
                     // Post-increment: the first text updates label 0, the second label 1. The
                     // indices match only if labels were added in this same document order.
-                    AssetViewerManager.instance.imageView.ChangeText(reloadLabelCount++, txt, lastFontStyle);
+                    AssetViewerManager.instance.imageView.ChangeText(reloadLabelCount++, reader.Value, lastFontStyle);
                 }
             }
         }
