@@ -81,8 +81,7 @@ namespace AssetList
         {
             // A fresh FontData for each load, so no style carries over from a previously opened
             // illustration.
-            FontData attr = new FontData();
-            return LoadAndParse(null, attr);
+            return LoadAndParse(null, new FontData());
         }
 
         /// <summary>
