@@ -81,8 +81,7 @@ namespace AssetList
         {
             // A fresh FontData for each load, so no style carries over from a previously opened
             // illustration.
-            FontData attr = new FontData();
-            return LoadAndParse(null, attr);
+            return LoadAndParse(null, new FontData());
         }
 
         /// <summary>
@@ -128,8 +127,7 @@ namespace AssetList
             {
                 if (reader.Read())
                 {
-                    string txt = reader.Value;
-                    AssetViewerManager.instance.assetDescription = txt;
+                    AssetViewerManager.instance.assetDescription = reader.Value;
                 }
             }
             else
@@ -230,8 +228,7 @@ namespace AssetList
                             {
                                 if (reader.Read())
                                 {
-                                    string txt = reader.Value;
-                                    AssetViewerManager.instance.imageView.ChangeText(labelNum, txt, (attrs[0] as FontData).style);
+                                    AssetViewerManager.instance.imageView.ChangeText(labelNum, reader.Value, (attrs[0] as FontData).style);
                                 }
 
                                 break;
@@ -254,8 +251,7 @@ namespace AssetList
             {
                 if (reader.Read())
                 {
-                    string txt = reader.Value;
-                    AssetViewerManager.instance.assetDescription = txt;
+                    AssetViewerManager.instance.assetDescription = reader.Value;
                 }
             }
             else if (reader.Name == "image")
@@ -274,10 +270,9 @@ namespace AssetList
             {
                 if (reader.Read())
                 {
-                    string txt = reader.Value;
                     // Post-increment: the first text updates label 0, the second label 1. The
                     // indices match only if labels were added in this same document order.
-                    AssetViewerManager.instance.imageView.ChangeText(reloadLabelCount++, txt, lastFontStyle);
+                    AssetViewerManager.instance.imageView.ChangeText(reloadLabelCount++, reader.Value, lastFontStyle);
                 }
             }
         }
