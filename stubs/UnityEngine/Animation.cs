@@ -179,9 +179,9 @@ namespace UnityEngine
                 }
                 part.SetValue(v, value);
             }
-            else if (info is FieldInfo f0 && f0.FieldType != typeof(float))
+            else if (info is FieldInfo field && field.FieldType != typeof(float))
             {
-                v = Convert.ChangeType(value, f0.FieldType);
+                v = Convert.ChangeType(value, field.FieldType);
             }
             if (info is PropertyInfo prop)
             {
