@@ -17,7 +17,7 @@ public partial class LandmarkSelection : ISelectionStrategy
     /// <summary>
     /// Maximum summed RGB difference, the L1 distance, for a sampled colour to match a landmark.
     /// </summary>
-    const float minDistance = 0.129f;
+    const float maxColorDistance = 0.129f;
     public string isolatedBoneID { get; private set; }
 
     public LandmarkSelection()
@@ -93,7 +93,7 @@ public partial class LandmarkSelection : ISelectionStrategy
     /// <summary>
     /// Acts only when the sampled colour differs from the material's and is not black or white.
     /// Otherwise it deselects, unless the previous state was already black or white with a black or
-    /// white sample. Without an ID, the first landmark within minDistance is chosen.
+    /// white sample. Without an ID, the first landmark within maxColorDistance is chosen.
     /// </summary>
     public void SelectEvent(string landmarkID)
     {
@@ -122,7 +122,7 @@ public partial class LandmarkSelection : ISelectionStrategy
                     {
                         foreach (KeyValuePair<string, AssetList.BoneView.ILandmarkData> prevColor in colorMaps)
                         {
-                            if (Mathf.Abs(prevColor.Value.color.r - selectionColor.r) + Mathf.Abs(prevColor.Value.color.g - selectionColor.g) + Mathf.Abs(prevColor.Value.color.b - selectionColor.b) <= minDistance)
+                            if (Mathf.Abs(prevColor.Value.color.r - selectionColor.r) + Mathf.Abs(prevColor.Value.color.g - selectionColor.g) + Mathf.Abs(prevColor.Value.color.b - selectionColor.b) <= maxColorDistance)
                             {
                                 landmarkID = prevColor.Key;
                                 break;
