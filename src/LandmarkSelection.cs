@@ -236,11 +236,11 @@ public partial class LandmarkSelection : ISelectionStrategy
             // for the lookup below.
             obj.GetComponent<Renderer>().material.shader = landmarkShader;
 
-            string materialName;
-            if(GetRainbowName(obj.GetComponent<Renderer>().material.name, out materialName))
+            string rainbowName;
+            if(GetRainbowName(obj.GetComponent<Renderer>().material.name, out rainbowName))
             {
                 obj.GetComponent<Renderer>().material.SetTexture("_LandmarkTex", 
-                    Resources.Load<Texture2D>(rainbowMapPath + materialName));
+                    Resources.Load<Texture2D>(rainbowMapPath + rainbowName));
             }
             obj.GetComponent<Renderer>().sharedMaterial.SetColor("_SelectionColor", Color.black);
             selectionColor = Color.black;
