@@ -120,11 +120,11 @@ public partial class LandmarkSelection : ISelectionStrategy
                     }
                     if (landmarkID == null)
                     {
-                        foreach (KeyValuePair<string, AssetList.BoneView.ILandmarkData> prevColor in colorMaps)
+                        foreach (KeyValuePair<string, AssetList.BoneView.ILandmarkData> landmark in colorMaps)
                         {
-                            if (Mathf.Abs(prevColor.Value.color.r - selectionColor.r) + Mathf.Abs(prevColor.Value.color.g - selectionColor.g) + Mathf.Abs(prevColor.Value.color.b - selectionColor.b) <= maxColorDistance)
+                            if (Mathf.Abs(landmark.Value.color.r - selectionColor.r) + Mathf.Abs(landmark.Value.color.g - selectionColor.g) + Mathf.Abs(landmark.Value.color.b - selectionColor.b) <= maxColorDistance)
                             {
-                                landmarkID = prevColor.Key;
+                                landmarkID = landmark.Key;
                                 break;
                             }
                         }
