@@ -425,15 +425,15 @@ public class SelectionFunctions : MonoBehaviourSingleton<SelectionFunctions>
             obj = (GameObject)element;
             if (element != null)
             {
-                string tmp = obj.transform.name;
+                string objName = obj.transform.name;
                 int depth = 0;
 
                 // Each leading '^' in the name is one level to climb, so "^^Part" moves two
                 // parents up to its slot owner.
-                while (tmp.IndexOf("^") == 0)
+                while (objName.IndexOf("^") == 0)
                 {
                     depth++;
-                    tmp = tmp.Substring(1);
+                    objName = objName.Substring(1);
                 }
 
                 //Traverse slots.
