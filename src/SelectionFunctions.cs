@@ -448,17 +448,17 @@ public class SelectionFunctions : MonoBehaviourSingleton<SelectionFunctions>
             {
                 if (element != null)
                 {
-                    GameObject cco = (GameObject)element;
+                    GameObject clickedObject = (GameObject)element;
 
-                    if (cco.GetComponent<Renderer>() != null)
+                    if (clickedObject.GetComponent<Renderer>() != null)
                     {
                         // selectionOverride forces a click on a highlighted part to select rather
                         // than toggle it off.
-                        if (CheckSelected(cco.GetComponent<Renderer>()) && !selectionOverride)
+                        if (CheckSelected(clickedObject.GetComponent<Renderer>()) && !selectionOverride)
                         {
                             if (multiSelectOn)
                             {
-                                DeselectObject(cco.transform, true);
+                                DeselectObject(clickedObject.transform, true);
                             }
                             else
                             {
