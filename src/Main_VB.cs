@@ -50,7 +50,7 @@ public class Main_VB: MonoBehaviourSingleton<Main_VB>
 
 	[NonSerialized]
 	public Vector3 clickVector;	//mouse down position in object space
-	private Vector3 clickPosition; //center of body when mouse first went down
+	private Vector3 clickBodyPosition; //center of body when mouse first went down
 
 	public Vector3 initBodyPosition { get; private set; }
 	public Quaternion initBodyRotation { get; private set; }
@@ -284,7 +284,7 @@ public class Main_VB: MonoBehaviourSingleton<Main_VB>
                         clickVector = mainCamera.ScreenToWorldPoint(new Vector3(clickX, clickY, mainCamera.nearClipPlane));
                         // The body position is saved so the release can check that the body did
                         // not move between down and up.
-                        clickPosition = fullBody.transform.position;
+                        clickBodyPosition = fullBody.transform.position;
 
                         //See if what they clicked on exists.
                         MonoBehaviourSingleton<KeyboardMouseFunctions>.instance.IsMouseOverObject();
@@ -520,9 +520,9 @@ public class Main_VB: MonoBehaviourSingleton<Main_VB>
 	                                // when the press began. For example, x moving from 1.234 to
 	                                // 1.236 rounds to 1.23 and 1.24, which counts as moved and
 	                                // blocks the selection.
-	                                if((Mathf.Round(clickPosition.x * 100f) / 100f == Mathf.Round(fullBody.transform.position.x * 100f) / 100f)
-	                                   && (Mathf.Round(clickPosition.y * 100f) / 100f == Mathf.Round(fullBody.transform.position.y * 100f) / 100f)
-	                                   && (Mathf.Round(clickPosition.z * 100f) / 100f == Mathf.Round(fullBody.transform.position.z * 100f) / 100f))
+	                                if((Mathf.Round(clickBodyPosition.x * 100f) / 100f == Mathf.Round(fullBody.transform.position.x * 100f) / 100f)
+	                                   && (Mathf.Round(clickBodyPosition.y * 100f) / 100f == Mathf.Round(fullBody.transform.position.y * 100f) / 100f)
+	                                   && (Mathf.Round(clickBodyPosition.z * 100f) / 100f == Mathf.Round(fullBody.transform.position.z * 100f) / 100f))
                                     {
                                         MonoBehaviourSingleton<SelectionFunctions>.instance.activeSelectionStrategy.SelectEvent();		
                                     }
