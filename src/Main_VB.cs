@@ -209,8 +209,8 @@ public class Main_VB: MonoBehaviourSingleton<Main_VB>
                 //Disallow double clicks when mouse is down.
                 if (Input.GetMouseButtonDown(0) && receivedDown)
                 {
-                    // A new left press while an earlier down is still unmatched by an up is later
-                    // forced to count as a double click in the up branch.
+                    // A new left press while an earlier down is still unmatched by an up is forced
+                    // to count as a double click if the up branch runs in this same frame.
                     dblClickOverride = true;
                 }
                 else
