@@ -17,7 +17,7 @@ public partial class LandmarkSelection : ISelectionStrategy
     /// <summary>
     /// Maximum summed RGB difference, the L1 distance, for a sampled colour to match a landmark.
     /// </summary>
-    const float minDistance = 0.129f;
+    const float maxColorDistance = 0.129f;
     public string isolatedBoneID { get; private set; }
 
     public LandmarkSelection()
@@ -93,7 +93,7 @@ public partial class LandmarkSelection : ISelectionStrategy
     /// <summary>
     /// Acts only when the sampled colour differs from the material's and is not black or white.
     /// Otherwise it deselects, unless the previous state was already black or white with a black or
-    /// white sample. Without an ID, the first landmark within minDistance is chosen.
+    /// white sample. Without an ID, the first landmark within maxColorDistance is chosen.
     /// </summary>
     public void SelectEvent(string landmarkID)
     {
@@ -120,11 +120,11 @@ public partial class LandmarkSelection : ISelectionStrategy
                     }
                     if (landmarkID == null)
                     {
-                        foreach (KeyValuePair<string, AssetList.BoneView.ILandmarkData> prevColor in colorMaps)
+                        foreach (KeyValuePair<string, AssetList.BoneView.ILandmarkData> landmark in colorMaps)
                         {
-                            if (Mathf.Abs(prevColor.Value.color.r - selectionColor.r) + Mathf.Abs(prevColor.Value.color.g - selectionColor.g) + Mathf.Abs(prevColor.Value.color.b - selectionColor.b) <= minDistance)
+                            if (Mathf.Abs(landmark.Value.color.r - selectionColor.r) + Mathf.Abs(landmark.Value.color.g - selectionColor.g) + Mathf.Abs(landmark.Value.color.b - selectionColor.b) <= maxColorDistance)
                             {
-                                landmarkID = prevColor.Key;
+                                landmarkID = landmark.Key;
                                 break;
                             }
                         }
@@ -236,11 +236,11 @@ public partial class LandmarkSelection : ISelectionStrategy
             // for the lookup below.
             obj.GetComponent<Renderer>().material.shader = landmarkShader;
 
-            string materialName;
-            if(GetRainbowName(obj.GetComponent<Renderer>().material.name, out materialName))
+            string rainbowName;
+            if(GetRainbowName(obj.GetComponent<Renderer>().material.name, out rainbowName))
             {
                 obj.GetComponent<Renderer>().material.SetTexture("_LandmarkTex", 
-                    Resources.Load<Texture2D>(rainbowMapPath + materialName));
+                    Resources.Load<Texture2D>(rainbowMapPath + rainbowName));
             }
             obj.GetComponent<Renderer>().sharedMaterial.SetColor("_SelectionColor", Color.black);
             selectionColor = Color.black;
