@@ -204,12 +204,10 @@ public class AssetViewerManager : MonoBehaviourSingleton<AssetViewerManager>
                 Vector2 prevPos1 = Input.GetTouch(0).position - Input.GetTouch(0).deltaPosition;
                 Vector2 prevPos2 = Input.GetTouch(1).position - Input.GetTouch(1).deltaPosition;
                 
-                float startDist = (pos1 - pos2).magnitude;
-                // The names are swapped: startDist is the current finger spacing and endDist is
-                // the previous one. diffDist is therefore positive when the fingers spread apart,
-                // which means zoom in.
-                float endDist = (prevPos1 - prevPos2).magnitude;
-                float diffDist = startDist - endDist;
+                float currentDist = (pos1 - pos2).magnitude;
+                // diffDist is positive when the fingers spread apart, which means zoom in.
+                float previousDist = (prevPos1 - prevPos2).magnitude;
+                float diffDist = currentDist - previousDist;
                 // The sign comes from whether the spacing grew or shrank, and the factor 4 sets
                 // the sensitivity. For example, a normalised change of 0.01 while spreading gives
                 // +0.04 scale this frame.
