@@ -303,8 +303,7 @@ public class AssetViewerManager : MonoBehaviourSingleton<AssetViewerManager>
 		// The step is fixed from the first frame's deltaTime, aiming at about 0.2 s. Overshoot is
 		// stopped by the clamps in ZoomImage, which set the scale exactly to 1 or to the maximum
 		// so the loop can end.
-		float speed = Time.deltaTime / 0.2f;
-		float zoomSpeed = speed;
+		float zoomSpeed = Time.deltaTime / 0.2f;
 		if(desiredMagnitude < (imageView.transform as RectTransform).localScale.x) {
 			zoomSpeed *= -1;
 		}
