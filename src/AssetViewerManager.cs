@@ -375,8 +375,8 @@ public class AssetViewerManager : MonoBehaviourSingleton<AssetViewerManager>
 	}
 
 	private void PanImage(Vector3 deltaPos) {
-		RectTransform imageView = this.imageView.transform as RectTransform;
-		imageView.position = imageView.position + deltaPos;
+		RectTransform imageTransform = imageView.transform as RectTransform;
+		imageTransform.position = imageTransform.position + deltaPos;
 		MoveImageWithinBounds();
 	}
 
