@@ -578,7 +578,7 @@ public class AssetViewerManager : MonoBehaviourSingleton<AssetViewerManager>
 	}
 
 	public void AddLink(AssetList.View.Subview btn){
-		GameObject newLink = Instantiate(linkPrefab) as GameObject;
+		GameObject newLink = Instantiate(linkPrefab);
 		string prefix = string.Empty;
 		newLink.GetComponent<Text>().text = prefix + btn.name;
 		newLink.GetComponent<ToggleBase>().group = linkBox;
