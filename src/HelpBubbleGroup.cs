@@ -65,12 +65,12 @@ public class HelpBubbleGroup : MonoBehaviour
                         helpBubble.SetParent(data.linkedObject, false);
                     }
 
-                    UnityEngine.UI.Text tmpText = helpBubble.GetComponentInChildren<UnityEngine.UI.Text>();
-                    tmpText.text = data.caption;
+                    UnityEngine.UI.Text captionText = helpBubble.GetComponentInChildren<UnityEngine.UI.Text>();
+                    captionText.text = data.caption;
 
                     // Half the text width, used as the line's x offset when the bubble is anchored
                     // on its left edge.
-                    float textLeft = Mathf.Abs(tmpText.rectTransform.sizeDelta.x / 2);
+                    float textLeft = Mathf.Abs(captionText.rectTransform.sizeDelta.x / 2);
 
                     RectTransform lineRect = helpBubble.GetChild(0) as RectTransform;
                     // The line length equals the lineVector magnitude, so a vector of (30, 40)
