@@ -94,8 +94,7 @@ public class HelpBubbleGroup : MonoBehaviour
                     helpBubble.anchoredPosition = data.delta + data.lineVector - lineRect.anchoredPosition;
 
                     // The line points back along -lineVector, from the bubble toward the target.
-                    // The constant converts radians to degrees.
-                    float angle = Mathf.Atan2(-data.lineVector.y, -data.lineVector.x) * 57.2957801818847F; //180 / Mathf.PI
+                    float angle = Mathf.Atan2(-data.lineVector.y, -data.lineVector.x) * Mathf.Rad2Deg;
 
                     lineRect.rotation = Quaternion.Euler(0, 0, angle);
 
