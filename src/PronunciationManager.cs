@@ -44,7 +44,7 @@ public class PronunciationManager : MonoBehaviourSingleton<PronunciationManager>
         wasPlaying = soundSource.isPlaying;
     }
 
-    // entry point from the UI: read the object name, grab the id from delimiter '~' and then go
+    // entry point from the UI: strip the object ID to its sound ID, then load and play its clip
     public void PlaySound(string objectID)
     {
         // The lookup uses the stripped ID, so the same "@" and view-suffix rules apply here as in
