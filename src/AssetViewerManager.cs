@@ -204,12 +204,10 @@ public class AssetViewerManager : MonoBehaviourSingleton<AssetViewerManager>
                 Vector2 prevPos1 = Input.GetTouch(0).position - Input.GetTouch(0).deltaPosition;
                 Vector2 prevPos2 = Input.GetTouch(1).position - Input.GetTouch(1).deltaPosition;
                 
-                float startDist = (pos1 - pos2).magnitude;
-                // The names are swapped: startDist is the current finger spacing and endDist is
-                // the previous one. diffDist is therefore positive when the fingers spread apart,
-                // which means zoom in.
-                float endDist = (prevPos1 - prevPos2).magnitude;
-                float diffDist = startDist - endDist;
+                float currentDist = (pos1 - pos2).magnitude;
+                // diffDist is positive when the fingers spread apart, which means zoom in.
+                float previousDist = (prevPos1 - prevPos2).magnitude;
+                float diffDist = currentDist - previousDist;
                 // The sign comes from whether the spacing grew or shrank, and the factor 4 sets
                 // the sensitivity. For example, a normalised change of 0.01 while spreading gives
                 // +0.04 scale this frame.
@@ -305,8 +303,7 @@ public class AssetViewerManager : MonoBehaviourSingleton<AssetViewerManager>
 		// The step is fixed from the first frame's deltaTime, aiming at about 0.2 s. Overshoot is
 		// stopped by the clamps in ZoomImage, which set the scale exactly to 1 or to the maximum
 		// so the loop can end.
-		float speed = Time.deltaTime / 0.2f;
-		float zoomSpeed = speed;
+		float zoomSpeed = Time.deltaTime / 0.2f;
 		if(desiredMagnitude < (imageView.transform as RectTransform).localScale.x) {
 			zoomSpeed *= -1;
 		}
@@ -378,8 +375,8 @@ public class AssetViewerManager : MonoBehaviourSingleton<AssetViewerManager>
 	}
 
 	private void PanImage(Vector3 deltaPos) {
-		RectTransform imageView = this.imageView.transform as RectTransform;
-		imageView.position = imageView.position + deltaPos;
+		RectTransform imageTransform = imageView.transform as RectTransform;
+		imageTransform.position = imageTransform.position + deltaPos;
 		MoveImageWithinBounds();
 	}
 
@@ -581,7 +578,7 @@ public class AssetViewerManager : MonoBehaviourSingleton<AssetViewerManager>
 	}
 
 	public void AddLink(AssetList.View.Subview btn){
-		GameObject newLink = Instantiate(linkPrefab) as GameObject;
+		GameObject newLink = Instantiate(linkPrefab);
 		string prefix = string.Empty;
 		newLink.GetComponent<Text>().text = prefix + btn.name;
 		newLink.GetComponent<ToggleBase>().group = linkBox;

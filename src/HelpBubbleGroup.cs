@@ -65,12 +65,12 @@ public class HelpBubbleGroup : MonoBehaviour
                         helpBubble.SetParent(data.linkedObject, false);
                     }
 
-                    UnityEngine.UI.Text tmpText = helpBubble.GetComponentInChildren<UnityEngine.UI.Text>();
-                    tmpText.text = data.caption;
+                    UnityEngine.UI.Text captionText = helpBubble.GetComponentInChildren<UnityEngine.UI.Text>();
+                    captionText.text = data.caption;
 
                     // Half the text width, used as the line's x offset when the bubble is anchored
                     // on its left edge.
-                    float textLeft = Mathf.Abs(tmpText.rectTransform.sizeDelta.x / 2);
+                    float textLeft = Mathf.Abs(captionText.rectTransform.sizeDelta.x / 2);
 
                     RectTransform lineRect = helpBubble.GetChild(0) as RectTransform;
                     // The line length equals the lineVector magnitude, so a vector of (30, 40)
@@ -94,8 +94,7 @@ public class HelpBubbleGroup : MonoBehaviour
                     helpBubble.anchoredPosition = data.delta + data.lineVector - lineRect.anchoredPosition;
 
                     // The line points back along -lineVector, from the bubble toward the target.
-                    // The constant converts radians to degrees.
-                    float angle = Mathf.Atan2(-data.lineVector.y, -data.lineVector.x) * 57.2957801818847F; //180 / Mathf.PI
+                    float angle = Mathf.Atan2(-data.lineVector.y, -data.lineVector.x) * Mathf.Rad2Deg;
 
                     lineRect.rotation = Quaternion.Euler(0, 0, angle);
 
