@@ -21,7 +21,6 @@ public class JobVisibilityTests : SceneTest
         Vector3 p = Main_VB.instance.mainCamera.WorldToScreenPoint(R(id).bounds.center);
         UserInput.Click(p.x, p.y);
     }
-    // The language as a saved setting sets it at the start (SetLanguage would also refresh the views open).
     static string Text(string name) => UI(name).GetComponent<Text>().text;
     static string Box(string name) => Scene.gui.GetComponentInChildren<ContentBoxManager>(true).transform.Find(name).GetComponent<Text>().text;
 
