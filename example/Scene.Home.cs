@@ -48,7 +48,7 @@ public static partial class Scene
         return t;
     }
 
-    /// <summary>A toggle of the given type with an Image and a Text child.</summary>
+    /// <summary>A ColorAndSpriteToggle with an Image and a Text child, in the group when one is given.</summary>
     static ColorAndSpriteToggle Toggle(string name, Transform parent, ToggleGroupOverride group = null)
     {
         GameObject go = Ui(name, parent, typeof(UnityEngine.UI.Image));
