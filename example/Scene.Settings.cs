@@ -134,10 +134,10 @@ public static partial class Scene
         SceneKit.Text("Caption", bubble).rectTransform.sizeDelta = new Vector2(200, 40);
         Resources.RegisterPrefab("help/bubble", bubble.gameObject);
 
-        HelpBubbleGroup top = Group(help, "topBar", true, Bubble("Change the language and subtitles here.", settingsButton, new Vector2(0, -30), new Vector2(30, -40)),
+        HelpBubbleGroup topBarGroup = Group(help, "topBar", true, Bubble("Change the language and subtitles here.", settingsButton, new Vector2(0, -30), new Vector2(30, -40)),
             Bubble("Tap ? again whenever you are lost.", null, new Vector2(300, -200), new Vector2(-60, 0)));
-        HelpBubbleGroup viewer = Group(help, "viewer", false, Bubble("Collapse the left bar for more room.", null, new Vector2(100, -300), new Vector2(40, 30)));
-        SceneKit.Set(help, "helpBubbleGroups", new[] { top, viewer });
+        HelpBubbleGroup viewerGroup = Group(help, "viewer", false, Bubble("Collapse the left bar for more room.", null, new Vector2(100, -300), new Vector2(40, 30)));
+        SceneKit.Set(help, "helpBubbleGroups", new[] { topBarGroup, viewerGroup });
         SceneKit.Set(help, "helpRegion", region);
         SceneKit.Set(help, "defaultHelpBubblePrefab", bubble.gameObject);
         SceneKit.Set(help, "helpButton", helpButton);
