@@ -8,11 +8,11 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>The back key and dialogs, settings, help, onboarding and prompts, and the screen layout, in the example's scene.</summary>
-public class JobSettingsTests : IDisposable
+public class SettingsTests : IDisposable
 {
     readonly List<string> log = new List<string>();
 
-    public JobSettingsTests()
+    public SettingsTests()
     {
         Start(1024, 768, 160, introShown: true);
     }

@@ -8,7 +8,7 @@ using Xunit;
 
 /// <summary>Localizer lookups, DataLoader's indexes on the shipped course file, and HistoryManager's timeline strings
 /// replayed through TimelineManagerFunctions.</summary>
-public class RulesData
+public class DataTests
 {
     /// <summary>A fresh engine whose PlayerPrefs live in a folder of this test run, in the given language.</summary>
     static void ResetIn(string language)

@@ -8,7 +8,7 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>The home course list and opening each kind of item, in the example's scene, by the user's clicks.</summary>
-public class JobHomeTests : SceneTest
+public class HomeTests : SceneTest
 {
     static IEnumerable<Transform> Active => Scene.gui.GetComponentsInChildren<Transform>();
     static GameObject Find(string nameOrText) => Active.First(t => t.name == nameOrText || t.GetComponent<Text>()?.text == nameOrText).gameObject;

@@ -9,12 +9,12 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>Notecards, favourites and the viewer tools, in the example's scene, driven by the user's input.</summary>
-public class JobNotecardsTests : IDisposable
+public class NotecardsTests : IDisposable
 {
     readonly List<string> log = new List<string>();
     readonly string data = Path.Combine(Path.GetTempPath(), "notecards-" + Guid.NewGuid().ToString("N"));
 
-    public JobNotecardsTests()
+    public NotecardsTests()
     {
         Host.log += log.Add;
         Start();

@@ -8,7 +8,7 @@ using Xunit;
 
 /// <summary>Layout rules of the project's own layout classes, run through the frame's layout pass, and ToggleBase in a
 /// ToggleGroupOverride.</summary>
-public class RulesLayout
+public class LayoutTests
 {
     /// <summary>The least a LargeListScrollRect needs: ten values, no headers.</summary>
     public class Rows : LargeListScrollRect

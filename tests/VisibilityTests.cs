@@ -7,7 +7,7 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>The visibility toolbar, timelines, the definition box with its breadcrumb, and pronunciation.</summary>
-public class JobVisibilityTests : SceneTest
+public class VisibilityTests : SceneTest
 {
     static SelectionFunctions Sel => SelectionFunctions.instance;
     static GameObject Part(string id) => (GameObject)SystemLoader.instance.activeStructures[id];

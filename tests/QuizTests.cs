@@ -9,12 +9,12 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>The quizzes and the checklist, in the example's scene, driven by the user's clicks.</summary>
-public class JobQuizTests : IDisposable
+public class QuizTests : IDisposable
 {
     readonly List<string> log = new List<string>();
     readonly string prefs = Path.Combine(Path.GetTempPath(), "quiz-tests-" + Guid.NewGuid());
 
-    public JobQuizTests()
+    public QuizTests()
     {
         Start();
     }

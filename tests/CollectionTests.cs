@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>Split/Clear layering of ReplacementDict, ReplacementList and ExceptionCollection.</summary>
-public class RulesCollections
+public class CollectionTests
 {
     [Fact]
     public void DictLooksUpTopLayerFirstAndClearRestoresTheLayerBelow()

@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>Rules of UtilityFunctions (XML reading, IDs, euler and colour helpers).</summary>
-public class RulesUtility
+public class UtilityTests
 {
     [Fact]
     public void XmlReadersVisitStartTagsAndEndTagsButSkipMissingFiles()
