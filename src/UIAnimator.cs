@@ -70,8 +70,8 @@ public class UIAnimator : MonoBehaviourSingleton<UIAnimator>
     }
 
     /// <summary>
-    /// Input stays off for the whole sequence: a forward fade from 0 to 1, then the optional middle
-    /// step, then a reverse fade from 1 to 0.
+    /// Input stays off for the whole sequence: a reverse fade from 1 to 0, then the optional middle
+    /// step, then a forward fade from 0 to 1.
     /// </summary>
     public IEnumerator AnimateWithMiddleStep(IEnumerator middleStep, Action<float, bool> onAnimationValueChange)
     {
@@ -100,7 +100,7 @@ public class UIAnimator : MonoBehaviourSingleton<UIAnimator>
 
     /// <summary>
     /// The direction flag is inverted before it reaches the private fade, so zeroToOne true runs
-    /// from 1 down to 0 and false runs from 0 up to 1.
+    /// from 0 up to 1 and false runs from 1 down to 0.
     /// </summary>
     public IEnumerator CoroutineAnimation(Action<float> onAnimationValueChange, bool zeroToOne, Action onComplete = null)
     {
