@@ -233,7 +233,7 @@ public class UIAnimator : MonoBehaviourSingleton<UIAnimator>
         }
     }
 
-    private UIAnimation SetupAnimation(string key)
+    private UIAnimation FindAnimation(string key)
     {
         UIAnimation returnValue;
         animations.TryGetValue(key, out returnValue);
@@ -253,17 +253,17 @@ public class UIAnimator : MonoBehaviourSingleton<UIAnimator>
     {
         // An unknown key resolves to null here; that side is then skipped, and it is an error only
         // when both sides are null.
-        AnimateTransition(SetupAnimation(outKey), SetupAnimation(inKey));
+        AnimateTransition(FindAnimation(outKey), FindAnimation(inKey));
     }
 
     public void AnimateTransition(UIAnimation outAnim, string inKey)
     {
-        AnimateTransition(outAnim, SetupAnimation(inKey));
+        AnimateTransition(outAnim, FindAnimation(inKey));
     }
 
     public void AnimateTransition(string outKey, UIAnimation inAnim)
     {
-        AnimateTransition(SetupAnimation(outKey), inAnim);
+        AnimateTransition(FindAnimation(outKey), inAnim);
     }
 
 	/// <summary>
