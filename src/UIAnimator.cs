@@ -105,7 +105,7 @@ public class UIAnimator : MonoBehaviourSingleton<UIAnimator>
     public IEnumerator CoroutineAnimation(Action<float> onAnimationValueChange, bool zeroToOne, Action onComplete = null)
     {
         GUIMisc.interactable = false;
-        yield return StartCoroutine(CoroutineAnimation((float percent, bool b) =>
+        yield return StartCoroutine(CoroutineAnimation((float percent, bool reverse) =>
         {
             onAnimationValueChange(percent);
         }, !zeroToOne, false));
@@ -292,9 +292,9 @@ public class UIAnimator : MonoBehaviourSingleton<UIAnimator>
 		AnimateTransitionInner(outObject, inObject);
 	}
 
-    private bool IsAnimationDoingNothing(UIAnimation anim)
+    private bool IsAnimationDoingNothing(UIAnimation uiAnimation)
     {
-        return anim == null || anim.IsAnimationDoingNothing();
+        return uiAnimation == null || uiAnimation.IsAnimationDoingNothing();
     }
 
     private void AnimateTransitionInner(UIAnimation outObject, UIAnimation inObject)
