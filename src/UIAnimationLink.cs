@@ -66,7 +66,7 @@ public abstract class UIAnimationLink : UIBehaviour
         // second phase: keyframe at 15 / 30 = 0.5
         // first phase: keyframe at 0
         Keyframe a = new Keyframe(twoPhaseAnimation ? (isAnimatingIn ? 0.375f : 0f) : 0f, isAnimatingIn ? currOut : currIn); // start
-        Keyframe b = new Keyframe((twoPhaseAnimation ? (isAnimatingIn ? 1f : 0.5f) : 1f) * 0.75f, isAnimatingIn ? currIn : currOut); // fade approximated to 12 frames
+        Keyframe b = new Keyframe((twoPhaseAnimation ? (isAnimatingIn ? 1f : 0.5f) : 1f) * UIAnimator.duration, isAnimatingIn ? currIn : currOut); // fade approximated to 12 frames
 
         return new AnimationCurve(new Keyframe[] { a, b });
 	}

@@ -128,8 +128,8 @@ public class UIAnimator : MonoBehaviourSingleton<UIAnimator>
 
     private IEnumerator CoroutineAnimation(Action<float, bool> onChange, bool reverse, bool ignoreTimescale = false)
     {
-        // Half of the 0.75 constant, so each fade lasts 0.375 seconds instead of using duration.
-        float GUIAnimDuration = 0.75f * 0.5f;
+        // Half of duration, so each fade lasts 0.375 seconds.
+        float GUIAnimDuration = duration * 0.5f;
         float elapsedTime = 0.0f;
             
         while (elapsedTime < GUIAnimDuration)
