@@ -58,7 +58,7 @@ public class UIAnimationCopySource : BasicUIAnimation
 
 	public void AnimateFromActiveChildTo(UIAnimation target)
 	{
-		MonoBehaviourSingleton<UIAnimator>.instance.AnimateTransition((UIAnimation)activeChild, target);
+		MonoBehaviourSingleton<UIAnimator>.instance.AnimateTransition(activeChild, target);
 	}
 
 	// 0.0.9.56 NEW SYSTEM: this function has been rehauled to add new animation middle step support and support for animators parent/child relationship
