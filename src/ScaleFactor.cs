@@ -13,13 +13,13 @@ public class ScaleFactor : Scaler
     /// Reads a static set in Awake. Other components calling it before any ScaleFactor has awoken
     /// will throw.
     /// </summary>
-    public static Vector2 canvasSize { get { return instance.sizeDelta; } }
-    private static RectTransform instance;
+    public static Vector2 canvasSize { get { return canvasRect.sizeDelta; } }
+    private static RectTransform canvasRect;
     public static bool retina { get { return true; } }
 
     protected virtual void Awake()
     {
-        instance = transform as RectTransform;
+        canvasRect = transform as RectTransform;
         scale = SetScale();
         canvasObject = gameObject;
     }
