@@ -26,11 +26,11 @@ public class ScaleFactor : Scaler
 
     void Start()
     {
-        int newThreshold = EventSystem.current.pixelDragThreshold;
+        int baseThreshold = EventSystem.current.pixelDragThreshold;
         // The drag threshold is scaled by density relative to 160 dpi and never lowered. With 10
         // px at 480 dpi it becomes 30.
-        EventSystem.current.pixelDragThreshold = Mathf.Max(newThreshold, (int)(newThreshold * androidDPI / 160));
-        Debug.Log("Try new dragThreshold: " + (int)(newThreshold * androidDPI / 160));
+        EventSystem.current.pixelDragThreshold = Mathf.Max(baseThreshold, (int)(baseThreshold * androidDPI / 160));
+        Debug.Log("Try new dragThreshold: " + (int)(baseThreshold * androidDPI / 160));
         Debug.Log("dragThreshold: " + EventSystem.current.pixelDragThreshold);
     }
 
