@@ -24,10 +24,10 @@ public abstract class Scaler : MonoBehaviour
             scaler.scaleFactor = customScale;
             return Mathf.Max(scaler.scaleFactor, 0.0001f);
         }
-        float diagDimension = Mathf.Max(Screen.width, Screen.height);
+        float longSide = Mathf.Max(Screen.width, Screen.height);
         if (DeviceManager.isPhoneVersion)
         {
-            if (diagDimension <= 1334)
+            if (longSide <= 1334)
             {
                 scaler.scaleFactor = phoneScaleFactor;
             }
@@ -36,7 +36,7 @@ public abstract class Scaler : MonoBehaviour
                 // Above 1334 px the scale moves from phoneScaleFactor toward iPhoneXScaleFactor in
                 // proportion to the long side over 2436. At 2436 it reaches iPhoneXScaleFactor
                 // exactly.
-                scaler.scaleFactor = phoneScaleFactor + ((iPhoneXScaleFactor - phoneScaleFactor) * (diagDimension / 2436));
+                scaler.scaleFactor = phoneScaleFactor + ((iPhoneXScaleFactor - phoneScaleFactor) * (longSide / 2436));
             }
             if(GetDPI() > 458)
             {
