@@ -65,7 +65,6 @@ public abstract class Scaler : MonoBehaviour
         display.Call("getMetrics", metrics);
         float x_density = metrics.Get<float>("xdpi");
         float y_density = metrics.Get<float>("ydpi");
-        float avg_density = (x_density + y_density) * 0.5f;
-        return avg_density;
+        return (x_density + y_density) * 0.5f;
     }
 }
