@@ -17,7 +17,7 @@ public class UIAnimationRotationLink : UIAnimationLink
 
 	public override void SetCurve(AnimationClip clip, string hierarchy, bool isAnimatingIn, bool twoPhaseAnimation)
 	{
-		// A 0.5s clip at 30 fps gives 30 frames and 31 samples.
+		// A 1s clip at 30 fps gives 30 frames and 31 samples.
 		float frames = Mathf.Round(clip.length * clip.frameRate);
 		// Cached from the clip's length, and made again when a later clip has another frame count.
 		if (cachedValues == null || cachedValues.Count != frames + 1)
