@@ -48,7 +48,7 @@ public abstract class UIAnimationLink : UIBehaviour
 
 
 	/// <summary>
-	/// Neither constant is used in the curve code shown.
+	/// Neither constant is used by GetCurve.
 	/// </summary>
 	public const float inTangent = 6f;
 	public const float outTangent = 100f;
