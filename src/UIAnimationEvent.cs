@@ -67,7 +67,7 @@ public class UIAnimationEvent : MonoBehaviour
 
 	// below are callbacks that are executed by the classes defining an animation, but can be overridden to provide different behaviour
 
-	// called via Start() of the monobehaviour
+	// called by UIAnimator as a transition starts, before OnExitStart or OnEnterStart
 	public virtual void OnInit()
 	{
 		Execute(UIAnimationEvent.Type.Init);
