@@ -13,24 +13,24 @@ public class ScaleFactor : Scaler
     /// Reads a static set in Awake. Other components calling it before any ScaleFactor has awoken
     /// will throw.
     /// </summary>
-    public static Vector2 canvasSize { get { return instance.sizeDelta; } }
-    private static RectTransform instance;
+    public static Vector2 canvasSize { get { return canvasRect.sizeDelta; } }
+    private static RectTransform canvasRect;
     public static bool retina { get { return true; } }
 
     protected virtual void Awake()
     {
-        instance = transform as RectTransform;
+        canvasRect = transform as RectTransform;
         scale = SetScale();
         canvasObject = gameObject;
     }
 
     void Start()
     {
-        int newThreshold = EventSystem.current.pixelDragThreshold;
+        int baseThreshold = EventSystem.current.pixelDragThreshold;
         // The drag threshold is scaled by density relative to 160 dpi and never lowered. With 10
         // px at 480 dpi it becomes 30.
-        EventSystem.current.pixelDragThreshold = Mathf.Max(newThreshold, (int)(newThreshold * androidDPI / 160));
-        Debug.Log("Try new dragThreshold: " + (int)(newThreshold * androidDPI / 160));
+        EventSystem.current.pixelDragThreshold = Mathf.Max(baseThreshold, (int)(baseThreshold * androidDPI / 160));
+        Debug.Log("Try new dragThreshold: " + (int)(baseThreshold * androidDPI / 160));
         Debug.Log("dragThreshold: " + EventSystem.current.pixelDragThreshold);
     }
 

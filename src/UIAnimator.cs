@@ -70,8 +70,8 @@ public class UIAnimator : MonoBehaviourSingleton<UIAnimator>
     }
 
     /// <summary>
-    /// Input stays off for the whole sequence: a forward fade from 0 to 1, then the optional middle
-    /// step, then a reverse fade from 1 to 0.
+    /// Input stays off for the whole sequence: a reverse fade from 1 to 0, then the optional middle
+    /// step, then a forward fade from 0 to 1.
     /// </summary>
     public IEnumerator AnimateWithMiddleStep(IEnumerator middleStep, Action<float, bool> onAnimationValueChange)
     {
@@ -100,12 +100,12 @@ public class UIAnimator : MonoBehaviourSingleton<UIAnimator>
 
     /// <summary>
     /// The direction flag is inverted before it reaches the private fade, so zeroToOne true runs
-    /// from 1 down to 0 and false runs from 0 up to 1.
+    /// from 0 up to 1 and false runs from 1 down to 0.
     /// </summary>
     public IEnumerator CoroutineAnimation(Action<float> onAnimationValueChange, bool zeroToOne, Action onComplete = null)
     {
         GUIMisc.interactable = false;
-        yield return StartCoroutine(CoroutineAnimation((float percent, bool b) =>
+        yield return StartCoroutine(CoroutineAnimation((float percent, bool reverse) =>
         {
             onAnimationValueChange(percent);
         }, !zeroToOne, false));
@@ -128,8 +128,8 @@ public class UIAnimator : MonoBehaviourSingleton<UIAnimator>
 
     private IEnumerator CoroutineAnimation(Action<float, bool> onChange, bool reverse, bool ignoreTimescale = false)
     {
-        // Half of the 0.75 constant, so each fade lasts 0.375 seconds instead of using duration.
-        float GUIAnimDuration = 0.75f * 0.5f;
+        // Half of duration, so each fade lasts 0.375 seconds.
+        float GUIAnimDuration = duration * 0.5f;
         float elapsedTime = 0.0f;
             
         while (elapsedTime < GUIAnimDuration)
@@ -233,7 +233,7 @@ public class UIAnimator : MonoBehaviourSingleton<UIAnimator>
         }
     }
 
-    private UIAnimation SetupAnimation(string key)
+    private UIAnimation FindAnimation(string key)
     {
         UIAnimation returnValue;
         animations.TryGetValue(key, out returnValue);
@@ -253,17 +253,17 @@ public class UIAnimator : MonoBehaviourSingleton<UIAnimator>
     {
         // An unknown key resolves to null here; that side is then skipped, and it is an error only
         // when both sides are null.
-        AnimateTransition(SetupAnimation(outKey), SetupAnimation(inKey));
+        AnimateTransition(FindAnimation(outKey), FindAnimation(inKey));
     }
 
     public void AnimateTransition(UIAnimation outAnim, string inKey)
     {
-        AnimateTransition(outAnim, SetupAnimation(inKey));
+        AnimateTransition(outAnim, FindAnimation(inKey));
     }
 
     public void AnimateTransition(string outKey, UIAnimation inAnim)
     {
-        AnimateTransition(SetupAnimation(outKey), inAnim);
+        AnimateTransition(FindAnimation(outKey), inAnim);
     }
 
 	/// <summary>
@@ -292,9 +292,9 @@ public class UIAnimator : MonoBehaviourSingleton<UIAnimator>
 		AnimateTransitionInner(outObject, inObject);
 	}
 
-    private bool IsAnimationDoingNothing(UIAnimation anim)
+    private bool IsAnimationDoingNothing(UIAnimation uiAnimation)
     {
-        return anim == null || anim.IsAnimationDoingNothing();
+        return uiAnimation == null || uiAnimation.IsAnimationDoingNothing();
     }
 
     private void AnimateTransitionInner(UIAnimation outObject, UIAnimation inObject)
