@@ -434,7 +434,7 @@ namespace UnityEngine
         public static float InverseLerp(float a, float b, float v) => a != b ? Clamp01((v - a) / (b - a)) : 0f;
     }
 
-    /// <summary>Seeded pseudo-random numbers.</summary>
+    /// <summary>Pseudo-random numbers.</summary>
     public static class Random
     {
         static System.Random rng = new System.Random();
